@@ -1,0 +1,13 @@
+using Boomlagoon.JSON;
+using IXBERO.Storage;
+
+namespace IXBERO.Cloud
+{
+    public interface ISSPStorageController
+    {
+        /// <summary>
+        /// Returns the stored entry for the key.
+        /// </summary>
+        SSPStorage Get(string key);
+    }
+}

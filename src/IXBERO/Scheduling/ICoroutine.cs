@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace IXBERO.Scheduling
+{
+    public interface ICoroutine : IYieldStatement
+    {
+        /// <summary>
+        /// IsRunning turns false once stopped or finished.
+        /// </summary>
+        void Stop();
+
+        bool IsRunning { get; }
+    }
+}

@@ -1,0 +1,20 @@
+using Engine;
+using IXBERO.Core;
+using UnityEngine;
+
+/// <summary>
+/// Shows the logged-in name and logs out on request.
+/// </summary>
+public class QuanoTroLogoutController : PopupController
+{
+    protected override void OnPopupOpening(Popup p)
+    {
+		((QuanoTroLogoutView)bar).SetPlayerName(SingletonMonobehaviour<RWQuanotroServices>.Instance.PlayerName);
+    }
+
+    public void Logout()
+    {
+        SingletonMonobehaviour<RWQuanotroServices>.Instance.LogoutQuanoTroPlayer();
+        Close();
+    }
+}
