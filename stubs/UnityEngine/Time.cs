@@ -1,0 +1,32 @@
+// Stand-in for the Unity engine's Time (not the real engine): a clock that only the frame loop moves.
+namespace UnityEngine
+{
+	public static class Time
+	{
+		internal static double now;
+		internal static int frames;
+
+		public static float time { get { return (float)now; } }
+		public static float realtimeSinceStartup { get { return (float)now; } }
+		public static float deltaTime { get; private set; }
+		public static int frameCount { get { return frames; } }
+
+		// Kept, not applied: the frame loop's steps are the game's seconds.
+		public static float timeScale { get; set; } = 1f;
+
+		internal static void Advance(float seconds)
+		{
+			deltaTime = seconds;
+			now += seconds;
+			frames++;
+		}
+
+		internal static void Reset()
+		{
+			now = 0;
+			frames = 0;
+			deltaTime = 0f;
+			timeScale = 1f;
+		}
+	}
+}
