@@ -3,7 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using LanvoRix;
+using IXBERO.Core;
+using IXBERO.Storage;
 
 namespace Engine {
 	/// <summary>
@@ -107,6 +108,11 @@ namespace Engine {
 			}
 
 			return value;
+		}
+
+		public V GetValue<V>(string key, V defaultValue)
+		{
+			return (V)GetValue(key, (object)defaultValue);
 		}
 
 		public virtual void SetValue(string key, object value)

@@ -223,7 +223,7 @@ namespace UnityEngine
 				if ((object)b == null || b.isDestroyed) continue;
 				MethodInfo one = Messages.Find(b.GetType(), methodName, 1);
 				MethodInfo none = Messages.Find(b.GetType(), methodName, 0);
-				if (one != null && (value != null || none == null))
+				if (one != null && value != null)
 				{
 					received = true;
 					Messages.Call(b, one, new object[] { value });

@@ -1,6 +1,6 @@
 using System;
 
-namespace LanvoRix
+namespace IXBERO.Core
 {
     /// <summary>
     /// Marker for manager types; LoadAtRuntime defaults to false when the parameterless form is

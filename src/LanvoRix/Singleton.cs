@@ -1,0 +1,22 @@
+namespace LanvoRix
+{
+	/// <summary>
+	/// A plain object singleton, created on first access.
+	/// </summary>
+	public class Singleton<T> where T : class, new()
+	{
+		private static T _instance;
+
+		public static T Instance
+		{
+			get
+			{
+				if (_instance == null)
+				{
+					_instance = new T();
+				}
+				return _instance;
+			}
+		}
+	}
+}

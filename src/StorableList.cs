@@ -1,0 +1,8 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// A list that Storage keeps with its exact type.
+/// </summary>
+public class StorableList<T> : List<T>
+{
+}
