@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Engine;
+using IXBERO.Core;
 using UnityEngine;
 
 public enum VideoProvider

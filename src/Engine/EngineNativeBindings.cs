@@ -74,6 +74,8 @@ public class NativeEditorBindings : LanvoRix.INativeBindings
 
 	public void ShowPlusOneButton(string appId) { }
 
+	public void ShowPlusOneButton(string appId, int anchor, int x, int y) { }
+
 	public void HidePlusOneButton() { }
 
 	public void AdWordsReportConversion(string conversionId, string label, string value, bool isRepeatable)
@@ -105,6 +107,16 @@ public class NativeEditorBindings : LanvoRix.INativeBindings
 	public bool RepositionAdmobBanner(int bottomMargin)
 	{
 		return true;
+	}
+
+	public void ShowPopup(string title, string message)
+	{
+		UnityEngine.Debug.LogWarning("Now showing popup: " + title + Environment.NewLine + message + Environment.NewLine + "Not really since this is the editor.");
+	}
+
+	public void ShowPopup(string title, string message, string button)
+	{
+		UnityEngine.Debug.LogWarning("Now showing popup: " + title + Environment.NewLine + message + Environment.NewLine + "[" + button + "] Not really since this is the editor.");
 	}
 }
 
@@ -225,7 +237,7 @@ public class NativeAndroidBindings : LanvoRix.INativeBindings
 	/// stored value is not a List&lt;object&gt;, it is replaced by a new empty list.
 	/// </summary>
 	List<object> NotificationIds { get {
-		Dictionary<string, object> storage = LanvoRix.Storage.Get(LanvoRix.StorageLifecycle.Forever).Root;
+		Dictionary<string, object> storage = IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Forever).Root;
 		if (storage.ContainsKey(NotificationIdsKey))
 		{
 			object value = storage[NotificationIdsKey];
@@ -247,7 +259,7 @@ public class NativeAndroidBindings : LanvoRix.INativeBindings
 		if (cancelable)
 		{
 			NotificationIds.Add(id);
-			LanvoRix.Storage.SaveAll(true);
+			IXBERO.Storage.Storage.SaveAll(true);
 		}
 	}
 	public void CancelLocalNotifications()
@@ -260,7 +272,7 @@ public class NativeAndroidBindings : LanvoRix.INativeBindings
 		// The list is cleared only after every cancel call and then saved, which keeps storage in
 		// step with what was cancelled.
 		NotificationIds.Clear();
-		LanvoRix.Storage.SaveAll(true);
+		IXBERO.Storage.Storage.SaveAll(true);
 	}
 
 	string[] preferredLanguages = new string[0];
@@ -375,6 +387,12 @@ public class NativeAndroidBindings : LanvoRix.INativeBindings
 			overlayerClass.CallStatic("AddPlusOne", appId);
 		}
 	}
+	public void ShowPlusOneButton(string appId, int anchor, int x, int y)
+	{
+		using (AndroidJavaClass overlayerClass = new AndroidJavaClass("com.telvano.PlusOneOverlayer")) {
+			overlayerClass.CallStatic("AddPlusOne", appId, anchor, x, y);
+		}
+	}
 	public void HidePlusOneButton()
 	{
 		using (AndroidJavaClass overlayerClass = new AndroidJavaClass("com.telvano.PlusOneOverlayer")) {
@@ -473,6 +491,19 @@ public class NativeAndroidBindings : LanvoRix.INativeBindings
 	public bool RepositionAdmobBanner(int bottomMargin)
 	{
         return true;
+	}
+
+	public void ShowPopup(string title, string message)
+	{
+		using (AndroidJavaClass popupClass = new AndroidJavaClass("com.telvano.PopupOverlayer")) {
+			popupClass.CallStatic("ShowPopup", title, message);
+		}
+	}
+	public void ShowPopup(string title, string message, string button)
+	{
+		using (AndroidJavaClass popupClass = new AndroidJavaClass("com.telvano.PopupOverlayer")) {
+			popupClass.CallStatic("ShowPopup", title, message, button);
+		}
 	}
 }
 

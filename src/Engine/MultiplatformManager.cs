@@ -8,8 +8,8 @@ namespace Engine
 /// </summary>
 public class MultiplatformManager : Singleton<MultiplatformManager>
 {
-	INativeBindings _NativeBindings = null;
-	public INativeBindings NativeBindings {
+	LanvoRix.INativeBindings _NativeBindings = null;
+	public LanvoRix.INativeBindings NativeBindings {
 		get {
 			if (_NativeBindings == null)
 				_NativeBindings = new NativeAndroidBindings();

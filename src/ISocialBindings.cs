@@ -1,0 +1,6 @@
+/// <summary>
+/// The platform's social features; the game calls none yet.
+/// </summary>
+public interface ISocialBindings
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The Android social bindings.
+/// </summary>
+public class SocialAndroidBindings : ISocialBindings
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// The Android tag manager.
+/// </summary>
+public class TagManagerAndroid : ITagManager
+{
+}

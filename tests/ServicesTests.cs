@@ -1,0 +1,179 @@
+using System.Collections.Generic;
+using Engine;
+using IXBERO.Storage;
+using LanvoRix;
+using LanvoRix.CrossSelling;
+using LanvoRix.Tracking;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests : GameTest
+{
+	private class Recorder : ITracker
+	{
+		public readonly List<IGameEvent> Events = new List<IGameEvent>();
+		public void Track(IGameEvent gameEvent) { Events.Add(gameEvent); }
+	}
+
+	private static readonly Recorder recorder = new Recorder();
+
+	static ServicesTests()
+	{
+		Singleton<Trackers>.Instance.AddTracker(recorder);
+	}
+
+	public ServicesTests()
+	{
+		GameWebServer.Reset();
+		recorder.Events.Clear();
+	}
+
+	private List<object> StoredNotificationIds { get { return (List<object>)Storage.Get(StorageLifecycle.Forever).Root["AndroidLocalNotificationIds"]; } }
+
+	[Fact]
+	public void NativeBindingsAnswerOnTheDeviceAndInTheEditor()
+	{
+		LanvoRix.INativeBindings device = Singleton<MultiplatformManager>.Instance.NativeBindings;
+		device.ShowSpinner();
+		device.HideSpinner();
+		device.OpenWebpage("http://faq.example/");
+		device.ScheduleLocalNotification(60, "Army is back", "open", true);
+		device.ScheduleLocalNotification(90, "Statue ready", "open", false);
+		Storage.ReleaseAll(); // only what the bindings saved themselves is left
+		int id = (int)Assert.Single(StoredNotificationIds);
+		device.CancelLocalNotifications();
+		Storage.ReleaseAll();
+		Assert.Empty(StoredNotificationIds);
+		Assert.Contains("Log: [Etcetera] cancelNotification #" + id, Logs);
+		Assert.DoesNotContain("Log: [Etcetera] cancelNotification #" + (id + 1), Logs);
+		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.RemoveSpinner()", Logs);
+		Assert.Contains("Log: [Etcetera] showWebView http://faq.example/", Logs);
+		Assert.Equal("4.99", device.FormatCurrency(4.99m, "EUR")); // the device has no symbol for it
+		Assert.Equal(new[] { "en-US" }, device.GetPreferredLanguages());
+
+		var editor = new NativeEditorBindings();
+		Assert.Equal("€ 4.99", editor.FormatCurrency(4.99m, "€"));
+		editor.ShowPopup("Title", "Body", "OK");
+		Assert.Contains(Logs, l => l.StartsWith("Warning: Now showing popup: Title"));
+	}
+
+	[Fact]
+	public void ARatingScreenEventOnTheMessengerReachesTheTrackers()
+	{
+		var messenger = new Messenger();
+		messenger.Subscribe<RatingRequestManager.RatingScreenEvent>(e => Singleton<Trackers>.Instance.Track(new ScreenView(e.ScreenName)));
+		messenger.Publish(new RatingRequestManager.RatingScreenEvent("RatingRequest"));
+		Assert.Equal("RatingRequest", Assert.IsType<ScreenView>(Assert.Single(recorder.Events)).ScreenName);
+		Assert.Contains("Log: [Tracking] ScreenView RatingRequest", Logs);
+	}
+
+	private RWRatingRequestManager NewRatingManager(Messenger messenger)
+	{
+		return new RWRatingRequestManager(Scheduler.Instance, Singleton<MultiplatformManager>.Instance.NativeBindings, Singleton<GameInterface>.Instance.GetApplicationId(), messenger);
+	}
+
+	[Fact]
+	public void RatingIsAskedOnceASecondAfterTheFifthInterestingEventCountedAcrossRuns()
+	{
+		var screens = new List<string>();
+		var messenger = new Messenger();
+		messenger.Subscribe<RatingRequestManager.RatingScreenEvent>(e => screens.Add(e.ScreenName));
+		RWRatingRequestManager rating = NewRatingManager(messenger);
+		for (int i = 0; i < 3; i++) rating.NotifyInterestingEvent();
+		Restart();
+		rating = NewRatingManager(messenger);
+		rating.NotifyInterestingEvent();
+		FrameLoop.Run(2f);
+		Assert.Empty(screens);
+		rating.NotifyInterestingEvent();
+		rating.NotifyInterestingEvent();
+		FrameLoop.Step(0.5f);
+		Assert.Empty(screens);
+		FrameLoop.Step(0.5f);
+		Assert.Equal(new[] { "RatingRequest" }, screens);
+		Assert.Contains("Log: [Application] OpenURL market://details?id=com.telvano.romanwars", Logs);
+		Restart();
+		rating = NewRatingManager(messenger);
+		for (int i = 0; i < 6; i++) rating.NotifyInterestingEvent();
+		FrameLoop.Run(2f);
+		Assert.Single(screens);
+	}
+
+	[Fact]
+	public void TheWebServiceKeepsItsUserAndSettingsAcrossRestartsAndPullsOnRequest()
+	{
+		GameWebServer.Instance.SetSetting("GiftAmount", "3");
+		RWWebService webService = RWWebService.Instance;
+		FrameLoop.Step(0.1f);
+		long id = webService.UserId;
+		string key = webService.UserKey;
+		Assert.NotEqual(0, id);
+		Assert.Equal(8, key.Length);
+		Assert.Equal(3, webService.GiftAmount);
+		Assert.True(Singleton<GameInterface>.Instance.IsWebServiceAvailable());
+
+		Restart();
+		GameWebServer.Instance.Online = false;
+		webService = RWWebService.Instance;
+		FrameLoop.Step(0.1f);
+		Assert.False(Singleton<GameInterface>.Instance.IsWebServiceAvailable());
+		Assert.Equal(id, webService.UserId);
+		Assert.Equal(key, webService.UserKey);
+		Assert.Equal("3", Singleton<GameInterface>.Instance.GetServerSettings()["GiftAmount"]);
+
+		GameWebServer.Instance.Online = true;
+		GameWebServer.Instance.SetSetting("GiftAmount", null);
+		Singleton<GameInterface>.Instance.ForcePullRequest();
+		Assert.Null(webService.GetApiProperty("GiftAmount"));
+		Assert.Equal(id, webService.UserId);
+	}
+
+	[Fact]
+	public void InterstitialsMuteTheSoundAndGiveBackWhatWasOn()
+	{
+		AudioManager.Instance.EnableMusic(false, false);
+		RWInterstitialManager.Instance.OnInterstitialWillAppear(null);
+		Assert.False(AudioManager.Instance.SFXEnabled);
+		RWInterstitialManager.Instance.OnInterstitialDidDisappear(null);
+		Assert.True(AudioManager.Instance.SFXEnabled);
+		Assert.False(AudioManager.Instance.MusicEnabled);
+	}
+
+	[Fact]
+	public void OwnApplicationsAreThisAppAndTheListedOnes()
+	{
+		var crossSell = new AndroidCrossSellService(Singleton<GameInterface>.Instance, "com.telvano.other");
+		Assert.True(crossSell.IsOwnApplicationId(GameInterface.ApplicationId));
+		Assert.True(crossSell.IsOwnApplicationId("com.telvano.other"));
+		Assert.False(crossSell.IsOwnApplicationId("com.someone.else"));
+	}
+
+#if RWUSERSETTINGS_JOINED // AdManager joins the build with RWUserSettings: delete this line and #endif then.
+	[Fact]
+	public void AdsStartASecondAfterAwakeAndTheOfferwallGivesTheUserSettingsBack()
+	{
+		GameWebServer.Instance.SetSetting("TapjoyCurrencyIdentifier", "tj-gold");
+		RWWebService webService = RWWebService.Instance;
+		AdManager ads = AdManager.Instance;
+		string gold = TapjoyProvider.Instance.RewardCurrency;
+		FrameLoop.Step(0.5f);
+		Assert.False(DefaultOfferwallManager.Instance.IsAvailable(gold));
+		FrameLoop.Step(0.5f);
+		Assert.True(DefaultOfferwallManager.Instance.IsAvailable(gold));
+		Assert.False(DefaultVideoManager.Instance.VideoAvailable);
+		DefaultVideoManager.Instance.ShowVideo();
+		Assert.Contains("Warning: No video available", Logs);
+
+		RWUserSettings.Instance.MusicEnabled = false;
+		DefaultOfferwallManager.Instance.ShowOfferwall(gold);
+		Assert.Contains("Log: [Audio] Sound effects off", Logs);
+		Assert.Contains("Log: [Tapjoy] ShowOffersWithCurrencyID tj-gold: no offers", Logs);
+		Assert.True(AudioManager.Instance.SFXEnabled);
+		Assert.False(AudioManager.Instance.MusicEnabled);
+
+		GameWebServer.Instance.SetSetting("TapjoyCurrencyIdentifier", null);
+		FrameLoop.Run(5f); // the AdManager pulls five seconds after the offerwall closed
+		Assert.False(ads.IsOfferwallEnabled);
+	}
+#endif
+}
