@@ -15,6 +15,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
+		new GameObject("RomanWars").AddComponent<RomanWars>();
 		FrameLoop.Step(0f);
 		string line;
 		while ((line = Console.ReadLine()) != null)
@@ -143,6 +144,13 @@ public static class Program
 			{
 				Console.WriteLine("  " + f.Name + " = " + Describe(f.GetValue(c)));
 			}
+			foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
+			{
+				if (p.GetIndexParameters().Length > 0 || !p.CanRead || p.DeclaringType.Assembly == typeof(Component).Assembly) continue;
+				object value;
+				try { value = p.GetValue(c); } catch (Exception e) { value = "(" + (e.InnerException ?? e).GetType().Name + ")"; }
+				Console.WriteLine("  " + p.Name + " = " + Describe(value));
+			}
 		}
 		foreach (UILabel label in go.GetComponentsInChildren<UILabel>())
 		{
@@ -213,6 +221,8 @@ public static class Program
 		if (type.IsEnum) return Enum.Parse(type, text);
 		if (type == typeof(GameObject)) return Find(text);
 		if (typeof(Component).IsAssignableFrom(type)) return Find(text).GetComponent(type);
+		MethodInfo byName = type.GetMethod("Get", BindingFlags.Public | BindingFlags.Static, null, new[] { typeof(string) }, null);
+		if (byName != null && byName.ReturnType == type) return byName.Invoke(null, new object[] { text });
 		System.Type nullable = Nullable.GetUnderlyingType(type);
 		return System.Convert.ChangeType(text, nullable ?? type, System.Globalization.CultureInfo.InvariantCulture);
 	}

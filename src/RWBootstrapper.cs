@@ -47,7 +47,7 @@ public static class RWBootstrapper
 		// The subscription needs the Messenger registered on the previous line, and it must exist
 		// before the rating manager below is given that same Messenger.
 		ServiceLocator.Find<Messenger>().Subscribe<RatingRequestManager.RatingScreenEvent>(e => Singleton<Trackers>.Instance.Track(new ScreenView(e.ScreenName)));
-		ServiceLocator.RegistorServiceObject<IRatingRequestManager>(new RWRatingRequestManager(garanteedExistingMonobehaviour, Singleton<MultiplatformManager>.Instance.NativeBindings, Singleton<GameInterface>.Instance.GetApplicationId(), ServiceLocator.Find<Messenger>()));
+		ServiceLocator.RegistorServiceObject<IRatingRequestManager>(new RWRatingRequestManager(garanteedExistingMonobehaviour, Singleton<Engine.MultiplatformManager>.Instance.NativeBindings, Singleton<GameInterface>.Instance.GetApplicationId(), ServiceLocator.Find<Messenger>()));
 		ServiceLocator.RegistorServiceObject<LanvoRix.CrossSelling.ICrossSellService>(new LanvoRix.CrossSelling.AndroidCrossSellService(Singleton<GameInterface>.Instance));
 	}
 

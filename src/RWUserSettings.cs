@@ -1,8 +1,7 @@
 using UnityEngine;
 using IXBERO.Storage;
 using LanvoRix;
-using RWEnums.Commands;
-using IXBERO.Util;
+using Engine;
 using IXBERO.Core;
 
 /// <summary>

@@ -7,7 +7,7 @@ using UnityEngine;
 
 /// <summary>
 /// The game's web service client. It pulls the server settings, and on first contact the user id
-/// and key the server issues, on start and on request, and keeps them in Player storage, so a
+/// and key the server issues, on start and on request, and keeps them in Forever storage, so a
 /// restart has them even when the server cannot be reached.
 /// </summary>
 public class RWWebService : AbstractState<RWWebService>, IWebService
@@ -87,5 +87,5 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 
 	protected override void OnNewGameState() { }
 	protected override string GetStorageKey() { return "WebService"; }
-	protected override StorageLifecycle GetLifecycle() { return StorageLifecycle.Player; }
+	protected override StorageLifecycle GetLifecycle() { return StorageLifecycle.Forever; }
 }

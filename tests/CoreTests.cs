@@ -91,4 +91,15 @@ public class CoreTests : GameTest
 		Scheduler placed = new GameObject("placed").AddComponent<Scheduler>();
 		Assert.Same(placed, Scheduler.Instance);
 	}
+
+	[Fact]
+	public void StateDefaultsSilentlyThenFiresChangeEventsOnlyForRealChanges()
+	{
+		var changes = new List<string>();
+		RWUserSettings settings = RWUserSettings.Instance;
+		settings.ValueChangedEvent += (key, oldValue, newValue) => changes.Add(key + ":" + oldValue + "->" + newValue);
+		settings.MusicEnabled = true;
+		settings.MusicEnabled = false;
+		Assert.Equal(new[] { "MusicEnabled:True->False" }, changes);
+	}
 }

@@ -30,6 +30,16 @@ public abstract class GameTest : IDisposable
 		Logs.Add(type + ": " + message);
 	}
 
+	/// <summary>
+	/// Creates the start object, as the host does, and runs its first frame.
+	/// </summary>
+	protected RomanWars StartGame()
+	{
+		RomanWars game = new GameObject("RomanWars").AddComponent<RomanWars>();
+		FrameLoop.Step(0f);
+		return game;
+	}
+
 	protected void Restart()
 	{
 		FrameLoop.Quit();

@@ -9,13 +9,13 @@ using Xunit;
 
 public class ServicesTests : GameTest
 {
-	private class Recorder : ITracker
+	internal class Recorder : ITracker
 	{
 		public readonly List<IGameEvent> Events = new List<IGameEvent>();
 		public void Track(IGameEvent gameEvent) { Events.Add(gameEvent); }
 	}
 
-	private static readonly Recorder recorder = new Recorder();
+	internal static readonly Recorder recorder = new Recorder();
 
 	static ServicesTests()
 	{
@@ -55,16 +55,6 @@ public class ServicesTests : GameTest
 		Assert.Equal("€ 4.99", editor.FormatCurrency(4.99m, "€"));
 		editor.ShowPopup("Title", "Body", "OK");
 		Assert.Contains(Logs, l => l.StartsWith("Warning: Now showing popup: Title"));
-	}
-
-	[Fact]
-	public void ARatingScreenEventOnTheMessengerReachesTheTrackers()
-	{
-		var messenger = new Messenger();
-		messenger.Subscribe<RatingRequestManager.RatingScreenEvent>(e => Singleton<Trackers>.Instance.Track(new ScreenView(e.ScreenName)));
-		messenger.Publish(new RatingRequestManager.RatingScreenEvent("RatingRequest"));
-		Assert.Equal("RatingRequest", Assert.IsType<ScreenView>(Assert.Single(recorder.Events)).ScreenName);
-		Assert.Contains("Log: [Tracking] ScreenView RatingRequest", Logs);
 	}
 
 	private RWRatingRequestManager NewRatingManager(Messenger messenger)
@@ -148,7 +138,6 @@ public class ServicesTests : GameTest
 		Assert.False(crossSell.IsOwnApplicationId("com.someone.else"));
 	}
 
-#if RWUSERSETTINGS_JOINED // AdManager joins the build with RWUserSettings: delete this line and #endif then.
 	[Fact]
 	public void AdsStartASecondAfterAwakeAndTheOfferwallGivesTheUserSettingsBack()
 	{
@@ -175,5 +164,4 @@ public class ServicesTests : GameTest
 		FrameLoop.Run(5f); // the AdManager pulls five seconds after the offerwall closed
 		Assert.False(ads.IsOfferwallEnabled);
 	}
-#endif
 }

@@ -35,5 +35,10 @@ namespace RWEnums
 			}
 			return English;
 		}
+
+		public override string ToString()
+		{
+			return Name;
+		}
 	}
 }

@@ -1,0 +1,42 @@
+using IXBERO.Core;
+using IXBERO.Storage;
+using LanvoRix;
+using UnityEngine;
+
+/// <summary>
+/// The game's start: runs the migrations and the bootstrap, creates the game's state and manager
+/// singletons, and builds the root objects the first scene holds. Pausing or quitting saves.
+/// </summary>
+public class RomanWars : SingletonMonobehaviour<RomanWars>
+{
+	protected override void Awake()
+	{
+		base.Awake();
+		RWBootstrapper.ManageMigrations();
+		RWBootstrapper.Bootstrap(this);
+
+		RWUserSettings settings = RWUserSettings.Instance;
+		Scheduler scheduler = Scheduler.Instance;
+		PopupManager popups = PopupManager.Instance;
+		AudioManager audio = AudioManager.Instance;
+		RWWebService webService = RWWebService.Instance;
+		new GameObject("Island").AddComponent<CIGAchievementManager>();
+
+		GameObject ads = new GameObject("AdManager");
+		ads.AddComponent<AdManager>().serializing = ads.AddComponent<Serializing>();
+	}
+
+	private void OnApplicationPause(bool paused)
+	{
+		Singleton<GameInterface>.Instance.OnApplicationPause(paused);
+		if (paused)
+		{
+			Storage.SaveAll();
+		}
+	}
+
+	private void OnApplicationQuit()
+	{
+		Storage.SaveAll();
+	}
+}
