@@ -26,6 +26,7 @@ namespace BERW
             newEntry.transform.SetParent(entryTemplate.transform.parent);
             newEntry.transform.localScale = Vector3.one;
             newEntry.name = name;
+            newEntry.SetActive(true);
 
             var entry = newEntry.GetComponent<StatInfoEntry>();
             entry.Init(name, amount);

@@ -1,5 +1,4 @@
 using Engine;
-using LanvoRix.IxberoTypes;
 using UnityEngine;
 
 

@@ -1,0 +1,53 @@
+using System.IO;
+using System.Text.Json;
+using IXBERO.Core;
+using UnityEngine;
+
+/// <summary>
+/// The game's tuning values from the data file shipped with the game (Data/properties.json,
+/// embedded). A key is a dotted path through its objects: "matchmaking.a" is "a" in "matchmaking".
+/// </summary>
+public class PropertiesManager : SingletonMonobehaviour<PropertiesManager>
+{
+	private static JsonDocument data;
+
+	private static JsonElement Root
+	{
+		get
+		{
+			if (data == null)
+			{
+				using (Stream stream = typeof(PropertiesManager).Assembly.GetManifestResourceStream("properties.json"))
+				{
+					data = JsonDocument.Parse(stream);
+				}
+			}
+			return data.RootElement;
+		}
+	}
+
+	/// <summary>
+	/// The value at key as a T, or defaultValue when the file has none or one of another type.
+	/// serverOverridable marks the values the web service's settings may replace.
+	/// </summary>
+	public T GetProperty<T>(string key, T defaultValue, bool serverOverridable = false)
+	{
+		JsonElement element = Root;
+		foreach (string part in key.Split('.'))
+		{
+			if (element.ValueKind != JsonValueKind.Object || !element.TryGetProperty(part, out element))
+			{
+				return defaultValue;
+			}
+		}
+		try
+		{
+			return element.Deserialize<T>();
+		}
+		catch (JsonException)
+		{
+			Debug.LogWarning(string.Format("PropertiesManager: {0} is no {1}", key, typeof(T).Name));
+			return defaultValue;
+		}
+	}
+}
