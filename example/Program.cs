@@ -164,7 +164,7 @@ public static class Program
 		if (value is Object o) return o == null ? "null (destroyed)" : o is Component c ? PathOf(c.transform) + " " + c.GetType().Name : o is GameObject g ? PathOf(g.transform) : o.name;
 		if (value is string s) return "\"" + s + "\"";
 		if (value is IEnumerable e) return "[" + string.Join(", ", e.Cast<object>().Take(20).Select(Describe)) + "]";
-		return value.ToString();
+		return value.ToString().TrimEnd().Replace(Environment.NewLine, "; ");
 	}
 
 	static Component ComponentOf(GameObject go, string name)

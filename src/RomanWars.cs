@@ -16,6 +16,11 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		RWBootstrapper.Bootstrap(this);
 
 		RWUserSettings settings = RWUserSettings.Instance;
+		new GameObject("GameState").AddComponent<RWGameState>();
+		new GameObject("GameStats").AddComponent<RWGameStats>();
+		PropertiesManager properties = PropertiesManager.Instance;
+		Engine.SpriteLabelManager labels = Engine.SpriteLabelManager.Instance;
+		RWMilitaryState military = RWMilitaryState.Instance;
 		Scheduler scheduler = Scheduler.Instance;
 		PopupManager popups = PopupManager.Instance;
 		AudioManager audio = AudioManager.Instance;
