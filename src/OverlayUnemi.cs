@@ -1,9 +1,6 @@
-using Common;
 using UnityEngine;
 using Engine;
-using LanvoRix.IxberoTypes;
 using LanvoRix;
-using Path = Engine.Path;
 using Object = UnityEngine.Object;
 
 

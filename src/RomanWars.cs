@@ -23,6 +23,7 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		RWMilitaryState military = RWMilitaryState.Instance;
 		Scheduler scheduler = Scheduler.Instance;
 		PopupManager popups = PopupManager.Instance;
+		UnusEtSemiClickManager clickMenu = UnusEtSemiClickManager.Instance;
 		AudioManager audio = AudioManager.Instance;
 		RWWebService webService = RWWebService.Instance;
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
