@@ -2,7 +2,7 @@ using IXBERO.Core;
 using UnityEngine;
 
 /// <summary>
-/// Whether music and sound effects play; each change is logged.
+/// Whether music and sound effects play; each change and each sound effect played is logged.
 /// </summary>
 public class AudioManager : SingletonMonobehaviour<AudioManager>
 {
@@ -19,5 +19,28 @@ public class AudioManager : SingletonMonobehaviour<AudioManager>
 	{
 		SFXEnabled = enabled;
 		Debug.Log("[Audio] Sound effects " + (enabled ? "on" : "off"));
+	}
+
+	public void PlayDemolish(Engine.Building building)
+	{
+		PlaySFX("demolish", building);
+	}
+
+	public void PlaySpeedup(Engine.Building building)
+	{
+		PlaySFX("speedup", building);
+	}
+
+	public void PlayUpgrade(Engine.Building building)
+	{
+		PlaySFX("upgrade", building);
+	}
+
+	private void PlaySFX(string sound, Engine.Building building)
+	{
+		if (SFXEnabled)
+		{
+			Debug.Log(string.Format("[Audio] {0} ({1})", sound, building.name));
+		}
 	}
 }

@@ -10,14 +10,19 @@ public class Clickable : MonoBehaviour
 	public event ClickHandler OnClickEvent;
 
 	/// <summary>
-	/// The Clickable of the component's object, added when missing.
+	/// The Clickable of the component's (or the) object, added when missing.
 	/// </summary>
 	public static Clickable Instance(Component component)
 	{
-		Clickable clickable = component.GetComponent<Clickable>();
+		return Instance(component.gameObject);
+	}
+
+	public static Clickable Instance(GameObject go)
+	{
+		Clickable clickable = go.GetComponent<Clickable>();
 		if (clickable == null)
 		{
-			clickable = component.gameObject.AddComponent<Clickable>();
+			clickable = go.AddComponent<Clickable>();
 		}
 		return clickable;
 	}

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using IXBERO.Core;
-using IXBERO.Package;
 using System.Xml.Serialization;
 using Engine;
 using Engine.Enums;

@@ -9,6 +9,8 @@ using UnityEngine;
 /// </summary>
 public class RomanWars : SingletonMonobehaviour<RomanWars>
 {
+	public IsometricEmpire empire;
+
 	protected override void Awake()
 	{
 		base.Awake();
@@ -26,6 +28,17 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		AudioManager audio = AudioManager.Instance;
 		RWWebService webService = RWWebService.Instance;
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
+		RWBuildingsManager buildings = RWBuildingsManager.Instance;
+		RWSpecialBuildingsManager specialBuildings = RWSpecialBuildingsManager.Instance;
+		RWStatueState statues = RWStatueState.Instance;
+		DependencyTree dependencies = DependencyTree.Instance;
+
+		GameObject city = new GameObject("Empire");
+		empire = city.AddComponent<IsometricEmpire>();
+		empire.grid = city.AddComponent<Engine.Grid>();
+		empire.builder = city.AddComponent<Builder>();
+		empire.builder.grid = empire.grid;
+		city.AddComponent<RWBuilder>();
 
 		GameObject ads = new GameObject("AdManager");
 		ads.AddComponent<AdManager>().serializing = ads.AddComponent<Serializing>();

@@ -30,8 +30,11 @@ public class Serializing : MonoBehaviour
 		return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
+	private bool serialized;
+
 	public void Serialize()
 	{
+		serialized = true;
 		var values = new Dictionary<string, object>();
 		gameObject.SendMessage("OnSerialize", values, SendMessageOptions.DontRequireReceiver);
 		Saved[Key] = values;
@@ -42,13 +45,27 @@ public class Serializing : MonoBehaviour
 		Saved.Remove(Key);
 	}
 
-	private void Start()
+	/// <summary>
+	/// Hands the saved values back to the components: OnDeserialize, then OnDeserialized.
+	/// </summary>
+	public void Reload()
 	{
 		object values;
 		if (Saved.TryGetValue(Key, out values))
 		{
 			gameObject.SendMessage("OnDeserialize", values, SendMessageOptions.DontRequireReceiver);
 			gameObject.SendMessage("OnDeserialized", SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	/// <summary>
+	/// An object that already saved in this run has nothing to restore: the saved state is its own.
+	/// </summary>
+	private void Start()
+	{
+		if (!serialized)
+		{
+			Reload();
 		}
 	}
 }

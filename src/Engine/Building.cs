@@ -1,6 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using IXBERO.Api;
 using IXBERO.Core;
 using IXBERO.Scheduling;
 using UnityEngine;

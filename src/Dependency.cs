@@ -1,0 +1,62 @@
+using System;
+using Engine;
+using Engine.DependencyTree;
+
+/// <summary>
+/// A condition on the city: a building built and reached a level, as the game state's counters
+/// tell. Once started it follows the state and reports each change of IsAchieved.
+/// </summary>
+public class Dependency
+{
+	public delegate void AchievedChangedHandler(Dependency dependency, bool achieved);
+
+	public event AchievedChangedHandler AchievedChangedEvent;
+
+	private readonly string building;
+	private readonly int level;
+	private bool achieved;
+
+	public Dependency(string building, int level)
+	{
+		this.building = building;
+		this.level = level;
+	}
+
+	public DependencyState State { get; private set; }
+
+	public bool IsAchieved
+	{
+		get
+		{
+			GameState state = GameState.Instance;
+			return state.GetValue(Building.CountKey(building), 0) > 0 && state.GetValue(Building.MaxReachedLevelKey(building), 0) >= level;
+		}
+	}
+
+	public void Start()
+	{
+		State = DependencyState.Started;
+		achieved = IsAchieved;
+	}
+
+	public void Destroy()
+	{
+		State = DependencyState.Destroyed;
+		AchievedChangedEvent = null;
+	}
+
+	/// <summary>
+	/// Looks again, telling the listeners if IsAchieved changed.
+	/// </summary>
+	public void Check()
+	{
+		if (State == DependencyState.Started && IsAchieved != achieved)
+		{
+			achieved = !achieved;
+			if (AchievedChangedEvent != null)
+			{
+				AchievedChangedEvent(this, achieved);
+			}
+		}
+	}
+}

@@ -1,0 +1,19 @@
+/// <summary>
+/// A number of cells along u and v.
+/// </summary>
+public struct GridSize
+{
+	public int u;
+	public int v;
+
+	public GridSize(int u, int v)
+	{
+		this.u = u;
+		this.v = v;
+	}
+
+	public override string ToString()
+	{
+		return u + "x" + v;
+	}
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Engine;
+using IXBERO.Core;
+using UnityEngine;
+
+/// <summary>
+/// Builds in code, under an inactive "Prefabs" object, one prefab for each building of the data
+/// file (tile, blank sprite, collider, saving, building, its type component and, where the data
+/// gives an activation, RWActivateBuilding) with plain placeholder objects for the construction
+/// site and the icons, and lists the prefabs by shop. It gives the empire its level icons.
+/// </summary>
+public class RWBuilder : SingletonMonobehaviour<RWBuilder>
+{
+	public GameObject[] armyPrefabs;
+	public GameObject[] researchPrefabs;
+	public GameObject[] defensePrefabs;
+	public GameObject[] commercialPrefabs;
+	public GameObject[] happinessPrefabs;
+	public GameObject[] decorationPrefabs;
+	public GameObject[] housingPrefabs;
+	public GameObject[] storagePrefabs;
+
+	private readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
+	private Transform container;
+
+	protected override void Awake()
+	{
+		base.Awake();
+		GameObject prefabRoot = new GameObject("Prefabs");
+		prefabRoot.SetActive(false);
+		prefabRoot.transform.SetParent(transform, false);
+		container = prefabRoot.transform;
+
+		GameObject site = Placeholder("construction", 2);
+		site.AddComponent<BoxCollider2D>();
+		GameObject upgradeIcon = Placeholder("upgrade icon", 1);
+		GameObject demolishIcon = Placeholder("demolish icon", 1);
+		GameObject lockIcon = Placeholder("lock icon", 1);
+		foreach (string name in RWBuildingProperties.Names)
+		{
+			RWBuildingProperties props = new RWBuildingProperties(name);
+			GameObject go = Placeholder(name, props.Size[0] + props.Size[1]);
+			GridTile tile = go.AddComponent<GridTile>();
+			tile.gridSizeU = props.Size[0];
+			tile.gridSizeV = props.Size[1];
+			go.AddComponent<BoxCollider2D>();
+			RWBuilding building = go.AddComponent<RWBuilding>();
+			building.ConstructionPrefab = site;
+			building.UpgradeIconPrefab = upgradeIcon;
+			building.DemolishIconPrefab = demolishIcon;
+			RWBuildingType type = (RWBuildingType)go.AddComponent(props.Statue != null ? typeof(RWStatue)
+				: props.Shop == "army" ? typeof(RWMilitary) : props.Shop == "research" ? typeof(RWArmorFactory)
+				: props.Shop == "storage" ? typeof(RWStorage) : typeof(RWBuildingType));
+			if (props.Statue != null)
+			{
+				((RWStatue)type).statueType = (RWEnums.StatueType)Enum.Parse(typeof(RWEnums.StatueType), props.Statue);
+				((RWStatue)type).perspectiveSpriteName = name;
+			}
+			if (new RWActivateProperties(name).Building != null)
+			{
+				go.AddComponent<RWActivateBuilding>().iconLockPrefab = lockIcon;
+			}
+			SelfReference.Resolve(go);
+			prefabs[name] = go;
+		}
+		armyPrefabs = InShop("army");
+		researchPrefabs = InShop("research");
+		defensePrefabs = InShop("defense");
+		commercialPrefabs = InShop("commercial");
+		happinessPrefabs = InShop("happiness");
+		decorationPrefabs = InShop("decoration");
+		housingPrefabs = InShop("housing");
+		storagePrefabs = InShop("storage");
+		int levels = 1 + prefabs.Values.Max(p => p.GetComponent<RWBuilding>().Props.MaximumLevel);
+		GetComponent<IsometricEmpire>().upgradeLevelIcons = Enumerable.Range(0, levels).Select(level => Placeholder("level " + level, 1)).ToArray();
+	}
+
+	/// <summary>
+	/// The prefab of the building of that name.
+	/// </summary>
+	public GameObject GetPrefab(string buildingName)
+	{
+		GameObject prefab;
+		if (!prefabs.TryGetValue(buildingName, out prefab))
+		{
+			throw new ArgumentException("No building " + buildingName);
+		}
+		return prefab;
+	}
+
+	private GameObject[] InShop(string shop)
+	{
+		return prefabs.Values.Where(p => ((RWBuildingProperties)p.GetComponent<RWBuilding>().Props).Shop == shop).ToArray();
+	}
+
+	/// <summary>
+	/// A plain object showing a blank square sprite of 32 pixels a unit of size.
+	/// </summary>
+	private GameObject Placeholder(string name, int size)
+	{
+		GameObject go = new GameObject(name);
+		go.transform.SetParent(container, false);
+		go.AddComponent<SpriteRenderer>().sprite = Sprite.Create(new Rect(0, 0, 32 * size, 32 * size), new Vector2(0.5f, 0f), 32);
+		return go;
+	}
+}

@@ -1,0 +1,21 @@
+using IXBERO.Core;
+
+/// <summary>
+/// The buildings of which the city has one: its city hall.
+/// </summary>
+public class RWSpecialBuildingsManager : SingletonMonobehaviour<RWSpecialBuildingsManager>
+{
+	public const string CityHallName = "city_hall";
+
+	/// <summary>
+	/// The built city hall, or null.
+	/// </summary>
+	public RWBuildingType CityHall
+	{
+		get
+		{
+			RWBuilding building = RWBuildingsManager.Instance.GetConstructedBuildingByName(CityHallName);
+			return building != null ? building.buildingType : null;
+		}
+	}
+}
