@@ -1,8 +1,5 @@
 using UnityEngine;
-using IXBERO.App;
-using IXBERO.Util;
 using Engine;
-using EngineEditor;
 
 [RequireComponent(typeof(GridTile))]
 public class Road : MonoBehaviour
