@@ -136,6 +136,7 @@ public static class Program
 
 	static void Show(GameObject go)
 	{
+		Console.WriteLine("Transform: localPosition = " + go.transform.localPosition + (go.activeSelf ? "" : " (inactive)"));
 		foreach (Component c in go.GetComponents<Component>())
 		{
 			if (c is Transform) continue;
@@ -146,7 +147,7 @@ public static class Program
 			}
 			foreach (PropertyInfo p in c.GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public))
 			{
-				if (p.GetIndexParameters().Length > 0 || !p.CanRead || p.DeclaringType.Assembly == typeof(Component).Assembly) continue;
+				if (p.GetIndexParameters().Length > 0 || !p.CanRead || p.DeclaringType == typeof(Object) || p.DeclaringType == typeof(Component) || p.DeclaringType == typeof(Behaviour) || p.DeclaringType == typeof(MonoBehaviour)) continue;
 				object value;
 				try { value = p.GetValue(c); } catch (Exception e) { value = "(" + (e.InnerException ?? e).GetType().Name + ")"; }
 				Console.WriteLine("  " + p.Name + " = " + Describe(value));

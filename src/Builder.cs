@@ -84,6 +84,7 @@ public class Builder : MonoBehaviour
 		{
 			Placing = null;
 			tile.status = GridTile.Status.Normal;
+			tile.GetComponent<Serializing>().Serialize();
 		}, null, true);
 		return Placing == null;
 	}
@@ -106,6 +107,7 @@ public class Builder : MonoBehaviour
 		{
 			Placing = null;
 			tile.status = GridTile.Status.Normal;
+			tile.GetComponent<Serializing>().Serialize();
 		}
 		return tile;
 	}

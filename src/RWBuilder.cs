@@ -9,7 +9,8 @@ using UnityEngine;
 /// Builds in code, under an inactive "Prefabs" object, one prefab for each building of the data
 /// file (tile, blank sprite, collider, saving, building, its type component and, where the data
 /// gives an activation, RWActivateBuilding) with plain placeholder objects for the construction
-/// site and the icons, and lists the prefabs by shop. It gives the empire its level icons.
+/// site and the icons, and a road tile; it lists the building prefabs by shop and gives the empire
+/// its level icons.
 /// </summary>
 public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 {
@@ -65,6 +66,13 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 			SelfReference.Resolve(go);
 			prefabs[name] = go;
 		}
+		GameObject road = Placeholder("road", 1);
+		road.AddComponent<GridTile>();
+		road.AddComponent<BoxCollider2D>();
+		road.AddComponent<Serializing>();
+		road.AddComponent<Road>().overlay = road.AddComponent<RoadOverlayController>();
+		SelfReference.Resolve(road);
+		prefabs["road"] = road;
 		armyPrefabs = InShop("army");
 		researchPrefabs = InShop("research");
 		defensePrefabs = InShop("defense");
@@ -73,7 +81,7 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 		decorationPrefabs = InShop("decoration");
 		housingPrefabs = InShop("housing");
 		storagePrefabs = InShop("storage");
-		int levels = 1 + prefabs.Values.Max(p => p.GetComponent<RWBuilding>().Props.MaximumLevel);
+		int levels = 1 + prefabs.Values.Where(p => p != road).Max(p => p.GetComponent<RWBuilding>().Props.MaximumLevel);
 		GetComponent<IsometricEmpire>().upgradeLevelIcons = Enumerable.Range(0, levels).Select(level => Placeholder("level " + level, 1)).ToArray();
 	}
 
@@ -92,7 +100,7 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 
 	private GameObject[] InShop(string shop)
 	{
-		return prefabs.Values.Where(p => ((RWBuildingProperties)p.GetComponent<RWBuilding>().Props).Shop == shop).ToArray();
+		return prefabs.Values.Where(p => p.GetComponent<RWBuilding>() != null && ((RWBuildingProperties)p.GetComponent<RWBuilding>().Props).Shop == shop).ToArray();
 	}
 
 	/// <summary>

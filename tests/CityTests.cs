@@ -298,4 +298,24 @@ public class CityTests : GameTest
 		Assert.Equal((100, 100, 0f), (image.width, image.height, image.transform.localPosition.x));
 		Assert.Equal((50, -20L), (RWUtilities.GetPercentualIncrease(50, 75), RWUtilities.GetPercentualIncrease(50L, 40L)));
 	}
+
+	[Fact]
+	public void ARoadIsHalfSeenWhilePlacedRedForDemolishingLaidAtTheBackAndItsClickOpensItsMenu()
+	{
+		Start();
+		GridTile road = empire.builder.StartPlacing("road");
+		SpriteRenderer sprite = road.GetComponent<SpriteRenderer>();
+		Assert.Equal(0.5f, sprite.color.a);
+		Assert.True(empire.builder.ConfirmPlacing());
+		Assert.Equal(1f, sprite.color.a);
+		Assert.Equal(road.grid.zFar, road.transform.localPosition.z);
+		road.status = GridTile.Status.PreviewDestroy;
+		Assert.Equal(new Color(1f, 0f, 0f, 0.5f), sprite.color);
+
+		FrameLoop.Step(0f);
+		road.gameObject.SendMessage("OnClick");
+		Assert.Same(road.GetComponent<RoadOverlayController>(), UnusEtSemiClickManager.Instance.OpenOn);
+		Again();
+		Assert.NotNull(GameObject.Find("/Empire/road"));
+	}
 }
