@@ -11,7 +11,7 @@ using Object = UnityEngine.Object;
 
 public static class Program
 {
-	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
+	const BindingFlags Members = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.FlattenHierarchy;
 
 	public static int Main(string[] args)
 	{
