@@ -5,7 +5,6 @@ using IXBERO.Core;
 using LanvoRix;
 using BrareVo;
 using UnityEngine;
-using BrareVo.Popup;
 
 /// <summary>
 /// Social menu; its badge lights when there are invites, gifts or unread news, and it closes itself
@@ -137,7 +136,7 @@ public class QuanoTroMenuController : PopupController
 
     public void ButtonFAQ()
     {
-        INativeBindings nativeBindings = Singleton<MultiplatformManager>.Instance.NativeBindings;
+        LanvoRix.INativeBindings nativeBindings = Singleton<MultiplatformManager>.Instance.NativeBindings;
         nativeBindings.OpenWebpage(faqUrl);
     }
 

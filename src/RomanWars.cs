@@ -25,6 +25,8 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		PopupManager popups = PopupManager.Instance;
 		AudioManager audio = AudioManager.Instance;
 		RWWebService webService = RWWebService.Instance;
+		RWQuanotroServices quanotro = RWQuanotroServices.Instance;
+		new GameObject("SocialButton").AddComponent<SocialMenuButton>();
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
 
 		GameObject ads = new GameObject("AdManager");

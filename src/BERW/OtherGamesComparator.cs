@@ -4,7 +4,6 @@ using IXBERO;
 using IXBERO.Cloud;
 using LanvoRix;
 using LanvoRix.CrossSelling;
-using LanvoRix.IxberoTypes;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using System.Collections.Generic;

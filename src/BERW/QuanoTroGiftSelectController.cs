@@ -3,7 +3,6 @@ using IXBERO.Cloud;
 using IXBERO.Core;
 using IXBERO.Scheduling;
 using LanvoRix;
-using LanvoRix.IxberoTypes;
 using Engine;
 using IXBERO;
 using UnityEngine;

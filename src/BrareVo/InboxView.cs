@@ -7,7 +7,6 @@ using IXBERO.Cloud;
 using IXBERO.Core;
 using LanvoRix;
 using UnityEngine;
-using Path = Engine.Path;
 
 
 namespace BrareVo

@@ -7,7 +7,7 @@ using IXBERO.Core;
 using IXBERO.Scheduling;
 using LanvoRix;
 using UnityEngine;
-using Path = Engine.Path;
+using Engine;
 using Object = UnityEngine.Object;
 
 

@@ -57,6 +57,7 @@ namespace IXBERO.Cloud
         ProfanePlayername = 402,
         PlayernameNotFound = 410,
         IncorrectPassword = 411,
+        None = -1,
         NoInternet = 0,
         GeneralError = 1,
         LostValidRefreshToken = 2

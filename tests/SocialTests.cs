@@ -1,0 +1,333 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using BrareVo;
+using IXBERO.Cloud;
+using UnityEngine;
+using Xunit;
+
+public class SocialTests : GameTest
+{
+	private bool started;
+
+	public SocialTests()
+	{
+		SocialPlatform.Reset();
+	}
+
+	private static RWQuanotroServices Q { get { return RWQuanotroServices.Instance; } }
+	private static T Open<T>() where T : PopupController { return PopupManager.Instance.FindOpenPopup<T>(); }
+	private static GameObject Child(Component c, string path) { return c.transform.Find(path).gameObject; }
+	private static void Click(Component c, string path) { Child(c, path).SendMessage("OnClick"); }
+	private static string Text(Component c, string path) { return Child(c, path).GetComponent<UILabel>().text; }
+	private static void Type(Component c, string path, string text) { Child(c, path).GetComponent<UIInput>().value = text; }
+	private static void ClickSocialButton() { GameObject.Find("/SocialButton").SendMessage("OnClick"); }
+	private static void OpenInbox() { PopupManager.Instance.CreatePopup<InboxView>().Show(); }
+	private static long Gold { get { return IXBERO.Core.SingletonMonobehaviour<Engine.GameState>.InstanceAs<RWGameState>().Balance.GetValue("Gold"); } }
+
+	private static string Notice() // the topmost message's title; the message is OKed
+	{
+		GenericPopupController notice = Open<GenericPopupController>();
+		notice.OK();
+		return ((GenericPopupView)notice.bar).title.text;
+	}
+
+	/// <summary>
+	/// Starts the game on a new install (saves deleted; the platform lives on) with name created, or
+	/// else logged in, unless it is null.
+	/// </summary>
+	private RWQuanotroServices Install(string name = null, bool create = true)
+	{
+		if (started)
+		{
+			Restart();
+			Array.ForEach(Directory.GetFiles(Application.persistentDataPath), File.Delete);
+		}
+		started = true;
+		StartGame();
+		if (name != null && create) Q.CreateQuanoTroPlayer(name, "secret1");
+		else if (name != null) Q.LoginQuanoTroPlayer(name, "secret1");
+		return Q;
+	}
+
+	private static void PostScore(string sagid, string name, int score)
+	{
+		string token;
+		SocialPlatform.AccessToken(Q.InstallUuid, Q.InstallSecret, null, out token, out DateTime expires);
+		SocialPlatform.PostScore(token, "boards1423", new LeaderboardEntry(sagid, name, score, 0, 0, 0, 0), "", false);
+	}
+
+	[Fact]
+	public void FirstStartRegistersTheInstallThenStartsTheLoopsAndTheNextStartKnowsIt()
+	{
+		SocialPlatform.Online = false;
+		StartGame();
+		Assert.Contains("Warning: This game failed to register with server. Error: NoInternet", Logs);
+		Assert.Equal("", Q.InstallUuid);
+		SocialPlatform.Online = true;
+		Restart();
+		StartGame();
+		string install = Q.InstallUuid;
+		Assert.NotEqual("", install);
+		Q.CreateQuanoTroPlayer("Anna", "secret1");
+		PostScore("rival", "Rival", 50);
+		Restart();
+		StartGame();
+		Assert.Equal(install, Q.InstallUuid);
+		Assert.Equal("Rival", Assert.Single(Q.GetGlobalTop().Records).Username);
+		Assert.Equal("Welcome, Anna", Assert.Single(Q.NewsInbox).Header); // the inbox loop refreshed
+	}
+
+	[Fact]
+	public void RegisterNeedsValidInputAndTheTermsCleansTheNameAndRefusesATakenOne()
+	{
+		Install("Anna").LogoutQuanoTroPlayer();
+		ClickSocialButton();
+		Click(Open<QuanoTroLoginController>(), "registerButton");
+		var view = (QuanoTroRegisterView)Open<QuanoTroRegisterController>().bar;
+		Type(view, "usernameInput", "{B}o\u0001b\u00a9^+");
+		Type(view, "passwordInput", "secret1");
+		Assert.False(view.createButton.isEnabled || view.tick.gameObject.activeSelf);
+		Click(view, "termsButton");
+		Assert.True(view.createButton.isEnabled && view.tick.gameObject.activeSelf);
+		Type(view, "passwordInput", "short");
+		Assert.False(view.createButton.isEnabled);
+		Type(view, "passwordInput", "secret1");
+		Type(view, "usernameInput", "anna");
+		Click(view, "createButton");
+		Assert.Equal("quanotro.create.duplicate_playername", Notice());
+		Assert.NotNull(Open<QuanoTroRegisterController>());
+		Type(view, "usernameInput", "{B}o\u0001b\u00a9^+");
+		Click(view, "createButton");
+		Assert.Null(Open<QuanoTroRegisterController>());
+		Assert.Equal("Bob", Q.PlayerName);
+		Assert.True(Q.IsLinkedAndHasRefreshTokens());
+	}
+
+	[Fact]
+	public void LoginRefusesAWrongPasswordWelcomesBackAndTheMenuLogsOut()
+	{
+		Install("Anna").LogoutQuanoTroPlayer();
+		ClickSocialButton();
+		var login = (QuanoTroLoginView)Open<QuanoTroLoginController>().bar;
+		Assert.Equal("Anna", login.usernameInput.value);
+		Type(login, "passwordInput", "wrong11");
+		Click(login, "loginButton");
+		Assert.Equal("quanotro.login.incorrect_password", Notice());
+		Assert.NotNull(Open<QuanoTroLoginController>());
+		Type(login, "passwordInput", "secret1");
+		Click(login, "loginButton");
+		Assert.Equal("sspmenu.welcome_back", Notice());
+		Assert.Null(Open<QuanoTroLoginController>());
+		ClickSocialButton();
+		Click(Open<QuanoTroMenuController>(), "ButtonYou");
+		var logout = (QuanoTroLogoutView)Open<QuanoTroLogoutController>().bar;
+		Assert.Equal("Anna", logout.playerName.text);
+		Click(logout, "logoutButton");
+		Assert.False(Q.IsPlayerLoggedIn);
+		Assert.Null(Open<QuanoTroLogoutController>());
+		Assert.Null(Open<QuanoTroMenuController>());
+	}
+
+	[Fact]
+	public void MenuBadgeLightsForNewsAndInvitesAndItsButtonsOpenTheScreens()
+	{
+		Install("Anna");
+		ClickSocialButton();
+		var menu = (QuanoTroMenuView)Open<QuanoTroMenuController>().bar;
+		Assert.True(menu.badge.activeSelf);
+		Q.MarkAsRead(Q.NewsInbox[0]);
+		Assert.False(menu.badge.activeSelf);
+		SocialPlatform.FindAccount("Anna").Invites.Add(new SocialPlatform.Account { Uuid = "u1", Name = "Bob" });
+		Q.RefreshFriendList();
+		Assert.True(menu.badge.activeSelf);
+		Assert.Equal(RWWebService.Instance.UserKey, menu.friendCode.text);
+		Click(menu, "ButtonFriends");
+		Assert.Equal(RWEnums.LeaderboardTab.FriendRankings, Open<LeaderboardController>().InitialTabOverride);
+		Click(menu, "ButtonGifts");
+		Assert.NotNull(Open<RedeemGiftController>());
+		Click(menu, "ButtonNewsletter");
+		Assert.NotNull(Open<SSPInboxPopupController>());
+		Click(menu, "ButtonMoreGames");
+		Assert.Equal("quanotro.coming", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
+		Assert.Equal("quanotro.ss", Notice());
+		Assert.False(IngameCrossSellingPopup.Instance == null || CrossSellInstance.Get().HasLoadedIconsAndSettingsAtleastOnce);
+		FrameLoop.Run(0.3f);
+		Click(menu, "ButtonMoreGames");
+		Assert.Equal("Viking Raids\nPharaoh Builder", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
+		Click(menu, "ButtonFAQ");
+		Assert.Contains("Log: [Etcetera] showWebView http://www.faq.example/frequently-asked-questions/", Logs);
+	}
+
+	private void AnnaWithFriendAndInvites() // Anna is friends with Dan; Bob and Cleo invited her
+	{
+		Install("Anna");
+		Install("Dan").Invite("Anna");
+		Install("Bob").Invite("Anna");
+		Install("Cleo").Invite("Anna");
+		Install("Anna", false).Invite("Dan");
+	}
+
+	[Fact]
+	public void InboxListsInvitesAndNewFriendsAnswersAndClearsThemAndReadsNews()
+	{
+		AnnaWithFriendAndInvites();
+		OpenInbox();
+		var inbox = (InboxView)Open<SSPInboxPopupController>().bar;
+		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.AddSpinner()", Logs);
+		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.RemoveSpinner()", Logs);
+		Click(inbox, "invitesTab");
+		Assert.Equal("3", Text(inbox, "invitesBadgeLabel"));
+		Assert.NotNull(Child(inbox, "requestsGrid/Bob").GetComponent<FriendRequest>());
+		Assert.NotNull(Child(inbox, "requestsGrid/Cleo").GetComponent<FriendRequest>());
+		Assert.NotNull(Child(inbox, "requestsGrid/Dan").GetComponent<FriendAccepted>());
+		Click(inbox, "requestsGrid/Bob/acceptButton");
+		Assert.Equal(new[] { "Dan", "Bob" }, Q.Friends.Select(f => f.FriendName));
+		Assert.Equal("2", Text(inbox, "invitesBadgeLabel")); // Cleo, and Bob as a new friend
+		Click(inbox, "clearButton");
+		Assert.Empty(Q.Invites);
+		Assert.Equal(0, inbox.transform.Find("requestsGrid").childCount);
+		Click(inbox, "newsTab");
+		Assert.Equal("1", Text(inbox, "newsBadgeLabel"));
+		Click(inbox, "requestsGrid/message0");
+		Assert.Equal("Welcome, Anna", Notice());
+		Assert.Equal(0, Q.UnreadNewsMessagesCount);
+		Assert.False(Child(inbox, "newsBadgeParent").activeSelf);
+		inbox.baw.Close();
+		SocialPlatform.Online = false;
+		OpenInbox();
+		Assert.Equal("quanotro.general_error", Notice());
+		Assert.Null(Open<SSPInboxPopupController>());
+	}
+
+	[Fact]
+	public void GiftsAndFriendRequestRewardsFoundOnRefreshAreGivenOnce()
+	{
+		Install("Anna");
+		Install("Bob").Invite("Anna");
+		Install("Anna", false).Invite("Bob");
+		IFriend anna = Install("Bob", false).Friends.Single();
+		Q.SendGift(new GiftController.Gift("Gold", 3), anna);
+		Assert.False(Q.CanSendGift(anna));
+		Q.SendGiftFailedEvent += e => Logs.Add("refused: " + Q.LocalizeServerErrorCode(e));
+		Q.SendGift(new GiftController.Gift("Gold", 3), anna);
+		Assert.Contains("refused: sspmenu.alreadyclaimed", Logs);
+		Install("Cleo").Invite("Anna");
+		Install("Anna", false);
+		long gold = Gold;
+		OpenInbox();
+		var rewards = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().bar;
+		Assert.Equal("Cleo: 1 Gold", Text(rewards, "grid/row0"));
+		rewards.baw.Close();
+		var gifts = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().bar;
+		Assert.Equal("Bob: 3 Gold", Text(gifts, "grid/row0"));
+		gifts.baw.Close();
+		Assert.Equal(gold + 4, Gold);
+		Assert.Empty(Q.Gifts);
+		Open<SSPInboxPopupController>().Close();
+		OpenInbox();
+		Assert.Null(Open<ReceiveGiftPopupController>());
+		Assert.Equal(gold + 4, Gold);
+	}
+
+	[Fact]
+	public void AFriendsRowShowsAnIconForEachOtherGameOnceTheIconsLoaded()
+	{
+		Install("Anna");
+		Install("Bob").Invite("Anna");
+		PostScore("bob", "Bob", 20);
+		PostScore("anna", "Anna", 10);
+		SocialPlatform.FindAccount("Bob").Games["viking-raids"] = new Dictionary<string, object> { { "level", 12 } };
+		Install("Anna", false).Invite("Bob");
+		ClickSocialButton();
+		Click(Open<QuanoTroMenuController>(), "ButtonFriends");
+		var board = (LeaderboardView)Open<LeaderboardController>().bar;
+		Assert.Equal("1. Bob 20", Text(board, "grid/Bob"));
+		Assert.Equal("2. Anna 10", Text(board, "grid/Anna"));
+		Transform bob = board.grid.transform.Find("Bob");
+		Assert.Equal(1, bob.childCount);
+		FrameLoop.Run(0.3f);
+		Assert.Equal("Viking Raids: 12", Text(bob, "Viking Raids"));
+		Assert.Equal("Pharaoh Builder: -", Text(bob, "Pharaoh Builder"));
+		Assert.Equal(3, bob.childCount);
+		Assert.Equal(1, board.grid.transform.Find("Anna").childCount);
+	}
+
+	[Fact]
+	public void NamesAndPasswordsFollowTheRules()
+	{
+		Install();
+		Assert.All(new[] { "Ann", "Anna-Lena_2.", "Jürgen Ölz", "abcdefghijklmnop" }, name => Assert.True(Q.IsValidPlayername(name)));
+		Assert.All(new[] { "An", " Anna", "Anna ", "Anna!", "abcdefghijklmnopq", null }, name => Assert.False(Q.IsValidPlayername(name)));
+		Assert.True(Q.IsValidPassword("secret1") && Q.IsValidPassword(new string('x', 32)));
+		Assert.False(Q.IsValidPassword("five5") || Q.IsValidPassword("sec ret1") || Q.IsValidPassword(new string('x', 33)));
+	}
+
+	[Fact]
+	public void ServerErrorsShowTheirMessagesAndOnlyGeneralOnesClose()
+	{
+		Install();
+		var login = PopupManager.Instance.CreatePopup<QuanoTroLoginView>().GetViewAs<QuanoTroLoginView>();
+		login.GetComponent<Popup>().Show();
+		Type(login, "usernameInput", "Nobody");
+		Type(login, "passwordInput", "secret1");
+		Click(login, "loginButton");
+		Assert.Equal("quanotro.login.username_notfound", Notice());
+		SocialPlatform.Online = false;
+		Click(login, "loginButton");
+		Assert.Equal("quanotro.general_error", Notice());
+		Assert.NotNull(Open<QuanoTroLoginController>());
+		SocialPlatform.Reset(); // the platform forgot the install: a general error
+		Click(login, "loginButton");
+		Assert.Equal("quanotro.general_error", Notice());
+		Assert.Null(Open<QuanoTroLoginController>());
+	}
+
+	[Fact]
+	public void FriendsSeenInTheInboxAreKnownPerPlayerAndFormerFriendsAreForgotten()
+	{
+		AnnaWithFriendAndInvites();
+		Q.MarkFriendKnown("Ghost");
+		OpenInbox();
+		Assert.Equal(new[] { "Dan" }, Q.KnownFriends);
+		Open<SSPInboxPopupController>().Close();
+		OpenInbox();
+		Open<SSPInboxPopupController>().OnInvitesClicked();
+		Assert.Null(Open<SSPInboxPopupController>().transform.Find("requestsGrid/Dan"));
+		Restart();
+		StartGame();
+		Assert.Equal(new[] { "Dan" }, Q.KnownFriends);
+		Q.LoginQuanoTroPlayer("Bob", "secret1");
+		Assert.Empty(Q.KnownFriends);
+	}
+
+	[Fact]
+	public void InvitesGoToKnownOthersOnceMutualOnesMakeFriendsAndBlockedOnesAreDropped()
+	{
+		Install("Anna");
+		Install("Cleo");
+		Install("Bob");
+		var failures = new List<FriendErrors>();
+		Q.FriendInviteFailedEvent += failures.Add;
+		Q.Invite("Nobody");
+		Q.Invite("Bob");
+		Assert.Equal(new[] { FriendErrors.GeneralError, FriendErrors.GeneralError }, failures);
+		Q.Invite("anna");
+		Q.Invite("Anna");
+		Assert.Equal(new[] { "Anna" }, Q.Invited);
+		Install("Anna", false);
+		Assert.Equal("Bob", Q.Invites.Single().FriendName);
+		Q.Block(Q.Invites.Single());
+		Assert.Empty(Q.Invites);
+		Q.Invite("Cleo");
+		Install("Bob", false).Invite("Anna");
+		Assert.Empty(Q.Invited);
+		Install("Cleo", false).Invite("Anna");
+		Assert.Equal("Anna", Q.Friends.Single().FriendName);
+		Assert.Empty(Q.Invites);
+		Install("Anna", false);
+		Assert.Empty(Q.Invites);
+		Assert.Equal("Cleo", Q.Friends.Single().FriendName);
+	}
+}
