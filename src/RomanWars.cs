@@ -28,6 +28,8 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		UnusEtSemiClickManager clickMenu = UnusEtSemiClickManager.Instance;
 		AudioManager audio = AudioManager.Instance;
 		RWWebService webService = RWWebService.Instance;
+		RWQuanotroServices quanotro = RWQuanotroServices.Instance;
+		new GameObject("SocialButton").AddComponent<SocialMenuButton>();
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
 		RWBuildingsManager buildings = RWBuildingsManager.Instance;
 		RWSpecialBuildingsManager specialBuildings = RWSpecialBuildingsManager.Instance;
