@@ -5,7 +5,6 @@ using IXBERO.Cloud;
 using IXBERO.Core;
 using IXBERO.Storage;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Keeps extra leaderboard entries in game storage for a random 60 to 179 minutes, after which all

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
-using SharedSky.GameClient.Networking;
 using IXBERO;
 using IXBERO.Cloud;
 using IXBERO.Core;
@@ -898,9 +897,9 @@ public class RWBattleManager : AbstractState<RWBattleManager>
     {
         // The site is reassigned only when the defense was lost, not won, and only for an attack
         // opponent slot whose current UID is set and is different.
-        if(battleLog != null && battleLog.Attacker != null && !battleLog.Victory)
+        if(battleLog != null && battleLog.Attacker != null && !battleLog.ViewingPlayerWon)
         {
-            if(attackingSite != null && attackingSite.itemType == WorldMapItem.WorldMapItemType.AttackOpponentSlot)
+            if(attackingSite != null && attackingSite.itemType == WorldMapItem.ItemType.Opponent)
             {
 
                 var container = attackingSite.GetComponent<OpponentContainer>();

@@ -60,7 +60,6 @@ public class RWStatueState : AbstractState<RWStatueState>
 		}
 	}
 
-#if OPPONENT // Opponent joins with the battles issue; drop this guard then.
 	/// <summary>
 	/// Each label shows only the extra defence a statue adds, not the total. With 40 defence points
 	/// and a boost of 125, the label shows 40*125/100-40 = 10.
@@ -92,7 +91,6 @@ public class RWStatueState : AbstractState<RWStatueState>
 			label.text = Engine.Formatter.Instance.Display(enhanceddefense.GetValue(st), "N0");
 		}
 	}
-#endif
 
 	/// <summary>
 	/// The first statue whose BoostUnits lists the unit's name wins. If none lists it, an error is

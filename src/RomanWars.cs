@@ -45,6 +45,12 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 
 		GameObject ads = new GameObject("AdManager");
 		ads.AddComponent<AdManager>().serializing = ads.AddComponent<Serializing>();
+
+		RWBattleServerManager battleServer = RWBattleServerManager.Instance;
+		InterfaceManager interfaces = InterfaceManager.Instance;
+		RWBattleManager battles = RWBattleManager.Instance;
+		MarchingArmyManager armies = MarchingArmyManager.Instance;
+		RWBattlePopupManager battlePopups = RWBattlePopupManager.Instance;
 	}
 
 	private void OnApplicationPause(bool paused)

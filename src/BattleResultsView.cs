@@ -1,0 +1,21 @@
+using UnityEngine;
+
+/// <summary>
+/// A battle's outcome.
+/// </summary>
+public class BattleResultsView : PopupView
+{
+	public UILabel titleLabel;
+	public UILabel opponentLabel;
+	public UILabel lootLabel;
+	public UILabel lossesLabel;
+	public UIButton okButton;
+
+	public static void BuildPrefab(GameObject root)
+	{
+		BattleResultsController controller = AddController<BattleResultsController>(root);
+		BattleResultsView view = root.GetComponent<BattleResultsView>();
+		view.okButton = AddButton(root, "okButton", controller, "Close");
+		AddFieldChildren(root, view);
+	}
+}
