@@ -1,10 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// The army overview.
+/// The military: a row a unit type to recruit (copies of unitTemplate in unitGrid, named after the
+/// type), the units at home and those in training.
 /// </summary>
 public class MilitaryView : PopupView
 {
+	public UIGrid unitGrid;
+	public UnitInfo unitTemplate;
 	public UILabel armyLabel;
 	public UILabel trainingLabel;
 	public UIButton closeButton;
@@ -14,6 +17,9 @@ public class MilitaryView : PopupView
 		MilitaryController controller = AddController<MilitaryController>(root);
 		MilitaryView view = root.GetComponent<MilitaryView>();
 		view.closeButton = AddButton(root, "closeButton", controller, "Close");
+		view.unitTemplate = AddChild<UnitInfo>(root, "unitTemplate");
+		AddFieldChildren(view.unitTemplate.gameObject, view.unitTemplate);
+		view.unitTemplate.gameObject.SetActive(false);
 		AddFieldChildren(root, view);
 	}
 }

@@ -51,6 +51,7 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		RWBattleManager battles = RWBattleManager.Instance;
 		MarchingArmyManager armies = MarchingArmyManager.Instance;
 		RWBattlePopupManager battlePopups = RWBattlePopupManager.Instance;
+		RWArmyTraining training = RWArmyTraining.Instance;
 	}
 
 	private void OnApplicationPause(bool paused)

@@ -45,6 +45,7 @@ public class WorldMapInterfaceController : MonoBehaviour
 		else
 		{
 			go.AddComponent<OverlayController>();
+			go.AddComponent<UnemiMilitary>();
 		}
 		SelfReference.Resolve(go);
 		item.UpdateTransform(worldGrid);

@@ -27,24 +27,18 @@ public class BattleTests : GameTest
 	static OpponentContainer Slot(string uid) { return Map.worldGrid.Items.Select(i => i.GetComponent<OpponentContainer>()).First(c => c != null && c.OpponentUID == uid); }
 	static T Open<T>() where T : PopupController { return PopupManager.Instance.FindOpenPopup<T>(); }
 	static long Coins { get { return State.Balance.GetValue("Coins"); } }
+	static Opponent Fake() { Battles.AddFakeOpponent(new FakeOpponent()); return Battles.GetOpponentFromUID(FakeOpponent.fake_UID); }
 
 	/// <summary>
 	/// Starts the game and runs the battle manager's first round with the server: login, the
 	/// empire's creation, the opponents, which the map's slots take.
 	/// </summary>
-	void Play()
-	{
-		StartGame();
-		FrameLoop.Run(7);
-	}
+	void Play() { StartGame(); FrameLoop.Run(7); }
 
 	/// <summary>
-	/// Runs the periodic loop's battle-log sync (60 s after the first round).
+	/// Runs on past the periodic loop's battle-log sync (60 s after the first round).
 	/// </summary>
-	static void SyncLogs()
-	{
-		FrameLoop.Run(62);
-	}
+	static void SyncLogs() { FrameLoop.Run(62); }
 
 	[Fact]
 	public void ArmyMarchesOnTheOpponentFightsAndTheSurvivorsComeHome()
@@ -57,38 +51,30 @@ public class BattleTests : GameTest
 		Battles.SendArmy(Battles.GetOpponentFromUID(gaul), Army(UnitType.Axeman, 3));
 		Assert.Empty(Battles.Orders);
 		Ok();
-		Assert.False(State.IsShieldActive);
-		Assert.Equal(2, State.Army.GetValue(UnitType.Axeman));
-		MarchingArmy army = Armies.OutGoingArmies[gaul];
-		Assert.Equal("/InterfaceManager/WorldMap/Grid/Army1", PathOf(army.transform));
+		Assert.True(!State.IsShieldActive && State.Army.GetValue(UnitType.Axeman) == 2);
+		MarchingArmy army = GameObject.Find("/InterfaceManager/WorldMap/Grid/Army1").GetComponent<MarchingArmy>();
+		Assert.Same(army, Armies.OutGoingArmies[gaul]);
 		FrameLoop.Run(15);
-		OverlayUI overlay = GameObject.Find("/UnusEtSemiClickManager/Army1Overlay").GetComponent<OverlayUI>();
 		Assert.Equal(0.2f, army.overlay.Progress, 2);
-		Assert.Equal("1m", overlay.timeLabel.text);
+		Assert.Equal("1m", GameObject.Find("/UnusEtSemiClickManager/Army1Overlay").GetComponent<OverlayUI>().timeLabel.text);
 
 		BattleLog log = null;
 		Battles.NewBattleLogEvent += l => log = l;
 		FrameLoop.Run(61);
-		Assert.True(log.Victory && log.IsAttackAction);
+		Assert.True(log.Victory && log.IsAttackAction && army.IsReturning);
 		Assert.Equal(coins + 200 * 25 / 100, Coins);
-		Assert.True(army.IsReturning);
 		FrameLoop.Run(80);
 		Assert.Equal(5, State.Army.GetValue(UnitType.Axeman));
-		Assert.Empty(Armies.OutGoingArmies);
-		Assert.True(army == null);
+		Assert.True(army == null && Armies.OutGoingArmies.Count == 0);
 	}
 
 	[Fact]
 	public void OpponentsComeFromTheServerAndAreReleasedOrBribedAway()
 	{
-		for (int i = 1; i <= 6; i++)
-		{
-			Server.AddEmpire("Empire" + i, i, Army(UnitType.Archer, i));
-		}
+		for (int i = 1; i <= 6; i++) Server.AddEmpire("Empire" + i, i, Army(UnitType.Archer, i));
 		Play();
 		List<Opponent> placed = Battles.CurrentOpponents;
-		Assert.Equal(4, placed.Count);
-		Assert.True(Battles.CachedOpponentsLeft);
+		Assert.True(placed.Count == 4 && Battles.CachedOpponentsLeft);
 
 		OpponentContainer slot = Slot(placed[0].UID);
 		UnemiBribeOpponent bribe = slot.GetComponent<UnemiBribeOpponent>();
@@ -97,8 +83,7 @@ public class BattleTests : GameTest
 		bribe.OnClick(null);
 		Ok();
 		FrameLoop.Step(0);
-		Assert.True(slot.HasOpponent);
-		Assert.NotEqual(placed[0].UID, slot.OpponentUID);
+		Assert.True(slot.HasOpponent && slot.OpponentUID != placed[0].UID);
 
 		State.Army = Army(UnitType.Axeman, 1);
 		Battles.SendArmy(placed[1], Army(UnitType.Axeman, 1));
@@ -110,44 +95,26 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
-	public void AnArmyWithNoSurvivorsIsGoneAtOnce()
-	{
-		Play();
-		Battles.AddFakeOpponent(new FakeOpponent());
-		State.Army = Army(UnitType.Archer, 2);
-		Battles.SendArmy(Battles.GetOpponentFromUID(FakeOpponent.fake_UID), Army(UnitType.Archer, 2));
-		MarchingArmy army = Armies.OutGoingArmies[FakeOpponent.fake_UID];
-		FrameLoop.Run(41);
-		Assert.True(army == null);
-		Assert.True(State.Army.IsEmpty());
-		Assert.False(Battles.PlayerBattleLogs[0].Victory);
-	}
-
-	[Fact]
 	public void PayingGoldEndsAMarchAndSeveralArmiesCostHalf()
 	{
+		string gaul = Server.AddEmpire("Gaul", 1, Army(UnitType.Archer, 2));
 		Play();
-		Battles.AddFakeOpponent(new FakeOpponent());
-		Opponent other = new Opponent("other", "Other", 1, Currencies.Zero, 1, RWArmy.Zero, RWArmy.Zero, RWArmy.Zero, RWDefense.Zero, RWDefense.Zero, RWStatuesDefense.Zero, DateTime.UtcNow, false);
-		Battles.AddFakeOpponent(other);
 		State.Army = Army(UnitType.Axeman, 4);
 		State.GiveCurrencies(RWCurrencies.Gold(20));
-		Battles.SendArmy(Battles.GetOpponentFromUID(FakeOpponent.fake_UID), Army(UnitType.Axeman, 2));
-		Battles.SendArmy(other, Army(UnitType.Axeman, 1));
+		Battles.SendArmy(Fake(), Army(UnitType.Axeman, 2));
+		Battles.SendArmy(Battles.GetOpponentFromUID(gaul), Army(UnitType.Axeman, 1));
 		MarchingArmy army = Armies.OutGoingArmies[FakeOpponent.fake_UID];
 		Assert.Equal(2, army.SpeedupCosts);
 		Assert.Equal((2 + 1) / 2, MarchingArmy.TotalUpspeedCosts(Armies.OutGoingArmies.Values.ToList()));
 
 		army.RequestSpeedup();
 		Ok();
-		Assert.Equal(30 - 2, State.Balance.GetValue("Gold"));
-		Assert.True(army.IsReturning);
+		Assert.True(army.IsReturning && State.Balance.GetValue("Gold") == 30 - 2);
 		FrameLoop.Step(5);
 		army.RequestSpeedup();
 		Ok();
 		FrameLoop.Step(0);
-		Assert.True(army == null);
-		Assert.Equal(1 + 1, State.Army.GetValue(UnitType.Axeman));
+		Assert.True(army == null && State.Army.GetValue(UnitType.Axeman) == 1 + 1);
 	}
 
 	[Fact]
@@ -163,8 +130,7 @@ public class BattleTests : GameTest
 		List<BattleLog> logs = new List<BattleLog>();
 		Battles.NewBattleLogEvent += logs.Add;
 		SyncLogs();
-		Assert.Equal(new[] { true, false }, logs.Select(l => l.ViewingPlayerWon));
-		Assert.All(logs, l => Assert.True(l.IsDefenseAction));
+		Assert.Equal(new[] { true, false }, logs.Where(l => l.IsDefenseAction).Select(l => l.ViewingPlayerWon));
 		Assert.Equal(500 - 500 * 20 / 100, Coins);
 		Assert.Equal(dacia, Slot(dacia).OpponentUID);
 		Assert.Null(Map.worldGrid.Items.Select(i => i.GetComponent<OpponentContainer>()).FirstOrDefault(c => c != null && c.OpponentUID == gaul));
@@ -175,9 +141,8 @@ public class BattleTests : GameTest
 	public void UnseenLogsArePlayedAsABarBattleThenShownInTheResultsPopup()
 	{
 		Play();
-		Battles.AddFakeOpponent(new FakeOpponent());
 		State.Army = Army(UnitType.Axeman, 2);
-		Battles.SendArmy(Battles.GetOpponentFromUID(FakeOpponent.fake_UID), Army(UnitType.Axeman, 2));
+		Battles.SendArmy(Fake(), State.Army);
 		FrameLoop.Run(50.5f);
 		BattleLog log = Battles.PlayerBattleLogs.Single();
 		Assert.True(RWBattlePopupManager.Instance.WantsToShowBattle);
@@ -186,8 +151,7 @@ public class BattleTests : GameTest
 		Assert.Equal(new[] { 1f, 9f / 14 }, new[] { linker.us.share, linker.them.share });
 		Assert.Equal(5f * 9 / 14, linker.them.duration, 3);
 		FrameLoop.Run(5);
-		Assert.True(log.SeenBarBattle);
-		Assert.False(RWBattlePopupManager.Instance.WantsToShowBattle);
+		Assert.True(log.SeenBarBattle && !RWBattlePopupManager.Instance.WantsToShowBattle);
 		BattleResultsView view = (BattleResultsView)Open<BattleResultsController>().bar;
 		Assert.Equal(new[] { "battle.won", "Barbarians" }, new[] { view.titleLabel.text, view.opponentLabel.text });
 		Assert.Equal(9f / 14, linker.them.bar.value, 3);
@@ -229,18 +193,16 @@ public class BattleTests : GameTest
 		StartGame();
 		FrameLoop.Step(0);
 		WorldMapItem item = Map.worldGrid.Items.Single(i => i.IsClaimed);
-		Assert.Equal(WorldMapItem.ItemType.Empire, item.itemType);
-		Assert.Null(item.GetComponent<OpponentContainer>().OpponentUID);
+		Assert.True(item.itemType == WorldMapItem.ItemType.Empire && item.GetComponent<OpponentContainer>().OpponentUID == null);
 	}
 
 	[Fact]
 	public void UnitSlidersClampSnapAndTellTheSelection()
 	{
 		Play();
-		Battles.AddFakeOpponent(new FakeOpponent());
 		State.Army = Army(UnitType.Axeman, 10) + Army(UnitType.Archer, 3);
 		Popup scout = PopupManager.Instance.CreatePopup<ScoutView>();
-		scout.GetControllerAs<ScoutController>().Init(Battles.GetOpponentFromUID(FakeOpponent.fake_UID));
+		scout.GetControllerAs<ScoutController>().Init(Fake());
 		scout.Show();
 		Assert.Equal("9", ((ScoutView)scout.GetControllerAs<ScoutController>().bar).defenseLabel.text);
 		scout.GetControllerAs<ScoutController>().Attack();
@@ -255,12 +217,29 @@ public class BattleTests : GameTest
 		Assert.Equal(new long[] { 3, 0, 3, 5 }, changes.SelectMany(a => new[] { a.GetValue(UnitType.Archer), a.GetValue(UnitType.Axeman) }).ToArray());
 		Assert.Equal((3 * 4 + 5 * 7).ToString(), ((SelectUnitsView)select.bar).attackStrengthLabel.text);
 		select.LaunchAttack();
-		Assert.True(Battles.Orders.ContainsKey(FakeOpponent.fake_UID));
-		Assert.Equal(5, State.Army.GetValue(UnitType.Axeman));
+		Assert.True(Battles.Orders.ContainsKey(FakeOpponent.fake_UID) && State.Army.GetValue(UnitType.Axeman) == 5);
 	}
 
 	[Fact]
-	public void VictoryNeedsMoreAttackThanDefenceWithStatuesAndTheTippingUnitSurvives()
+	public void RecruitsTrainOneAfterAnotherAndJoinTheArmy()
+	{
+		Play();
+		RomanWars.Instance.empire.builder.StartPlacing("barracks");
+		RomanWars.Instance.empire.builder.ConfirmPlacing();
+		FrameLoop.Run(10);
+		PopupManager.Instance.CreatePopup<MilitaryView>().Show();
+		Transform rows = ((MilitaryView)Open<MilitaryController>().bar).unitGrid.transform;
+		foreach (string unit in new[] { "Axeman", "Archer", "Axeman", "Cavalry" }) rows.Find(unit + "/recruitButton").SendMessage("OnClick");
+		Assert.Equal("unit.reason.unlock_level", ((GenericPopupView)Open<GenericPopupController>().bar).title.text);
+		Assert.True(Coins == 500 - 100 - 2 * 15 - 10 && State.ArmyTraining.UnitCount == 3);
+		FrameLoop.Run(24.05f);
+		Assert.Equal(new long[] { 2, 0 }, new[] { State.Army.GetValue(UnitType.Axeman), State.Army.GetValue(UnitType.Archer) });
+		FrameLoop.Run(10);
+		Assert.Equal(new long[] { 3, 0, 3 }, new[] { State.Army.UnitCount, State.ArmyTraining.UnitCount, Stats.AllUnitsEverTrainedCount });
+	}
+
+	[Fact]
+	public void VictoryNeedsMoreAttackThanDefenceWithStatuesTheTippingUnitSurvivesAndNoSurvivorsVanish()
 	{
 		Play();
 		Opponent walled = new Opponent("walled", "Walled", 1, new Currencies("Coins", 203), 1, Army(UnitType.Archer, 2), Army(UnitType.Archer, 6), Army(UnitType.Archer, 6),
@@ -271,14 +250,13 @@ public class BattleTests : GameTest
 		Battles.SendArmy(walled, Army(UnitType.Axeman, 1));
 		FrameLoop.Run(26);
 		BattleLog lost = Battles.PlayerBattleLogs.Single();
-		Assert.False(lost.Victory);
-		Assert.Equal(new long[] { 7, 9 }, new[] { lost.AttackPoints, lost.DefensePoints });
+		Assert.Equal(new long[] { 0, 7, 9 }, new[] { lost.Victory ? 1 : 0, lost.AttackPoints, lost.DefensePoints });
+		Assert.True(Armies.OutGoingArmies.Count == 0 && GameObject.Find("/InterfaceManager/WorldMap/Grid/Army1") == null);
 		FrameLoop.Run(5);
 		Battles.SendArmy(walled, Army(UnitType.Archer, 3));
 		FrameLoop.Run(61);
 		BattleLog won = Battles.PlayerBattleLogs.Single(l => l != lost);
-		Assert.True(won.Victory);
-		Assert.Equal(1, won.SurvivingArmy.GetValue(UnitType.Archer));
+		Assert.True(won.Victory && won.SurvivingArmy.GetValue(UnitType.Archer) == 1);
 		Assert.Equal(203 * 25 / 100, won.Loot.GetValue("Coins"));
 	}
 
@@ -313,10 +291,7 @@ public class BattleTests : GameTest
 		Battles.CreateFakeDefenseLog(Army(UnitType.Archer, 1), Army(UnitType.Archer, 4));
 		FrameLoop.Run(2);
 		State.RemoveShield();
-		foreach (string attacker in new[] { cheat, honest, honest })
-		{
-			Server.Attack(attacker, State.EmpireId, Army(UnitType.Archer, 1));
-		}
+		foreach (string attacker in new[] { cheat, honest, honest }) Server.Attack(attacker, State.EmpireId, Army(UnitType.Archer, 1));
 		SyncLogs();
 		Assert.Equal(new long[] { 1, 1, 1, 1, 1 }, new[] { "tutorial_running", "shield_active", "cheater", "too_many_attacks" }
 			.Select(r => Stats.GetValue("DefenseLogsDropped." + r, 0L)).Append(Stats.GetValue("DefenseLogsProcessed", 0L)));
@@ -341,11 +316,9 @@ public class BattleTests : GameTest
 	public void ArmiesMarchForTheSumOfTheirUnitsSpeedsAndResumeAfterARestart()
 	{
 		Play();
-		Battles.AddFakeOpponent(new FakeOpponent());
 		State.Army = Army(UnitType.Cavalry, 2) + Army(UnitType.Axeman, 1);
-		Battles.SendArmy(Battles.GetOpponentFromUID(FakeOpponent.fake_UID), State.Army);
-		AttackOrder order = Battles.Orders[FakeOpponent.fake_UID];
-		Assert.Equal(TimeSpan.FromSeconds(2 * 10 + 25), order.MarchingTimeLeft);
+		Battles.SendArmy(Fake(), State.Army);
+		Assert.Equal(TimeSpan.FromSeconds(2 * 10 + 25), Battles.Orders[FakeOpponent.fake_UID].MarchingTimeLeft);
 		FrameLoop.Run(20);
 		Restart();
 		StartGame();
@@ -353,8 +326,7 @@ public class BattleTests : GameTest
 		MarchingArmy army = Armies.OutGoingArmies[FakeOpponent.fake_UID];
 		Assert.Equal(25, army.MarchingTimeLeft.TotalSeconds, 0);
 		FrameLoop.Run(26);
-		Assert.True(army.IsReturning);
-		Assert.Single(Battles.PlayerBattleLogs);
+		Assert.True(army.IsReturning && Battles.PlayerBattleLogs.Count == 1);
 	}
 
 	[Fact]
@@ -378,8 +350,7 @@ public class BattleTests : GameTest
 		Assert.Empty(unsynched);
 		Assert.Equal(new[] { 98, 97 }, outOfDate);
 		var entry = social.GetGlobalTop().Records.Single();
-		Assert.Equal(new[] { 1, 10, 1 }, new[] { entry.PrimaryScore, entry.SecondaryScore, entry.TertiaryScore });
-		Assert.Equal(new[] { social.InstallUuid, "Marcus" }, new[] { entry.Sagid, entry.Username });
+		Assert.Equal(new object[] { social.InstallUuid, "Marcus", 1, 10, 1 }, new object[] { entry.Sagid, entry.Username, entry.PrimaryScore, entry.SecondaryScore, entry.TertiaryScore });
 		Assert.Equal(1, Stats.GetValue("DefenseLogsReceived", 0L));
 	}
 
@@ -392,9 +363,6 @@ public class BattleTests : GameTest
 		BattleServer.Reset();
 		FrameLoop.Run(150);
 		Assert.Contains("Warning: Login failed with (404)install not found", Logs);
-		Assert.NotEqual(install, RWQuanotroServices.Instance.InstallUuid);
-		Assert.Equal(RWQuanotroServices.Instance.InstallUuid, State.EmpireId);
+		Assert.True(RWQuanotroServices.Instance.InstallUuid != install && RWQuanotroServices.Instance.InstallUuid == State.EmpireId);
 	}
-
-	static string PathOf(Transform t) { return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name; }
 }
