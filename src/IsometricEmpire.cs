@@ -4,7 +4,7 @@ using Engine;
 using UnityEngine;
 
 /// <summary>
-/// The city ("/Empire"): its grid, its builder and the icons of the building levels. At start it
+/// The city ("/Empire"): its grid, its builder, its store and the icons of the building levels. At start it
 /// puts back every saved tile, or on a new game the data file's first buildings ("newGame.buildings").
 /// </summary>
 public class IsometricEmpire : MonoBehaviour
@@ -13,6 +13,7 @@ public class IsometricEmpire : MonoBehaviour
 
 	public Builder builder;
 	public Grid grid;
+	public Store store;
 	/// <summary>
 	/// The icon of each building level, by level.
 	/// </summary>

@@ -7,8 +7,9 @@ using UnityEngine;
 
 /// <summary>
 /// Builds in code, under an inactive "Prefabs" object, one prefab for each building of the data
-/// file (tile, blank sprite, collider, saving, building, its type component and, where the data
-/// gives an activation, RWActivateBuilding) with plain placeholder objects for the construction
+/// file (tile, blank sprite, collider, saving, building, its type component, the UnemiBoost that
+/// opens the popup of a statue, storage or armor factory and, where the data gives an activation,
+/// RWActivateBuilding) with plain placeholder objects for the construction
 /// site and the icons, and a road tile; it lists the building prefabs by shop and gives the empire
 /// its level icons.
 /// </summary>
@@ -58,6 +59,10 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 			{
 				((RWStatue)type).statueType = (RWEnums.StatueType)Enum.Parse(typeof(RWEnums.StatueType), props.Statue);
 				((RWStatue)type).perspectiveSpriteName = name;
+			}
+			if (type is RWStatue || type is RWStorage || type is RWArmorFactory)
+			{
+				go.AddComponent<UnemiBoost>();
 			}
 			if (new RWActivateProperties(name).Building != null)
 			{

@@ -90,6 +90,14 @@ public class RWGameState : GameState
 		SetValue(ShieldEndsAtKey, 0.0);
 	}
 
+	/// <summary>
+	/// Lengthens the shield by seconds, from its end while one is active, else from now.
+	/// </summary>
+	public void AddShield(long seconds)
+	{
+		SetValue(ShieldEndsAtKey, Math.Max(GetValue(ShieldEndsAtKey, 0.0), Timing.time) + seconds);
+	}
+
 	public string EmpireId { get { return GetValue<string>(EmpireIdKey, null); } }
 
 	public string EmpireName { get { return GetValue(EmpireNameKey, string.Empty); } }

@@ -39,6 +39,7 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		empire.grid = city.AddComponent<Engine.Grid>();
 		empire.builder = city.AddComponent<Builder>();
 		empire.builder.grid = empire.grid;
+		empire.store = city.AddComponent<Store>();
 		city.AddComponent<RWBuilder>();
 
 		GameObject ads = new GameObject("AdManager");

@@ -1,0 +1,85 @@
+using System;
+using Engine;
+using UnityEngine;
+
+/// <summary>
+/// One slot of a shop page showing its item (azr): a building prefab, whose click closes the page and
+/// starts placing the building, or a store product (a shield's click buys it; ProductShopItem shows
+/// the gold packs and the offerwall and video offers).
+/// </summary>
+public class ShopItem : MonoBehaviour
+{
+	public const string OfferwallId = "offerwall";
+	public const string WatchVideoId = "watch_video";
+
+	public UILabel title;
+
+	/// <summary>
+	/// The item shown.
+	/// </summary>
+	[NonSerialized] public object azr;
+	[NonSerialized] public PopupController callingPopupController;
+	private int index;
+
+	public virtual int buttonIndex
+	{
+		get { return index; }
+		set { index = value; }
+	}
+
+	public static StoreProduct OfferwallProduct()
+	{
+		return new StoreProduct(OfferwallId, 0, 0m, Currencies.Zero, false);
+	}
+
+	public static StoreProduct WatchVideoProduct()
+	{
+		return new StoreProduct(WatchVideoId, 0, 0m, Currencies.Zero, false);
+	}
+
+	public bool IsOfferwallItem()
+	{
+		return azr is StoreProduct && ((StoreProduct)azr).id == OfferwallId;
+	}
+
+	public bool IsWatchVideoItem()
+	{
+		return azr is StoreProduct && ((StoreProduct)azr).id == WatchVideoId;
+	}
+
+	public void Init(object source, PopupController controller)
+	{
+		azr = source;
+		callingPopupController = controller;
+		buttonIndex = source is StoreProduct ? ((StoreProduct)source).index : 0;
+		Init();
+	}
+
+	protected virtual void Init()
+	{
+		StoreProduct product = azr as StoreProduct;
+		title.text = product == null ? Localization.Get(((GameObject)azr).name) : Localization.Get(product.id) + "\n" + product.FormattedPrice;
+	}
+
+	public virtual void ButtonClick()
+	{
+		callingPopupController.Close();
+		ShieldProduct shield = azr as ShieldProduct;
+		if (shield == null)
+		{
+			RomanWars.Instance.empire.builder.StartPlacing((GameObject)azr);
+			return;
+		}
+		RomanWars.Instance.empire.store.PurchaseProduct(shield, (paid, error) =>
+		{
+			if (paid)
+			{
+				shield.Activate();
+			}
+			else
+			{
+				Debug.LogError("Shield purchase failed: " + error);
+			}
+		});
+	}
+}
