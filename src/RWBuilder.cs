@@ -60,7 +60,8 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 				((RWStatue)type).statueType = (RWEnums.StatueType)Enum.Parse(typeof(RWEnums.StatueType), props.Statue);
 				((RWStatue)type).perspectiveSpriteName = name;
 			}
-			if (type is RWStatue || type is RWStorage || type is RWArmorFactory)
+			go.AddComponent<OverlayController>();
+			if (type is RWStatue || type is RWStorage || type is RWArmorFactory || type is RWMilitary)
 			{
 				go.AddComponent<UnemiBoost>();
 			}

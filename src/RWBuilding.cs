@@ -1,5 +1,6 @@
 using Engine;
 using IXBERO.Core;
+using UnityEngine;
 
 /// <summary>
 /// A building of the city: its data, its type and activation components, and its place in the
@@ -94,6 +95,18 @@ public class RWBuilding : Building
 		else
 		{
 			RWBuildingsManager.Instance.FireBuildingCountChanged();
+		}
+	}
+
+	/// <summary>
+	/// A click opens the click menu on the building's overlay.
+	/// </summary>
+	public override void ClickHandler(GameObject target)
+	{
+		OverlayController overlay = GetComponent<OverlayController>();
+		if (overlay != null)
+		{
+			UnusEtSemiClickManager.Instance.OnClick(overlay);
 		}
 	}
 

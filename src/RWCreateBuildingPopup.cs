@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Opens a building's popup: for an upgrade, a question naming its cost (or why it cannot be
-/// upgraded now) whose OK pays and starts the upgrade; else the statue, storage or armor factory popup.
+/// upgraded now) whose OK pays and starts the upgrade; else the statue, storage, armor factory or
+/// barracks popup.
 /// </summary>
 public static class RWCreateBuildingPopup
 {
@@ -16,7 +17,7 @@ public static class RWCreateBuildingPopup
 		}
 		PopupManager popups = PopupManager.Instance;
 		Popup popup = type is RWStatue ? popups.CreatePopup<StatueView>() : type is RWStorage ? popups.CreatePopup<StorageView>()
-			: type is RWArmorFactory ? popups.CreatePopup<ArmorFactoryView>() : null;
+			: type is RWArmorFactory ? popups.CreatePopup<ArmorFactoryView>() : type is RWMilitary ? popups.CreatePopup<BarracksView>() : null;
 		if (popup == null)
 		{
 			Debug.LogWarning("No popup for " + type.name);
