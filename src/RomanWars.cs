@@ -29,7 +29,6 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		AudioManager audio = AudioManager.Instance;
 		RWWebService webService = RWWebService.Instance;
 		RWQuanotroServices quanotro = RWQuanotroServices.Instance;
-		new GameObject("SocialButton").AddComponent<SocialMenuButton>();
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
 		RWBuildingsManager buildings = RWBuildingsManager.Instance;
 		RWSpecialBuildingsManager specialBuildings = RWSpecialBuildingsManager.Instance;
@@ -53,6 +52,9 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		MarchingArmyManager armies = MarchingArmyManager.Instance;
 		RWBattlePopupManager battlePopups = RWBattlePopupManager.Instance;
 		RWArmyTraining training = RWArmyTraining.Instance;
+
+		GameObject ui = new GameObject("UIRoot");
+		RWTutorialManager.Build(ui, HUDView.Build(ui, empire.builder));
 	}
 
 	private void OnApplicationPause(bool paused)

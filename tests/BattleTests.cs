@@ -31,9 +31,9 @@ public class BattleTests : GameTest
 
 	/// <summary>
 	/// Starts the game and runs the battle manager's first round with the server: login, the
-	/// empire's creation, the opponents, which the map's slots take.
+	/// empire's creation, the opponents, which the map's slots take. The tutorial is over.
 	/// </summary>
-	void Play() { StartGame(); FrameLoop.Run(7); }
+	void Play() { RWTutorialManager.TutorialFinished = true; StartGame(); FrameLoop.Run(7); }
 
 	/// <summary>
 	/// Runs on past the periodic loop's battle-log sync (60 s after the first round).

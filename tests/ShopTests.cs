@@ -27,7 +27,7 @@ public class ShopTests : GameTest, IDisposable
 		base.Dispose();
 	}
 
-	void Start() { empire = StartGame().empire; FrameLoop.Step(0f); }
+	void Start() { RWTutorialManager.TutorialFinished = true; empire = StartGame().empire; FrameLoop.Step(0f); }
 	static PopupManager Popups { get { return PopupManager.Instance; } }
 	static RWGameState State { get { return GameState.InstanceAs<RWGameState>(); } }
 	static long Gold { get { return State.Balance.GetValue("Gold"); } }

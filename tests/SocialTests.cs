@@ -22,7 +22,7 @@ public class SocialTests : GameTest
 	private static void Click(Component c, string path) { Child(c, path).SendMessage("OnClick"); }
 	private static string Text(Component c, string path) { return Child(c, path).GetComponent<UILabel>().text; }
 	private static void Type(Component c, string path, string text) { Child(c, path).GetComponent<UIInput>().value = text; }
-	private static void ClickSocialButton() { GameObject.Find("/SocialButton").SendMessage("OnClick"); }
+	private static void ClickSocialButton() { GameObject.Find("/UIRoot/HUD/socialButton").SendMessage("OnClick"); }
 	private static void OpenInbox() { PopupManager.Instance.CreatePopup<InboxView>().Show(); }
 	private static long Gold { get { return IXBERO.Core.SingletonMonobehaviour<Engine.GameState>.InstanceAs<RWGameState>().Balance.GetValue("Gold"); } }
 

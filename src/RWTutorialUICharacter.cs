@@ -1,0 +1,8 @@
+/// <summary>
+/// Who speaks in the tutorial.
+/// </summary>
+public enum RWTutorialUICharacter
+{
+	General,
+	Caesar
+}
