@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using IXBERO.Storage;
 using UnityEngine;
 
@@ -11,7 +12,6 @@ public class RWTutorialManager : MonoBehaviour
 {
 	private const string StepKey = "Tutorial.step";
 	private const string FinishedKey = "TutorialFinished";
-	private const string BattleDoneKey = "Tutorial.battleDone";
 
 	public RWTutorialUIController UIController;
 	private TutorialState[] steps;
@@ -29,16 +29,44 @@ public class RWTutorialManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Whether the practice battle is over (its opponent is no longer needed).
+	/// The practice battle is over: its opponent leaves (unless an army still marches on it, then it
+	/// leaves as opponents do once their time on the map is up).
 	/// </summary>
-	public static bool BattleDone
-	{
-		get { return (bool)Saved.Get(BattleDoneKey, (object)false); }
-	}
-
 	public static void SetBattleDone()
 	{
-		Saved[BattleDoneKey] = true;
+		Opponent practice = RWBattleManager.Instance.GetOpponentFromUID(FakeOpponent.fake_UID);
+		if (practice != null && !RWBattleManager.Instance.Orders.ContainsKey(practice.UID))
+		{
+			RWBattleManager.Instance.ReleaseOpponent(practice);
+		}
+	}
+
+	/// <summary>
+	/// Makes the practice opponent known to the battle manager and puts it on a slot of the world
+	/// map (an empty one if there is one; the slot's opponent, with no army marching on it, leaves).
+	/// </summary>
+	private static void PlacePracticeOpponent()
+	{
+		RWBattleManager battles = RWBattleManager.Instance;
+		if (!FakeOpponent.DummyIsKnownToBattleManager)
+		{
+			battles.CleanUpExpiredOpponents();
+			battles.AddFakeOpponent(new FakeOpponent());
+		}
+		if (FakeOpponent.DummyWorldMapItem == null)
+		{
+			OpponentContainer slot = InterfaceManager.Instance.worldmapController.worldGrid.Items
+				.Where(i => i.itemType == WorldMapItem.ItemType.Opponent && !battles.Orders.ContainsKey(i.GetComponent<OpponentContainer>().OpponentUID ?? ""))
+				.Select(i => i.GetComponent<OpponentContainer>()).OrderBy(c => c.HasOpponent).FirstOrDefault();
+			if (slot != null && slot.HasOpponent)
+			{
+				battles.ReleaseOpponent(slot.CurrentOpponent);
+			}
+			if (slot != null)
+			{
+				slot.SetOpponent(FakeOpponent.fake_UID);
+			}
+		}
 	}
 
 	/// <summary>
@@ -118,6 +146,10 @@ public class RWTutorialManager : MonoBehaviour
 	private void Update()
 	{
 		TutorialState state = CurrentState;
+		if (state is BattleTutorialState)
+		{
+			PlacePracticeOpponent();
+		}
 		if (state == null || !state.completed)
 		{
 			return;
@@ -135,6 +167,10 @@ public class RWTutorialManager : MonoBehaviour
 	private void Enter()
 	{
 		TutorialState state = CurrentState;
+		if (state is BattleTutorialState)
+		{
+			PlacePracticeOpponent();
+		}
 		if (state != null)
 		{
 			state.EnterState();
