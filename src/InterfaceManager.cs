@@ -32,7 +32,8 @@ public class InterfaceManager : SingletonMonobehaviour<InterfaceManager>
 	}
 
 	/// <summary>
-	/// What the HUD's city and world map buttons call; opening the world map fires its opened event.
+	/// What the HUD's city and world map buttons call; it closes the click menu, and opening the world
+	/// map fires its opened event.
 	/// </summary>
 	public void SwitchTo(Interfaces target)
 	{
@@ -44,6 +45,8 @@ public class InterfaceManager : SingletonMonobehaviour<InterfaceManager>
 		{
 			InterfacesSwitchingEvent(target);
 		}
+		UnusEtSemiClickManager clickMenu = UnusEtSemiClickManager.Instance;
+		clickMenu.CloseIfOpenOn(clickMenu.OpenOn, false);
 		CurrentInterface = target;
 		if (target == Interfaces.WORLDMAP_INTERFACE)
 		{
