@@ -80,12 +80,7 @@ public class Builder : MonoBehaviour
 			return false;
 		}
 		Building building = tile.GetComponent<Building>();
-		SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>().SpendCurrencies(building != null ? building.PurchasePrice : Currencies.Zero, () =>
-		{
-			Placing = null;
-			tile.status = GridTile.Status.Normal;
-			tile.GetComponent<Serializing>().Serialize();
-		}, null, true);
+		SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>().SpendCurrencies(building != null ? building.PurchasePrice : Currencies.Zero, () => Confirm(tile), null, true);
 		return Placing == null;
 	}
 
@@ -105,11 +100,16 @@ public class Builder : MonoBehaviour
 		GridTile tile = StartPlacing(prefab);
 		if (tile != null)
 		{
-			Placing = null;
-			tile.status = GridTile.Status.Normal;
-			tile.GetComponent<Serializing>().Serialize();
+			Confirm(tile);
 		}
 		return tile;
+	}
+
+	private void Confirm(GridTile tile)
+	{
+		Placing = null;
+		tile.status = GridTile.Status.Normal;
+		tile.GetComponent<Serializing>().Serialize();
 	}
 
 	/// <summary>

@@ -1,10 +1,8 @@
-using System;
 using Engine;
-using Engine.DependencyTree;
 
 /// <summary>
 /// A condition on the city: a building built and reached a level, as the game state's counters
-/// tell. Once started it follows the state and reports each change of IsAchieved.
+/// tell. Check reports each change of IsAchieved.
 /// </summary>
 public class Dependency
 {
@@ -20,9 +18,8 @@ public class Dependency
 	{
 		this.building = building;
 		this.level = level;
+		achieved = IsAchieved;
 	}
-
-	public DependencyState State { get; private set; }
 
 	public bool IsAchieved
 	{
@@ -33,24 +30,12 @@ public class Dependency
 		}
 	}
 
-	public void Start()
-	{
-		State = DependencyState.Started;
-		achieved = IsAchieved;
-	}
-
-	public void Destroy()
-	{
-		State = DependencyState.Destroyed;
-		AchievedChangedEvent = null;
-	}
-
 	/// <summary>
 	/// Looks again, telling the listeners if IsAchieved changed.
 	/// </summary>
 	public void Check()
 	{
-		if (State == DependencyState.Started && IsAchieved != achieved)
+		if (IsAchieved != achieved)
 		{
 			achieved = !achieved;
 			if (AchievedChangedEvent != null)

@@ -18,9 +18,7 @@ public class DependencyTree : SingletonMonobehaviour<DependencyTree>
 			RWActivateProperties props = new RWActivateProperties(name);
 			if (props.Building != null)
 			{
-				Dependency d = new Dependency(props.Building, props.Level);
-				d.Start();
-				dependencies[name + "/activate"] = d;
+				dependencies[name + "/activate"] = new Dependency(props.Building, props.Level);
 			}
 		}
 		GameState.Instance.ValueChangedEvent += OnValueChanged;
@@ -29,9 +27,10 @@ public class DependencyTree : SingletonMonobehaviour<DependencyTree>
 	protected override void OnDestroy()
 	{
 		base.OnDestroy();
-		foreach (Dependency d in dependencies.Values)
+		GameState state = GameState.InstanceIfAvailable;
+		if (state != null)
 		{
-			d.Destroy();
+			state.ValueChangedEvent -= OnValueChanged;
 		}
 	}
 

@@ -11,9 +11,4 @@ public struct GridSize
 		this.u = u;
 		this.v = v;
 	}
-
-	public override string ToString()
-	{
-		return u + "x" + v;
-	}
 }

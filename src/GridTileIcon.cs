@@ -46,7 +46,7 @@ public class GridTileIcon : MonoBehaviour
 		GameObject shown = Instantiate(prefab, transform);
 		shown.name = key;
 		GridTile tile = GetComponent<GridTile>();
-		float top = Mathf.Max(tile.gridSizeU, tile.gridSizeV) * (tile.grid != null ? tile.grid.elementSize.y : 1f);
+		float top = Mathf.Max(tile.gridSizeU, tile.gridSizeV) * tile.grid.elementSize.y;
 		shown.transform.localPosition = new Vector3(positioning == IconPositioning.TopLeft ? -top : 0f, top, -1f);
 		if (onClick != null)
 		{

@@ -4,10 +4,9 @@ using Engine;
 using UnityEngine;
 
 /// <summary>
-/// The overlay of a clickable object. While InProgress an OverlayUI below the click manager
-/// ("name" + "Overlay") shows its titles (SetText), progress, time left and, with HasSpeedup, a
-/// speed-up button running SpeedupAction. The click menu opened on it offers the object's UnemiButtons.
-/// Subclasses override the virtual members; this base has nothing in progress.
+/// The overlay of a clickable object: while InProgress an OverlayUI below the click manager shows its
+/// titles, progress, time left and speed-up; the click menu opened on it offers its UnemiButtons.
+/// This base has nothing in progress.
 /// </summary>
 public class OverlayController : MonoBehaviour
 {

@@ -29,7 +29,7 @@ public class PropertiesManager : SingletonMonobehaviour<PropertiesManager>
 	}
 
 	/// <summary>
-	/// The value at key as a T, or defaultValue when the file has none or one of another type.
+	/// The value at key as a T, or defaultValue when the file has none.
 	/// serverOverridable marks the values the web service's settings replace when they hold the key.
 	/// </summary>
 	public T GetProperty<T>(string key, T defaultValue, bool serverOverridable = false)
@@ -55,14 +55,14 @@ public class PropertiesManager : SingletonMonobehaviour<PropertiesManager>
 				return defaultValue;
 			}
 		}
-		try
-		{
-			return element.Deserialize<T>();
-		}
-		catch (JsonException)
-		{
-			Debug.LogWarning(string.Format("PropertiesManager: {0} is no {1}", key, typeof(T).Name));
-			return defaultValue;
-		}
+		return element.Deserialize<T>();
+	}
+
+	/// <summary>
+	/// The entry at index of a list by level, the nearest one outside it; none for an empty list.
+	/// </summary>
+	public static T At<T>(T[] values, int index, T none)
+	{
+		return values.Length == 0 ? none : values[Math.Clamp(index, 0, values.Length - 1)];
 	}
 }

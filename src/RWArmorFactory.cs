@@ -11,7 +11,7 @@ public class RWArmorFactory : RWBuildingType
 {
 	private RWEnums.UnitType researching;
 	private double researchDone = -1;
-	private IEnumerator routine, wait;
+	private IEnumerator wait;
 
 	public RWMilitaryUnit ResearchingUnit
 	{
@@ -82,15 +82,6 @@ public class RWArmorFactory : RWBuildingType
 	private static IEnumerator Wait(double until)
 	{
 		yield return until;
-	}
-
-	private void OnDestroy()
-	{
-		Scheduler scheduler = Scheduler.InstanceIfAvailable;
-		if (routine != null && scheduler != null)
-		{
-			scheduler.StopRoutine(routine);
-		}
 	}
 
 	private void OnSerialize(Dictionary<string, object> values)

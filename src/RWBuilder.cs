@@ -6,12 +6,9 @@ using IXBERO.Core;
 using UnityEngine;
 
 /// <summary>
-/// Builds in code, under an inactive "Prefabs" object, one prefab for each building of the data
-/// file (tile, blank sprite, collider, saving, building, its type component, the UnemiBoost that
-/// opens the popup of a statue, storage or armor factory and, where the data gives an activation,
-/// RWActivateBuilding) with plain placeholder objects for the construction
-/// site and the icons, and a road tile; it lists the building prefabs by shop and gives the empire
-/// its level icons.
+/// Builds in code, under an inactive "Prefabs" object, a prefab for each building of the data file
+/// and a road tile, with placeholder sprites; lists the buildings by shop and gives the empire its
+/// level icons.
 /// </summary>
 public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 {
@@ -57,7 +54,7 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 				: props.Shop == "storage" ? typeof(RWStorage) : typeof(RWBuildingType));
 			if (props.Statue != null)
 			{
-				((RWStatue)type).statueType = (RWEnums.StatueType)Enum.Parse(typeof(RWEnums.StatueType), props.Statue);
+				((RWStatue)type).statueType = Enum.Parse<RWEnums.StatueType>(props.Statue);
 				((RWStatue)type).perspectiveSpriteName = name;
 			}
 			go.AddComponent<OverlayController>();
@@ -96,12 +93,7 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 	/// </summary>
 	public GameObject GetPrefab(string buildingName)
 	{
-		GameObject prefab;
-		if (!prefabs.TryGetValue(buildingName, out prefab))
-		{
-			throw new ArgumentException("No building " + buildingName);
-		}
-		return prefab;
+		return prefabs[buildingName];
 	}
 
 	private GameObject[] InShop(string shop)

@@ -103,11 +103,7 @@ public class RWBuilding : Building
 	/// </summary>
 	public override void ClickHandler(GameObject target)
 	{
-		OverlayController overlay = GetComponent<OverlayController>();
-		if (overlay != null)
-		{
-			UnusEtSemiClickManager.Instance.OnClick(overlay);
-		}
+		UnusEtSemiClickManager.Instance.OnClick(GetComponent<OverlayController>());
 	}
 
 	protected override void OnDemolishStarted()

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.Json;
@@ -92,21 +91,16 @@ public class RWBuildingProperties : IBuildingProperties
 		get { return upgradeTime.Length; }
 	}
 
-	public long ConstructionXP(int level) { return At(xp, level, 0L); }
+	public long ConstructionXP(int level) { return PropertiesManager.At(xp, level, 0L); }
 
-	public int CityHallLevelReq(int level) { return At(cityHall, level, 0); }
+	public int CityHallLevelReq(int level) { return PropertiesManager.At(cityHall, level, 0); }
 
 	/// <summary>
 	/// The city hall level needed to build it.
 	/// </summary>
 	public int CityHallLevelReq() { return CityHallLevelReq(InitialLevel); }
 
-	public Currencies UpgradeCost(int level) { return At(upgradeCost, level, Currencies.Zero); }
+	public Currencies UpgradeCost(int level) { return PropertiesManager.At(upgradeCost, level, Currencies.Zero); }
 
-	public long UpgradeTime(int level) { return At(upgradeTime, level, 0L); }
-
-	private static T At<T>(T[] values, int level, T none)
-	{
-		return values.Length == 0 ? none : values[Math.Clamp(level, 0, values.Length - 1)];
-	}
+	public long UpgradeTime(int level) { return PropertiesManager.At(upgradeTime, level, 0L); }
 }

@@ -16,7 +16,7 @@ public class RWBuildingsManager : SingletonMonobehaviour<RWBuildingsManager>
 
 	private IEnumerable<RWBuilding> Placed
 	{
-		get { return buildings.Where(b => b != null && b.state != BuildingState.Preview); }
+		get { return buildings.Where(b => b.state != BuildingState.Preview); }
 	}
 
 	public IEnumerable<T> BuildingsByType<T>() where T : RWBuildingType

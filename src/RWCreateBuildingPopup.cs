@@ -1,5 +1,4 @@
 using Engine;
-using UnityEngine;
 
 /// <summary>
 /// Opens a building's popup: for an upgrade, a question naming its cost (or why it cannot be
@@ -17,12 +16,7 @@ public static class RWCreateBuildingPopup
 		}
 		PopupManager popups = PopupManager.Instance;
 		Popup popup = type is RWStatue ? popups.CreatePopup<StatueView>() : type is RWStorage ? popups.CreatePopup<StorageView>()
-			: type is RWArmorFactory ? popups.CreatePopup<ArmorFactoryView>() : type is RWMilitary ? popups.CreatePopup<BarracksView>() : null;
-		if (popup == null)
-		{
-			Debug.LogWarning("No popup for " + type.name);
-			return;
-		}
+			: type is RWArmorFactory ? popups.CreatePopup<ArmorFactoryView>() : popups.CreatePopup<BarracksView>();
 		if (type is RWStatue)
 		{
 			popup.GetControllerAs<StatueController>().Init((RWStatue)type);

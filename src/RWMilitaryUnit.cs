@@ -3,9 +3,7 @@ using IXBERO.Core;
 
 /// <summary>
 /// A unit type of the player's army: its values and research level, and what keeps it from being
-/// recruited or researched. Research takes place in the armor factory (data "research.building"),
-/// and the buildings are known by their counters in the game state ("&lt;name&gt;.built",
-/// "&lt;name&gt;.maxlevel").
+/// recruited or researched (the buildings' counters in the game state, the armor factory's level).
 /// </summary>
 public class RWMilitaryUnit
 {

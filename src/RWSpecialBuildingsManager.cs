@@ -5,8 +5,6 @@ using IXBERO.Core;
 /// </summary>
 public class RWSpecialBuildingsManager : SingletonMonobehaviour<RWSpecialBuildingsManager>
 {
-	public const string CityHallName = "city_hall";
-
 	/// <summary>
 	/// The built city hall, or null.
 	/// </summary>
@@ -14,7 +12,7 @@ public class RWSpecialBuildingsManager : SingletonMonobehaviour<RWSpecialBuildin
 	{
 		get
 		{
-			RWBuilding building = RWBuildingsManager.Instance.GetConstructedBuildingByName(CityHallName);
+			RWBuilding building = RWBuildingsManager.Instance.GetConstructedBuildingByName("city_hall");
 			return building != null ? building.buildingType : null;
 		}
 	}

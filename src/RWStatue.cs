@@ -13,7 +13,6 @@ public class RWStatue : RWBuildingType
 	public string perspectiveSpriteName;
 
 	private double boostEnds = -1;
-	private IEnumerator routine;
 	private RWStatueProperties props;
 
 	/// <summary>
@@ -52,15 +51,6 @@ public class RWStatue : RWBuildingType
 		RWStatueState.Instance.BoostEnded(this);
 		BoostType = RWEnums.StatueBoostType.None;
 		building.serializing.Serialize();
-	}
-
-	private void OnDestroy()
-	{
-		Scheduler scheduler = Scheduler.InstanceIfAvailable;
-		if (routine != null && scheduler != null)
-		{
-			scheduler.StopRoutine(routine);
-		}
 	}
 
 	private void OnSerialize(Dictionary<string, object> values)

@@ -1,4 +1,3 @@
-using System;
 using IXBERO.Core;
 
 /// <summary>
@@ -35,22 +34,17 @@ public class RWStatueProperties
 	/// <summary>
 	/// Percent added to the units' defence at the building level.
 	/// </summary>
-	public long UnitDefenseBoost(int level) { return At(unitDefenseBoost, level, 0L); }
+	public long UnitDefenseBoost(int level) { return PropertiesManager.At(unitDefenseBoost, level, 0L); }
 
 	/// <summary>
 	/// Percent added to the resource's production at the building level.
 	/// </summary>
-	public long ResourceProductionBoost(int level) { return At(resourceProductionBoost, level, 0L); }
+	public long ResourceProductionBoost(int level) { return PropertiesManager.At(resourceProductionBoost, level, 0L); }
 
 	/// <summary>
 	/// Seconds a boost of that option lasts.
 	/// </summary>
-	public long BoostTime(int option) { return At(boostTimes, option, 0L); }
+	public long BoostTime(int option) { return PropertiesManager.At(boostTimes, option, 0L); }
 
-	public long BoostCosts(int level, int option) { return At(At(boostCosts, level, new long[0]), option, 0L); }
-
-	private static T At<T>(T[] values, int index, T none)
-	{
-		return values.Length == 0 ? none : values[Math.Clamp(index, 0, values.Length - 1)];
-	}
+	public long BoostCosts(int level, int option) { return PropertiesManager.At(PropertiesManager.At(boostCosts, level, new long[0]), option, 0L); }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
@@ -53,25 +52,20 @@ public class RWUnitProperties : IUnitProperties
 	/// </summary>
 	public string RequisiteBuilding { get; private set; }
 
-	public long AttackValue(int level) { return At(attack, level, 0L); }
+	public long AttackValue(int level) { return PropertiesManager.At(attack, level - 1, 0L); }
 
-	public long DefenseValue(int level) { return At(defense, level, 0L); }
+	public long DefenseValue(int level) { return PropertiesManager.At(defense, level - 1, 0L); }
 
 	/// <summary>
 	/// Seconds of marching a unit adds to its army.
 	/// </summary>
-	public long SpeedValue(int level) { return At(speed, level, 0L); }
+	public long SpeedValue(int level) { return PropertiesManager.At(speed, level - 1, 0L); }
 
-	public Currencies TrainingCost(int level) { return At(trainingCost, level, Currencies.Zero); }
+	public Currencies TrainingCost(int level) { return PropertiesManager.At(trainingCost, level - 1, Currencies.Zero); }
 
-	public long TrainingTime(int level) { return At(trainingTime, level, 0L); }
+	public long TrainingTime(int level) { return PropertiesManager.At(trainingTime, level - 1, 0L); }
 
-	public Currencies ResearchCost(int level) { return At(researchCost, level, Currencies.Zero); }
+	public Currencies ResearchCost(int level) { return PropertiesManager.At(researchCost, level - 1, Currencies.Zero); }
 
-	public long ResearchTime(int level) { return At(researchTime, level, 0L); }
-
-	private static T At<T>(T[] values, int level, T none)
-	{
-		return values.Length == 0 ? none : values[Math.Clamp(level, 1, values.Length) - 1];
-	}
+	public long ResearchTime(int level) { return PropertiesManager.At(researchTime, level - 1, 0L); }
 }

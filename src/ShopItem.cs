@@ -3,9 +3,8 @@ using Engine;
 using UnityEngine;
 
 /// <summary>
-/// One slot of a shop page showing its item (azr): a building prefab, whose click closes the page and
-/// starts placing the building, or a store product (a shield's click buys it; ProductShopItem shows
-/// the gold packs and the offerwall and video offers).
+/// One slot of a shop page showing its item (azr): a building prefab, whose click starts placing it,
+/// or a store product (a shield's click buys it; ProductShopItem shows the other products).
 /// </summary>
 public class ShopItem : MonoBehaviour
 {
@@ -19,13 +18,8 @@ public class ShopItem : MonoBehaviour
 	/// </summary>
 	[NonSerialized] public object azr;
 	[NonSerialized] public PopupController callingPopupController;
-	private int index;
 
-	public virtual int buttonIndex
-	{
-		get { return index; }
-		set { index = value; }
-	}
+	public virtual int buttonIndex { get; set; }
 
 	public static StoreProduct OfferwallProduct()
 	{

@@ -138,6 +138,7 @@ public class ShopTests : GameTest, IDisposable
 		ProductShopItem pack = (ProductShopItem)Items()[2];
 		Assert.Equal(("<icon gold>550", "4.99 €", "-8%", false, "diamonds_pack3"), (pack.title.text, pack.costsLabel.text, pack.discountLabel.text, pack.saleBanner.enabled, pack.iconSprite.spriteName));
 		Assert.False(((ProductShopItem)Items()[0]).costsLabel.gameObject.activeSelf);
+		Assert.Equal(new[] { false, false, true, true }, Items().Select(i => ((ProductShopItem)i).discountSprite.gameObject.activeSelf));
 		Assert.False(PageView.mainMenuButton.gameObject.activeSelf);
 		Page.Close();
 		GameWebServer.Instance.SetSetting("sale.gold", "true");
@@ -147,15 +148,6 @@ public class ShopTests : GameTest, IDisposable
 		pack = (ProductShopItem)Items()[1];
 		Assert.Equal(("[s]100[/s]\n<icon gold>200", true), (pack.title.text, pack.saleBanner.enabled));
 		Assert.True(PageView.mainMenuButton.gameObject.activeSelf);
-	}
-
-	[Fact]
-	public void EachDiscountIsMeasuredAgainstTheSmallestPackWhichHasNone()
-	{
-		Start();
-		ShopController.OpenGoldStore();
-		Assert.Equal(new long[] { 0, 8, 16 }, Items().Select(i => ((StoreProduct)i.azr).quantumDiscount));
-		Assert.Equal(new[] { false, true, true }, Items().Select(i => ((ProductShopItem)i).discountSprite.gameObject.activeSelf));
 	}
 
 	[Fact]

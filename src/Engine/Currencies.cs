@@ -7,7 +7,6 @@ namespace Engine
 {
 	/// <summary>
 	/// Amounts of the five named currencies. A value never changes; the operators give new ones.
-	/// Other names read as 0.
 	/// </summary>
 	public class Currencies : IStorable
 	{
@@ -47,8 +46,7 @@ namespace Engine
 
 		public long GetValue(string currency)
 		{
-			int i = Array.IndexOf(Names, currency);
-			return i < 0 ? 0 : amounts[i];
+			return amounts[IndexOf(currency)];
 		}
 
 		/// <summary>
@@ -56,7 +54,7 @@ namespace Engine
 		/// </summary>
 		public Currencies ClampZero()
 		{
-			return Map(this, a => Math.Max(0, a));
+			return Combine(this, this, (x, y) => Math.Max(0, x));
 		}
 
 		public static Currencies operator +(Currencies a, Currencies b)
@@ -71,7 +69,7 @@ namespace Engine
 
 		public static Currencies operator *(Currencies a, long factor)
 		{
-			return Map(a, x => x * factor);
+			return Combine(a, a, (x, y) => x * factor);
 		}
 
 		/// <summary>
@@ -79,7 +77,7 @@ namespace Engine
 		/// </summary>
 		public static Currencies operator /(Currencies a, long divisor)
 		{
-			return Map(a, x => x / divisor);
+			return Combine(a, a, (x, y) => x / divisor);
 		}
 
 		/// <summary>
@@ -105,8 +103,7 @@ namespace Engine
 		{
 			for (int i = 0; i < Names.Length; i++)
 			{
-				object value;
-				amounts[i] = dict.TryGetValue(Names[i], out value) ? (long)value : 0;
+				amounts[i] = (long)dict[Names[i]];
 			}
 		}
 
@@ -118,16 +115,6 @@ namespace Engine
 				throw new ArgumentException("Unknown currency " + currency);
 			}
 			return i;
-		}
-
-		private static Currencies Map(Currencies a, Func<long, long> f)
-		{
-			var result = new Currencies();
-			for (int i = 0; i < Names.Length; i++)
-			{
-				result.amounts[i] = f(a.amounts[i]);
-			}
-			return result;
 		}
 
 		private static Currencies Combine(Currencies a, Currencies b, Func<long, long, long> f)

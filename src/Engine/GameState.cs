@@ -4,14 +4,13 @@ using IXBERO.Storage;
 namespace Engine
 {
 	/// <summary>
-	/// The game's saved state (Game storage), and the times between the player's sessions. A session
-	/// ends at the last save or at a pause.
+	/// The game's saved state (Game storage), and the time between the player's sessions. A session
+	/// ends at the last save.
 	/// </summary>
 	public abstract class GameState : AbstractState<GameState>
 	{
 		private const string SessionEndedAtKey = "SessionEndedAt";
 
-		private DateTime pausedAt;
 		private Storage sessionStorage;
 
 		/// <summary>
@@ -27,7 +26,8 @@ namespace Engine
 		protected override void Awake()
 		{
 			base.Awake();
-			StartSession(GetValue(SessionEndedAtKey, DateTime.MinValue));
+			PreviousSessionEndedAt = GetValue(SessionEndedAtKey, DateTime.MinValue);
+			TimeBetweenSessions = PreviousSessionEndedAt == DateTime.MinValue ? TimeSpan.Zero : DateTime.UtcNow - PreviousSessionEndedAt;
 			sessionStorage = Storage.Get(GetLifecycle());
 			sessionStorage.OnSync += MarkSessionEnd;
 		}
@@ -35,28 +35,7 @@ namespace Engine
 		protected override void OnDestroy()
 		{
 			base.OnDestroy();
-			if (sessionStorage != null)
-			{
-				sessionStorage.OnSync -= MarkSessionEnd;
-			}
-		}
-
-		private void OnApplicationPause(bool paused)
-		{
-			if (paused)
-			{
-				pausedAt = DateTime.UtcNow;
-			}
-			else if (pausedAt != default(DateTime))
-			{
-				StartSession(pausedAt);
-			}
-		}
-
-		private void StartSession(DateTime previousEnd)
-		{
-			PreviousSessionEndedAt = previousEnd;
-			TimeBetweenSessions = previousEnd == DateTime.MinValue ? TimeSpan.Zero : DateTime.UtcNow - previousEnd;
+			sessionStorage.OnSync -= MarkSessionEnd;
 		}
 
 		private void MarkSessionEnd()

@@ -79,7 +79,7 @@ namespace Engine
 				for (int v = index.v - size.v + 1; v <= index.v; v++)
 				{
 					GridTile tile = this[u, v];
-					if (!Contains(u, v) || (tile != null && tile != ignored) || TrueGridElementTypeAt(new GridIndex(u, v)) == GridElementType.Impassable)
+					if ((tile != null && tile != ignored) || TrueGridElementTypeAt(new GridIndex(u, v)) == GridElementType.Impassable)
 					{
 						return false;
 					}

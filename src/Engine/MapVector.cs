@@ -33,10 +33,6 @@ namespace Engine
 		/// </summary>
 		public MapVector(params object[] entries)
 		{
-			if (entries.Length % 2 != 0)
-			{
-				throw new ArgumentException("MapVector needs key and value pairs");
-			}
 			for (int i = 0; i < entries.Length; i += 2)
 			{
 				Add((TKey)entries[i], Convert.ToInt64(entries[i + 1]));

@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Linq;
 using IXBERO.Core;
 
 namespace Engine
@@ -20,39 +20,14 @@ namespace Engine
 			return "icon " + currency.ToLowerInvariant();
 		}
 
-		public string FormatCurrencies(Currencies currencies)
-		{
-			return FormatCurrencies(currencies, SpriteLabelFormatOptions.None);
-		}
-
 		/// <summary>
-		/// Amounts of 0 are left out unless WithZeroes. Additive puts "+" before positive amounts,
-		/// NewLines puts each currency on a line of its own, NoIcons and NoValues leave out the
-		/// sprites or the numbers. The other options do not change the text.
+		/// The amounts other than 0, each after its sprite. No caller sets an option, so they change
+		/// nothing.
 		/// </summary>
-		public string FormatCurrencies(Currencies currencies, SpriteLabelFormatOptions options)
+		public string FormatCurrencies(Currencies currencies, SpriteLabelFormatOptions options = SpriteLabelFormatOptions.None)
 		{
-			var parts = new List<string>();
-			foreach (string name in Currencies.Names)
-			{
-				long value = currencies.GetValue(name);
-				if (value == 0 && !Has(options, SpriteLabelFormatOptions.WithZeroes))
-				{
-					continue;
-				}
-				string text = Has(options, SpriteLabelFormatOptions.NoIcons) ? string.Empty : startSequence + GetSpriteNameForCurrencyString(name) + endSequence;
-				if (!Has(options, SpriteLabelFormatOptions.NoValues))
-				{
-					text += (value > 0 && Has(options, SpriteLabelFormatOptions.Additive) ? "+" : string.Empty) + Formatter.Instance.Display(value, "N0");
-				}
-				parts.Add(text);
-			}
-			return string.Join(Has(options, SpriteLabelFormatOptions.NewLines) ? "\n" : " ", parts);
-		}
-
-		private static bool Has(SpriteLabelFormatOptions options, SpriteLabelFormatOptions option)
-		{
-			return (options & option) != 0;
+			return string.Join(" ", Currencies.Names.Where(name => currencies.GetValue(name) != 0).Select(name =>
+				startSequence + GetSpriteNameForCurrencyString(name) + endSequence + Formatter.Instance.Display(currencies.GetValue(name), "N0")));
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the platform's in-app billing (not the real store): nobody pays here, so each purchase is answered on the next frame as not paid ("cancelled"); only a test's own call to PayNextPurchase, which the game never makes, has the next one paid.
+// Stand-in for the platform's in-app billing (not the real store): each purchase is answered unpaid ("cancelled") on the next frame, unless a test called PayNextPurchase.
 using UnityEngine;
 
 public static class BillingServer
