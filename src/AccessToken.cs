@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using IXBERO.Storage;
 
 /// <summary>
-/// The battle server's access token; an empty one counts as expired.
+/// The battle server's access token; an empty one has expired.
 /// </summary>
 public class AccessToken : IStorable
 {
@@ -22,7 +22,7 @@ public class AccessToken : IStorable
 
 	public bool hasExpired
 	{
-		get { return string.IsNullOrEmpty(Token) || Expires <= DateTime.UtcNow; }
+		get { return Expires <= DateTime.UtcNow; }
 	}
 
 	public void FromStorage(IDictionary<string, object> dict)

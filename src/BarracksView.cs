@@ -6,13 +6,11 @@ using UnityEngine;
 public class BarracksView : PopupView
 {
 	public UILabel unitsLabel;
-	public UIButton closeButton;
 
 	public static void BuildPrefab(GameObject root)
 	{
 		BarracksController controller = AddController<BarracksController>(root);
-		BarracksView view = root.GetComponent<BarracksView>();
-		view.closeButton = AddButton(root, "closeButton", controller, "Close");
-		AddFieldChildren(root, view);
+		AddButton(root, "closeButton", controller, "Close");
+		AddFieldChildren(root, root.GetComponent<BarracksView>());
 	}
 }

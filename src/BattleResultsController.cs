@@ -5,11 +5,8 @@ using Engine;
 /// </summary>
 public class BattleResultsController : PopupController
 {
-	public BattleLog log;
-
 	public void Init(BattleLog log)
 	{
-		this.log = log;
 		BattleResultsView view = (BattleResultsView)bar;
 		view.titleLabel.text = Localization.Get(log.ViewingPlayerWon ? "battle.won" : "battle.lost");
 		view.opponentLabel.text = log.IsAttackAction ? log.Defender.Name : log.Attacker.Name;

@@ -9,13 +9,11 @@ public class BattleResultsView : PopupView
 	public UILabel opponentLabel;
 	public UILabel lootLabel;
 	public UILabel lossesLabel;
-	public UIButton okButton;
 
 	public static void BuildPrefab(GameObject root)
 	{
 		BattleResultsController controller = AddController<BattleResultsController>(root);
-		BattleResultsView view = root.GetComponent<BattleResultsView>();
-		view.okButton = AddButton(root, "okButton", controller, "Close");
-		AddFieldChildren(root, view);
+		AddButton(root, "okButton", controller, "Close");
+		AddFieldChildren(root, root.GetComponent<BattleResultsView>());
 	}
 }

@@ -19,7 +19,7 @@ public class CrossSellLoader : SingletonMonobehaviour<CrossSellLoader>
 	private IEnumerator Start()
 	{
 		ICrossSellService service = ServiceLocator.Find<ICrossSellService>();
-		List<CrossSellItem> items = SocialPlatform.Games.Where(g => service == null || !service.IsOwnApplicationId(g.AppId)).ToList();
+		List<CrossSellItem> items = SocialPlatform.Games.Where(g => !service.IsOwnApplicationId(g.AppId)).ToList();
 		yield return null;
 		Items = items;
 		HasLoadedIconsAndSettingsAtleastOnce = true;

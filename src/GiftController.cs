@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using IXBERO.Cloud;
 using IXBERO.Scheduling;
-using IXBERO.Storage;
 
 /// <summary>
 /// Gifts between friends, sent as messages of type "gift". A player may send one gift a day to each

@@ -1,6 +1,5 @@
 using System;
 using IXBERO.Core;
-using UnityEngine;
 
 /// <summary>
 /// Switches between the city and the world map. Builds, below itself, the view's camera ("Camera"),

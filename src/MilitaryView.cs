@@ -10,13 +10,12 @@ public class MilitaryView : PopupView
 	public UnitInfo unitTemplate;
 	public UILabel armyLabel;
 	public UILabel trainingLabel;
-	public UIButton closeButton;
 
 	public static void BuildPrefab(GameObject root)
 	{
 		MilitaryController controller = AddController<MilitaryController>(root);
 		MilitaryView view = root.GetComponent<MilitaryView>();
-		view.closeButton = AddButton(root, "closeButton", controller, "Close");
+		AddButton(root, "closeButton", controller, "Close");
 		view.unitTemplate = AddChild<UnitInfo>(root, "unitTemplate");
 		AddFieldChildren(view.unitTemplate.gameObject, view.unitTemplate);
 		view.unitTemplate.gameObject.SetActive(false);

@@ -1,6 +1,5 @@
 using Engine;
 using IXBERO.Core;
-using UnityEngine;
 
 /// <summary>
 /// Trains recruited units one after another: the queue is the game state's ArmyTraining (by type,

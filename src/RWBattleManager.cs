@@ -897,7 +897,7 @@ public class RWBattleManager : AbstractState<RWBattleManager>
     {
         // The site is reassigned only when the defense was lost, not won, and only for an attack
         // opponent slot whose current UID is set and is different.
-        if(battleLog != null && battleLog.Attacker != null && !battleLog.ViewingPlayerWon)
+        if(battleLog != null && battleLog.Attacker != null && battleLog.Victory)
         {
             if(attackingSite != null && attackingSite.itemType == WorldMapItem.ItemType.Opponent)
             {

@@ -26,7 +26,7 @@ public class RWBattleServerManager : SingletonMonobehaviour<RWBattleServerManage
 			const string grantType = "install";
 			string token;
 			DateTime expires;
-			int status = BattleServer.Instance.Login(installUuid, installSecret, scope, out token, out expires);
+			int status = BattleServer.Instance.Login(installUuid, installSecret, out token, out expires);
 			if (status == 200)
 			{
 				if (InstallLoginEvent != null) InstallLoginEvent(new AccessToken(token, expires), null, grantType);
@@ -67,8 +67,7 @@ public class RWBattleServerManager : SingletonMonobehaviour<RWBattleServerManage
 	public void SyncEmpire(string installUuid, AccessToken token)
 	{
 		RWEmpireData data;
-		var world = InterfaceManager.Instance.worldmapController;
-		int status = BattleServer.Instance.SyncEmpire(installUuid, TokenOf(token), Opponent.Self(), world == null ? 0 : world.EmpireSize,
+		int status = BattleServer.Instance.SyncEmpire(installUuid, TokenOf(token), Opponent.Self(), InterfaceManager.Instance.worldmapController.EmpireSize,
 			SingletonMonobehaviour<Engine.GameState>.InstanceAs<RWGameState>().Housing, out data);
 		if (Succeeded(status, "SyncEmpire") && SyncEmpireDoneEvent != null) SyncEmpireDoneEvent(data);
 	}

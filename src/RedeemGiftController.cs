@@ -3,7 +3,6 @@ using System.Linq;
 using IXBERO.Cloud;
 using IXBERO.Core;
 using IXBERO.Scheduling;
-using UnityEngine;
 
 /// <summary>
 /// The gifts popup: redeems the gifts received (they show in the received-gifts popup) and sends a

@@ -10,15 +10,12 @@ public class ScoutView : PopupView
 	public UILabel defenseLabel;
 	public UILabel armyLabel;
 	public UILabel lootLabel;
-	public UIButton attackButton;
-	public UIButton closeButton;
 
 	public static void BuildPrefab(GameObject root)
 	{
 		ScoutController controller = AddController<ScoutController>(root);
-		ScoutView view = root.GetComponent<ScoutView>();
-		view.attackButton = AddButton(root, "attackButton", controller, "Attack");
-		view.closeButton = AddButton(root, "closeButton", controller, "Close");
-		AddFieldChildren(root, view);
+		AddButton(root, "attackButton", controller, "Attack");
+		AddButton(root, "closeButton", controller, "Close");
+		AddFieldChildren(root, root.GetComponent<ScoutView>());
 	}
 }

@@ -11,11 +11,7 @@ public class SelectUnitsView : PopupView
 	public UILabel attackStrengthLabel;
 	public UILabel defenseStrengthLabel;
 	public UIButton launchAttackButton;
-	public UIButton closeButton;
 
-	/// <summary>
-	/// A slider's value changed.
-	/// </summary>
 	public void selectionChanged()
 	{
 		((SelectUnitsController)baw).OnSelectionChanged();
@@ -26,7 +22,7 @@ public class SelectUnitsView : PopupView
 		SelectUnitsController controller = AddController<SelectUnitsController>(root);
 		SelectUnitsView view = root.GetComponent<SelectUnitsView>();
 		view.launchAttackButton = AddButton(root, "launchAttackButton", controller, "LaunchAttack");
-		view.closeButton = AddButton(root, "closeButton", controller, "Close");
+		AddButton(root, "closeButton", controller, "Close");
 		UnitSlider template = view.sliderTemplate = AddChild<UnitSlider>(root, "sliderTemplate");
 		template.view = view;
 		AddFieldChildren(template.gameObject, template);

@@ -6,11 +6,6 @@ using IXBERO.Storage;
 /// </summary>
 public class User : IStorable
 {
-	private const string UIDKey = "uid";
-	private const string NameKey = "name";
-	private const string LevelKey = "level";
-	private const string BattlePointsKey = "battlepoints";
-
 	public string UID { get; set; }
 	public string Name { get; set; }
 	public int Level { get; set; }
@@ -29,14 +24,14 @@ public class User : IStorable
 
 	public virtual void FromStorage(IDictionary<string, object> dict)
 	{
-		UID = (string)dict[UIDKey];
-		Name = (string)dict[NameKey];
-		Level = (int)dict[LevelKey];
-		BattlePoints = (long)dict[BattlePointsKey];
+		UID = (string)dict["uid"];
+		Name = (string)dict["name"];
+		Level = (int)dict["level"];
+		BattlePoints = (long)dict["battlepoints"];
 	}
 
 	public virtual IDictionary<string, object> ToStorage()
 	{
-		return new Dictionary<string, object> { { UIDKey, UID }, { NameKey, Name }, { LevelKey, Level }, { BattlePointsKey, BattlePoints } };
+		return new Dictionary<string, object> { { "uid", UID }, { "name", Name }, { "level", Level }, { "battlepoints", BattlePoints } };
 	}
 }

@@ -10,9 +10,6 @@ public class WorldMapGrid : MonoBehaviour
 {
 	public Vector2 elementSize = new Vector2(100, 100);
 
-	/// <summary>
-	/// The items on the map.
-	/// </summary>
 	public readonly List<WorldMapItem> Items = new List<WorldMapItem>();
 
 	/// <summary>

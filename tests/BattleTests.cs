@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Engine;
-using IXBERO.Core;
 using RWEnums;
 using UnityEngine;
 using Xunit;

@@ -10,8 +10,8 @@ namespace BrareVo
 {
 	/// <summary>
 	/// The leaderboard popup: the global or country top, or the player and their friends ranked
-	/// among themselves (those not on the board last), each friend's row showing their other games. In namespace BrareVo so that
-	/// QuanoTroMenuController binds to it and RWQuanotroServices to the cloud one.
+	/// among themselves (those not on the board last), each friend's row showing their other games.
+	/// In namespace BrareVo so that QuanoTroMenuController binds to it, not to the cloud one.
 	/// </summary>
 	public class LeaderboardController : PopupController
 	{

@@ -98,7 +98,7 @@ public class BattleServer
 	/// 200 with an hour's token for an install the social platform knows, 404 for one it does not,
 	/// 503 while it is offline.
 	/// </summary>
-	public int Login(string install, string installSecret, string scope, out string token, out DateTime expires)
+	public int Login(string install, string installSecret, out string token, out DateTime expires)
 	{
 		string platformToken;
 		IXBERO.Cloud.PlayernameErrors? error = SocialPlatform.AccessToken(install, installSecret, null, out platformToken, out expires);

@@ -120,21 +120,12 @@ public class FriendsController : IFriendsController
 	}
 
 	/// <summary>
-	/// Runs call with a player access token, then fetches the lists; a token the platform refused
-	/// is NoInternet when offline, else LostRefreshToken or GeneralError.
+	/// Runs call with a player access token, then fetches the lists.
 	/// </summary>
 	private ICoroutineTask<FriendErrors?> Call(Func<string, FriendErrors?> call)
 	{
-		return SocialPlatform.Answer<FriendErrors?>(scheduler, () =>
-		{
-			ICoroutineTask<IAccessToken, PlayernameErrors?> token = playernames.RequestPlayerAccessToken("friends");
-			if (token.Error != null)
-			{
-				return token.Error == PlayernameErrors.NoInternet ? FriendErrors.NoInternet
-					: token.Error == PlayernameErrors.LostValidRefreshToken ? FriendErrors.LostRefreshToken : FriendErrors.GeneralError;
-			}
-			return call(token.Result.Token) ?? Fetch(token.Result.Token);
-		});
+		return SocialPlatform.Answer<FriendErrors?>(scheduler, () => SocialPlatform.WithToken(playernames.RequestPlayerAccessToken("friends"),
+			FriendErrors.NoInternet, FriendErrors.LostRefreshToken, FriendErrors.GeneralError, token => call(token) ?? Fetch(token)));
 	}
 
 	private FriendErrors? Fetch(string token)

@@ -162,12 +162,8 @@ namespace IXBERO.Storage
 
 		private LeaderboardErrors? WithToken(Func<string, LeaderboardErrors?> call)
 		{
-			ICoroutineTask<IAccessToken, PlayernameErrors?> token = playernames.RequestInstallAccessToken("leaderboards");
-			if (token.Error != null)
-			{
-				return token.Error == PlayernameErrors.NoInternet ? LeaderboardErrors.NoInternet : LeaderboardErrors.GeneralError;
-			}
-			return call(token.Result.Token);
+			return SocialPlatform.WithToken(playernames.RequestInstallAccessToken("leaderboards"),
+				LeaderboardErrors.NoInternet, LeaderboardErrors.GeneralError, LeaderboardErrors.GeneralError, call);
 		}
 	}
 }

@@ -65,12 +65,7 @@ public class MessageController : IMessageController
 
 	private MessageErrors? WithToken(Func<string, MessageErrors?> call)
 	{
-		ICoroutineTask<IAccessToken, PlayernameErrors?> token = playernames.RequestPlayerAccessToken("messages");
-		if (token.Error != null)
-		{
-			return token.Error == PlayernameErrors.NoInternet ? MessageErrors.NoInternet
-				: token.Error == PlayernameErrors.LostValidRefreshToken ? MessageErrors.PlayernamesNotLoggedIn : MessageErrors.GeneralError;
-		}
-		return call(token.Result.Token);
+		return SocialPlatform.WithToken(playernames.RequestPlayerAccessToken("messages"),
+			MessageErrors.NoInternet, MessageErrors.PlayernamesNotLoggedIn, MessageErrors.GeneralError, call);
 	}
 }

@@ -176,6 +176,15 @@ public static class SocialPlatform
 		}), scheduler);
 	}
 
+	/// <summary>
+	/// Runs call with the token, or answers the token's error: offline, lost or other.
+	/// </summary>
+	public static TError? WithToken<TError>(ICoroutineTask<IAccessToken, PlayernameErrors?> token, TError offline, TError lost, TError other, Func<string, TError?> call) where TError : struct
+	{
+		return token.Error == null ? call(token.Result.Token)
+			: token.Error == PlayernameErrors.NoInternet ? offline : token.Error == PlayernameErrors.LostValidRefreshToken ? lost : other;
+	}
+
 	private static IEnumerator<IYieldStatement> Once(Func<IYieldStatement> answer)
 	{
 		yield return answer();
@@ -205,7 +214,7 @@ public static class SocialPlatform
 		{
 			return PlayernameErrors.NoInternet;
 		}
-		if (installs.Get(install ?? string.Empty, null) != secret || !IsValidName(name) || !IsValidPassword(password))
+		if (installs.Get(install, null) != secret || !IsValidName(name) || !IsValidPassword(password))
 		{
 			return PlayernameErrors.GeneralError;
 		}
@@ -249,7 +258,7 @@ public static class SocialPlatform
 		{
 			return PlayernameErrors.LostValidRefreshToken;
 		}
-		if (installs.Get(install ?? string.Empty, null) != secret)
+		if (installs.Get(install, null) != secret)
 		{
 			return PlayernameErrors.GeneralError;
 		}
@@ -259,7 +268,7 @@ public static class SocialPlatform
 
 	public static void Revoke(string token)
 	{
-		grants.Remove(token ?? string.Empty);
+		grants.Remove(token);
 	}
 
 	private static string Issue(string install, Account player, DateTime expires)
@@ -272,7 +281,7 @@ public static class SocialPlatform
 	private static Grant Check(string token)
 	{
 		Grant grant;
-		return grants.TryGetValue(token ?? string.Empty, out grant) && grant.Expires > DateTime.UtcNow ? grant : null;
+		return grants.TryGetValue(token, out grant) && grant.Expires > DateTime.UtcNow ? grant : null;
 	}
 
 	#region Friends
@@ -404,17 +413,6 @@ public static class SocialPlatform
 			Deliver(install, me, to, message.MessageType, message.Data);
 			return null;
 		});
-	}
-
-	/// <summary>
-	/// Sends news to every player.
-	/// </summary>
-	public static void PostNews(string header, string message)
-	{
-		foreach (Account account in accounts)
-		{
-			Deliver(null, null, account, "news", new Dictionary<string, object> { { "header", header }, { "message", message } });
-		}
 	}
 
 	/// <summary>
