@@ -29,9 +29,6 @@ public class Clickable : MonoBehaviour
 
 	private void OnClick()
 	{
-		if (OnClickEvent != null)
-		{
-			OnClickEvent(gameObject);
-		}
+		OnClickEvent?.Invoke(gameObject);
 	}
 }

@@ -11,9 +11,6 @@ using UnityEngine;
 public class GameInterface : IGameInterface, IAppInfo
 {
 	public const string ApplicationId = "com.telvano.romanwars";
-	public const string ApplicationUrlScheme = "romanwars";
-	public const string ApplicationVersion = "1.0.3";
-	public const int ApplicationBuildNumber = 97;
 
 	private readonly List<object> providers = new List<object>();
 	private readonly List<Action<bool>> pauseHandlers = new List<Action<bool>>();
@@ -22,19 +19,16 @@ public class GameInterface : IGameInterface, IAppInfo
 	private bool sfxBeforeMute;
 
 	public string GetApplicationId() { return ApplicationId; }
-	public string GetApplicationUrlScheme() { return ApplicationUrlScheme; }
-	public string GetApplicationVersion() { return ApplicationVersion; }
-	public int GetApplicationBuildNumber() { return ApplicationBuildNumber; }
+	public string GetApplicationUrlScheme() { return "romanwars"; }
+	public string GetApplicationVersion() { return "1.0.3"; }
+	public int GetApplicationBuildNumber() { return 97; }
 
 	/// <summary>
 	/// Ad providers announce themselves here; the ad managers find them through GetProviders.
 	/// </summary>
 	public void AddProvider(object provider)
 	{
-		if (!providers.Contains(provider))
-		{
-			providers.Add(provider);
-		}
+		providers.Add(provider);
 	}
 
 	public IEnumerable<T> GetProviders<T>() where T : class

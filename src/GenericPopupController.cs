@@ -22,10 +22,7 @@ public class GenericPopupController : PopupController
 
 	private void Clicked(Action action, bool close)
 	{
-		if (action != null)
-		{
-			action();
-		}
+		action?.Invoke();
 		if (close)
 		{
 			Close();

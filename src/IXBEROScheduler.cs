@@ -56,10 +56,7 @@ public class IXBEROScheduler : IScheduler
 		public void Stop()
 		{
 			IsRunning = false;
-			if (scheduler != null)
-			{
-				scheduler.StopRoutine(run);
-			}
+			scheduler.StopRoutine(run);
 		}
 
 		private IEnumerator WaitWhileRunning()

@@ -27,12 +27,9 @@ public static class NoMoreInvoke
 		if (repeating.TryGetValue(behaviour, out list))
 		{
 			repeating.Remove(behaviour);
-			if (behaviour != null)
+			foreach (Coroutine coroutine in list)
 			{
-				foreach (Coroutine coroutine in list)
-				{
-					if (coroutine != null) behaviour.StopCoroutine(coroutine);
-				}
+				behaviour.StopCoroutine(coroutine);
 			}
 		}
 	}

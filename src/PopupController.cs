@@ -28,11 +28,7 @@ public class PopupController : MonoBehaviour
 
 	public void Close()
 	{
-		Popup popup = GetComponent<Popup>();
-		if (popup != null)
-		{
-			popup.Close();
-		}
+		GetComponent<Popup>().Close();
 	}
 
 	internal void RunOpenHooks(Popup p)

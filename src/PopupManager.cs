@@ -37,7 +37,7 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
 	public GameObject GetPopupPrefab<TView>() where TView : PopupView
 	{
 		GameObject prefab;
-		if (prefabs.TryGetValue(typeof(TView), out prefab) && prefab != null)
+		if (prefabs.TryGetValue(typeof(TView), out prefab))
 		{
 			return prefab;
 		}
@@ -57,15 +57,8 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
 		Type[] args = { typeof(GameObject) };
 		Type prefabClass = typeof(TView).Assembly.GetType(typeof(TView).FullName + "Prefab");
 		MethodInfo build = typeof(TView).GetMethod("BuildPrefab", BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly, null, args, null)
-			?? (prefabClass == null ? null : prefabClass.GetMethod("BuildPrefab", BindingFlags.Public | BindingFlags.Static, null, args, null));
-		if (build == null)
-		{
-			Debug.LogError("PopupManager: no BuildPrefab(GameObject) for " + typeof(TView).FullName);
-		}
-		else
-		{
-			build.Invoke(null, new object[] { prefab });
-		}
+			?? prefabClass.GetMethod("BuildPrefab", BindingFlags.Public | BindingFlags.Static, null, args, null);
+		build.Invoke(null, new object[] { prefab });
 		prefabs[typeof(TView)] = prefab;
 		return prefab;
 	}
@@ -81,20 +74,13 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
 
 	public void ShowPopup(Popup popup)
 	{
-		if (popup == null || showing.Contains(popup))
+		if (showing.Contains(popup))
 		{
 			return;
 		}
 		showing.Add(popup);
-		PopupController controller = popup.GetControllerAs<PopupController>();
-		if (controller != null)
-		{
-			controller.RunOpenHooks(popup);
-		}
-		if (PopupOpenedEvent != null)
-		{
-			PopupOpenedEvent(popup);
-		}
+		popup.GetControllerAs<PopupController>()?.RunOpenHooks(popup);
+		PopupOpenedEvent?.Invoke(popup);
 	}
 
 	/// <summary>
@@ -125,18 +111,11 @@ public class PopupManager : SingletonMonobehaviour<PopupManager>
 		}
 		if (showing.Remove(popup))
 		{
-			PopupController controller = popup.GetControllerAs<PopupController>();
-			if (controller != null)
+			popup.GetControllerAs<PopupController>()?.RunCloseHooks(popup);
+			PopupClosedEvent?.Invoke(popup);
+			if (!ShowingPopups)
 			{
-				controller.RunCloseHooks(popup);
-			}
-			if (PopupClosedEvent != null)
-			{
-				PopupClosedEvent(popup);
-			}
-			if (!ShowingPopups && AllPopupsClosedEvent != null)
-			{
-				AllPopupsClosedEvent();
+				AllPopupsClosedEvent?.Invoke();
 			}
 		}
 		Destroy(popup.gameObject);

@@ -3,17 +3,8 @@
 /// </summary>
 public class RWInterstitialManager : DefaultInterstitialManager
 {
-	private static RWInterstitialManager instance;
-
 	public static RWInterstitialManager Instance
 	{
-		get
-		{
-			if (instance == null)
-			{
-				instance = new RWInterstitialManager();
-			}
-			return instance;
-		}
+		get { return LanvoRix.Singleton<RWInterstitialManager>.Instance; }
 	}
 }

@@ -15,7 +15,6 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 	private const string SettingsKey = "settings";
 	private const string UserIdKey = "userId";
 	private const string UserKeyKey = "userKey";
-	private const string CheaterKey = "isCheater";
 
 	public event Action PullRequestCompleted;
 
@@ -26,7 +25,10 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 
 	public long UserId { get { return GetValue(UserIdKey, 0L); } }
 	public string UserKey { get { return GetValue<string>(UserKeyKey, null); } }
-	public bool IsCheater { get { return GetValue(CheaterKey, false); } }
+	/// <summary>
+	/// The server marks no user a cheater.
+	/// </summary>
+	public bool IsCheater { get { return false; } }
 
 	/// <summary>
 	/// A copy of the settings the server gave last.
@@ -76,13 +78,9 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 		}
 		SetValue(UserIdKey, reply.UserId);
 		SetValue(UserKeyKey, reply.UserKey);
-		SetValue(CheaterKey, reply.IsCheater);
 		SetValue(SettingsKey, reply.Settings);
 		Debug.Log(string.Format("[WebService] pulled {0} setting(s) for user {1}", reply.Settings.Count, reply.UserId));
-		if (PullRequestCompleted != null)
-		{
-			PullRequestCompleted();
-		}
+		PullRequestCompleted?.Invoke();
 	}
 
 	protected override void OnNewGameState() { }

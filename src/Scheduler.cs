@@ -60,11 +60,7 @@ public class Scheduler : SingletonMonobehaviour<Scheduler>
 	/// </summary>
 	public static double TimeLeft(IEnumerator routine)
 	{
-		if (routine == null || !(routine.Current is double || routine.Current is float || routine.Current is long || routine.Current is int))
-		{
-			return 0;
-		}
-		return Convert.ToDouble(routine.Current) - Timing.time;
+		return routine.Current is double ? (double)routine.Current - Timing.time : 0;
 	}
 
 	private readonly List<Routine> running = new List<Routine>();

@@ -21,8 +21,7 @@ public class ScreenView : IGameEvent, ITrackingEvent
 
 	public List<ITrackingEvent> ConvertToMany(ITrackingEvent type)
 	{
-		ITrackingEvent converted = Convert(type);
-		return converted == null ? new List<ITrackingEvent>() : new List<ITrackingEvent> { converted };
+		return Convert(type) == null ? new List<ITrackingEvent>() : new List<ITrackingEvent> { this };
 	}
 
 	public override string ToString()

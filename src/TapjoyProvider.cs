@@ -31,10 +31,7 @@ public class TapjoyProvider : Singleton<TapjoyProvider>, IOfferwallProvider
 
 	public void ShowOfferwall(bool sale)
 	{
-		if (manager != null)
-		{
-			manager.OnOfferwallWillAppear(this);
-		}
+		manager?.OnOfferwallWillAppear(this);
 		AdManager.Instance.ShowOfferwall();
 	}
 
@@ -42,10 +39,7 @@ public class TapjoyProvider : Singleton<TapjoyProvider>, IOfferwallProvider
 
 	private void OnViewClosed(TapjoyViewType viewType)
 	{
-		if (manager != null)
-		{
-			manager.OnOfferwallDidDisappear(this);
-		}
+		manager?.OnOfferwallDidDisappear(this);
 	}
 
 	public override string ToString() { return "Tapjoy"; }

@@ -26,8 +26,7 @@ public static class TrackingManager
 
 		public List<ITrackingEvent> ConvertToMany(ITrackingEvent type)
 		{
-			ITrackingEvent converted = Convert(type);
-			return converted == null ? new List<ITrackingEvent>() : new List<ITrackingEvent> { converted };
+			return Convert(type) == null ? new List<ITrackingEvent>() : new List<ITrackingEvent> { this };
 		}
 
 		public override string ToString()

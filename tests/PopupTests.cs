@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using Engine;
-using RWEnums;
 using UnityEngine;
 using Xunit;
 
@@ -116,12 +115,8 @@ public class PopupTests : GameTest
 	}
 
 	[Fact]
-	public void FormatterFollowsTheLanguageAfterReset()
+	public void FormatterCutsShortNumbersAndShowsTwoTimeUnits()
 	{
-		Formatter.Instance.Reset(Language.Get("German").LocaleIdentifier);
-		string german = Formatter.Instance.Display(1234567L, "N0") + " " + Formatter.Instance.DisplayShort(1290, 1);
-		Formatter.Instance.Reset(Language.Get("Klingon").LocaleIdentifier);
-		Assert.Equal("1.234.567 1,2K", german);
 		Assert.Equal("3.4M", Formatter.Instance.DisplayShort(3499999, 1));
 		Assert.Equal("1h 5m", Formatter.Instance.FormatTime(3900));
 	}

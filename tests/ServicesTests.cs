@@ -2,36 +2,20 @@ using System.Collections.Generic;
 using Engine;
 using IXBERO.Storage;
 using LanvoRix;
-using LanvoRix.CrossSelling;
-using LanvoRix.Tracking;
 using UnityEngine;
 using Xunit;
 
 public class ServicesTests : GameTest
 {
-	internal class Recorder : ITracker
-	{
-		public readonly List<IGameEvent> Events = new List<IGameEvent>();
-		public void Track(IGameEvent gameEvent) { Events.Add(gameEvent); }
-	}
-
-	internal static readonly Recorder recorder = new Recorder();
-
-	static ServicesTests()
-	{
-		Singleton<Trackers>.Instance.AddTracker(recorder);
-	}
-
 	public ServicesTests()
 	{
 		GameWebServer.Reset();
-		recorder.Events.Clear();
 	}
 
 	private List<object> StoredNotificationIds { get { return (List<object>)Storage.Get(StorageLifecycle.Forever).Root["AndroidLocalNotificationIds"]; } }
 
 	[Fact]
-	public void NativeBindingsAnswerOnTheDeviceAndInTheEditor()
+	public void NativeBindingsAnswerOnTheDevice()
 	{
 		LanvoRix.INativeBindings device = Singleton<MultiplatformManager>.Instance.NativeBindings;
 		device.ShowSpinner();
@@ -50,11 +34,6 @@ public class ServicesTests : GameTest
 		Assert.Contains("Log: [Etcetera] showWebView http://faq.example/", Logs);
 		Assert.Equal("4.99", device.FormatCurrency(4.99m, "EUR")); // the device has no symbol for it
 		Assert.Equal(new[] { "en-US" }, device.GetPreferredLanguages());
-
-		var editor = new NativeEditorBindings();
-		Assert.Equal("€ 4.99", editor.FormatCurrency(4.99m, "€"));
-		editor.ShowPopup("Title", "Body", "OK");
-		Assert.Contains(Logs, l => l.StartsWith("Warning: Now showing popup: Title"));
 	}
 
 	private RWRatingRequestManager NewRatingManager(Messenger messenger)
@@ -127,15 +106,6 @@ public class ServicesTests : GameTest
 		RWInterstitialManager.Instance.OnInterstitialDidDisappear(null);
 		Assert.True(AudioManager.Instance.SFXEnabled);
 		Assert.False(AudioManager.Instance.MusicEnabled);
-	}
-
-	[Fact]
-	public void OwnApplicationsAreThisAppAndTheListedOnes()
-	{
-		var crossSell = new AndroidCrossSellService(Singleton<GameInterface>.Instance, "com.telvano.other");
-		Assert.True(crossSell.IsOwnApplicationId(GameInterface.ApplicationId));
-		Assert.True(crossSell.IsOwnApplicationId("com.telvano.other"));
-		Assert.False(crossSell.IsOwnApplicationId("com.someone.else"));
 	}
 
 	[Fact]

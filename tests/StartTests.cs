@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using Engine;
 using IXBERO.Scheduling;
 using IXBERO.Storage;
@@ -25,9 +24,8 @@ public class StartTests : GameTest
 			Assert.NotNull(GameObject.Find(path));
 		}
 
-		ServicesTests.recorder.Events.Clear();
 		ServiceLocator.Find<Messenger>().Publish(new RatingRequestManager.RatingScreenEvent("RatingRequest"));
-		Assert.Equal("RatingRequest", Assert.IsType<ScreenView>(Assert.Single(ServicesTests.recorder.Events)).ScreenName);
+		Assert.Contains("Log: [Tracking] ScreenView RatingRequest", Logs);
 	}
 
 	[Fact]

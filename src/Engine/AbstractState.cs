@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using LanvoRix;
 using IXBERO.Core;
 using IXBERO.Storage;
 

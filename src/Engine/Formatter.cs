@@ -14,27 +14,14 @@ namespace Engine
 		public CultureInfo Culture { get; private set; } = CultureInfo.GetCultureInfo("en-US");
 
 		/// <summary>
-		/// Switches the culture, e.g. "de-DE" (or "de_DE"); an unknown one falls back to the invariant culture.
+		/// Switches the culture, e.g. "de-DE".
 		/// </summary>
 		public void Reset(string localeIdentifier)
 		{
-			try
-			{
-				Culture = CultureInfo.GetCultureInfo((localeIdentifier ?? string.Empty).Replace('_', '-'));
-			}
-			catch (CultureNotFoundException)
-			{
-				UnityEngine.Debug.LogWarning("Formatter: unknown locale " + localeIdentifier);
-				Culture = CultureInfo.InvariantCulture;
-			}
+			Culture = CultureInfo.GetCultureInfo(localeIdentifier);
 		}
 
 		public string Display(long value, string format)
-		{
-			return value.ToString(format, Culture);
-		}
-
-		public string Display(double value, string format)
 		{
 			return value.ToString(format, Culture);
 		}

@@ -28,30 +28,12 @@ public class EventDelegate
 		this.methodName = methodName;
 	}
 
-	public void Execute()
-	{
-		if (callback != null)
-		{
-			callback();
-		}
-		else if (target != null)
-		{
-			MethodInfo method = target.GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-			if (method == null)
-			{
-				Debug.LogError("EventDelegate: no method " + methodName + " on " + target.GetType().Name);
-				return;
-			}
-			method.Invoke(target, null);
-		}
-	}
-
 	public static void Execute(List<EventDelegate> list)
 	{
-		if (list == null) return;
 		foreach (EventDelegate del in new List<EventDelegate>(list))
 		{
-			del.Execute();
+			if (del.callback != null) del.callback();
+			else if (del.target != null) del.target.GetType().GetMethod(del.methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null).Invoke(del.target, null);
 		}
 	}
 }

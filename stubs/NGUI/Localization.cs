@@ -22,7 +22,7 @@ public static class Localization
 	{
 		Dictionary<string, string> table;
 		string text;
-		if (key != null && language != null && tables.TryGetValue(language, out table) && table.TryGetValue(key, out text))
+		if (key != null && tables.TryGetValue(language, out table) && table.TryGetValue(key, out text))
 		{
 			return text;
 		}

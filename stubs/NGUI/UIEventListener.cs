@@ -9,7 +9,7 @@ public class UIEventListener : MonoBehaviour
 
 	void OnClick()
 	{
-		if (onClick != null) onClick(gameObject);
+		onClick?.Invoke(gameObject);
 	}
 
 	public static UIEventListener Get(GameObject go)

@@ -1,45 +1,30 @@
-// Stand-in for the NGUI UI kit's UIGrid (not the real kit): lays its children out in cells, in the order its Sort gives.
+// Stand-in for the NGUI UI kit's UIGrid (not the real kit): lays its active children out in a row of cells, in the order its Sort gives.
 using UnityEngine;
 
 public class UIGrid : MonoBehaviour
 {
-	public enum Arrangement
-	{
-		Horizontal, Vertical,
-	}
+	const float CellWidth = 200f;
 
-	public Arrangement arrangement = Arrangement.Horizontal;
-	public int maxPerLine = 0;
-	public float cellWidth = 200f;
-	public float cellHeight = 200f;
-	public bool hideInactive = true;
-
-	/// <summary>
-	/// Places the children row by row (or column by column), skipping inactive ones.
-	/// </summary>
 	public virtual void Reposition()
 	{
-		var list = new BetterList<Transform>();
-		for (int i = 0; i < transform.childCount; i++)
-		{
-			Transform child = transform.GetChild(i);
-			if (!hideInactive || child.gameObject.activeSelf) list.Add(child);
-		}
+		BetterList<Transform> list = ActiveChildren(transform);
 		Sort(list);
 		int x = 0;
-		int y = 0;
 		foreach (Transform t in list)
 		{
-			float depth = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, depth)
-				: new Vector3(cellWidth * y, -cellHeight * x, depth);
-			if (++x >= maxPerLine && maxPerLine > 0)
-			{
-				x = 0;
-				++y;
-			}
+			t.localPosition = new Vector3(CellWidth * x++, 0f, t.localPosition.z);
 		}
+	}
+
+	internal static BetterList<Transform> ActiveChildren(Transform parent)
+	{
+		var list = new BetterList<Transform>();
+		for (int i = 0; i < parent.childCount; i++)
+		{
+			Transform child = parent.GetChild(i);
+			if (child.gameObject.activeSelf) list.Add(child);
+		}
+		return list;
 	}
 
 	/// <summary>

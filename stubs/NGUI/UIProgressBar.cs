@@ -4,8 +4,6 @@ using UnityEngine;
 
 public class UIProgressBar : MonoBehaviour
 {
-	public static UIProgressBar current;
-
 	public List<EventDelegate> onChange = new List<EventDelegate>();
 
 	[SerializeField] float mValue = 1f;
@@ -18,10 +16,7 @@ public class UIProgressBar : MonoBehaviour
 			float val = Mathf.Clamp01(value);
 			if (mValue == val) return;
 			mValue = val;
-			UIProgressBar previous = current;
-			current = this;
 			EventDelegate.Execute(onChange);
-			current = previous;
 		}
 	}
 }

@@ -3,7 +3,7 @@ public class UISprite : UIWidget
 {
 	public enum Flip
 	{
-		Nothing, Horizontally, Vertically, Both,
+		Nothing, Horizontally,
 	}
 
 	public string spriteName;

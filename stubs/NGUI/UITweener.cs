@@ -5,8 +5,6 @@ public class UITweener : MonoBehaviour
 {
 	public enum Method
 	{
-		Linear, EaseIn, EaseOut, EaseInOut, BounceIn, BounceOut,
+		EaseOut,
 	}
-
-	public Method method = Method.Linear;
 }

@@ -5,13 +5,11 @@ public class UIWidget : MonoBehaviour
 {
 	public enum Pivot
 	{
-		TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight,
+		Center, BottomLeft, BottomRight,
 	}
 
 	public class AnchorPoint
 	{
-		public Transform target;
-		public float relative;
 		public int absolute;
 	}
 
@@ -20,8 +18,6 @@ public class UIWidget : MonoBehaviour
 	public Color color = Color.white;
 	public AnchorPoint leftAnchor = new AnchorPoint();
 	public AnchorPoint rightAnchor = new AnchorPoint();
-	public AnchorPoint topAnchor = new AnchorPoint();
-	public AnchorPoint bottomAnchor = new AnchorPoint();
 
 	[SerializeField] int mWidth = 100;
 	[SerializeField] int mHeight = 100;

@@ -25,6 +25,6 @@ public static class AdColony
 	public static void ShowVideoAd()
 	{
 		Debug.Log("[AdColony] ShowVideoAd: no fill");
-		if (OnVideoFinished != null) OnVideoFinished(false);
+		OnVideoFinished?.Invoke(false);
 	}
 }

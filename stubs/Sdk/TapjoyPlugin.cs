@@ -4,8 +4,6 @@ using UnityEngine;
 
 public enum TapjoyViewType
 {
-	FULLSCREEN_AD,
-	DAILY_REWARD_AD,
 	OFFERWALL_AD,
 }
 
@@ -29,6 +27,6 @@ public static class TapjoyPlugin
 	public static void ShowOffersWithCurrencyID(string currencyId, bool enableCurrencySelector)
 	{
 		Debug.Log(string.Format("[Tapjoy] ShowOffersWithCurrencyID {0}: no offers", currencyId));
-		if (viewClosed != null) viewClosed(TapjoyViewType.OFFERWALL_AD);
+		viewClosed?.Invoke(TapjoyViewType.OFFERWALL_AD);
 	}
 }

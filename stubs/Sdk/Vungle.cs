@@ -26,6 +26,6 @@ public static class Vungle
 	public static void displayAdvert(bool showCloseButton)
 	{
 		Debug.Log("[Vungle] displayAdvert: no fill");
-		if (onAdEndedEvent != null) onAdEndedEvent();
+		onAdEndedEvent?.Invoke();
 	}
 }

@@ -1,7 +1,6 @@
 // Stand-in for the game's web service (not the real server): in memory, it keeps the server settings and issues each new install a user id and key on first contact.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 
 public class GameWebServer
 {
@@ -12,14 +11,7 @@ public class GameWebServer
 	{
 		public long UserId;
 		public string UserKey;
-		public bool IsCheater;
 		public Dictionary<string, string> Settings;
-	}
-
-	private class User
-	{
-		public long Id;
-		public bool IsCheater;
 	}
 
 	private const string KeyCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
@@ -38,7 +30,7 @@ public class GameWebServer
 	}
 
 	private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
-	private readonly Dictionary<string, User> users = new Dictionary<string, User>();
+	private readonly Dictionary<string, long> users = new Dictionary<string, long>();
 	private readonly Random random = new Random();
 
 	/// <summary>
@@ -61,11 +53,6 @@ public class GameWebServer
 		}
 	}
 
-	public void SetCheater(long userId, bool isCheater)
-	{
-		users.Values.First(u => u.Id == userId).IsCheater = isCheater;
-	}
-
 	/// <summary>
 	/// A caller without a key the server knows is a new install and is issued a new id and key.
 	/// Null while offline.
@@ -76,14 +63,13 @@ public class GameWebServer
 		{
 			return null;
 		}
-		User user;
-		if (userKey == null || !users.TryGetValue(userKey, out user))
+		long id;
+		if (userKey == null || !users.TryGetValue(userKey, out id))
 		{
 			userKey = NewKey();
-			user = new User { Id = users.Count + 1 };
-			users[userKey] = user;
+			users[userKey] = id = users.Count + 1;
 		}
-		return new Reply { UserId = user.Id, UserKey = userKey, IsCheater = user.IsCheater, Settings = new Dictionary<string, string>(settings) };
+		return new Reply { UserId = id, UserKey = userKey, Settings = new Dictionary<string, string>(settings) };
 	}
 
 	private string NewKey()

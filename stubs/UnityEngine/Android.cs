@@ -54,14 +54,7 @@ namespace UnityEngine
 		string Report(string member, object[] args)
 		{
 			string qualified = className + "." + member;
-			if (args == null)
-			{
-				Debug.Log("[Device] " + qualified);
-				return qualified;
-			}
-			string[] parts = new string[args.Length];
-			for (int i = 0; i < args.Length; i++) parts[i] = args[i] == null ? "null" : args[i].ToString();
-			Debug.Log("[Device] " + qualified + "(" + string.Join(", ", parts) + ")");
+			Debug.Log("[Device] " + qualified + (args == null ? "" : "(" + string.Join(", ", Array.ConvertAll(args, a => a ?? "null")) + ")"));
 			return qualified;
 		}
 
@@ -69,7 +62,6 @@ namespace UnityEngine
 		T Report<T>(string member, object[] args)
 		{
 			string qualified = Report(member, args);
-			if (typeof(T) == typeof(AndroidJavaClass)) return (T)(object)new AndroidJavaClass(qualified);
 			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject(qualified);
 			return default(T);
 		}

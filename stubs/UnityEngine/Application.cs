@@ -6,8 +6,6 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		public static bool isPlaying { get { return true; } }
-
 		// $UNITY_PERSISTENT_DATA_PATH when set, else RomanWarsStandIn under the user's local data
 		// folder; created if missing, read afresh on each call.
 		public static string persistentDataPath
@@ -37,8 +35,6 @@ namespace UnityEngine
 		public static int width { get; set; } = 1280;
 
 		public static int height { get; set; } = 720;
-
-		public static float dpi { get { return 160f; } }
 
 		public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
 	}

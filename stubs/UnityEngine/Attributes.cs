@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's script attributes (not the real engine): RequireComponent, which AddComponent honours, SerializeField, which Instantiate copies, and HideInInspector.
+// Stand-in for the Unity engine's script attributes (not the real engine): RequireComponent, which AddComponent honours, and SerializeField, which Instantiate copies.
 using System;
 
 namespace UnityEngine
@@ -31,11 +31,6 @@ namespace UnityEngine
 
 	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
 	public sealed class SerializeField : Attribute
-	{
-	}
-
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = false, Inherited = true)]
-	public sealed class HideInInspector : Attribute
 	{
 	}
 }

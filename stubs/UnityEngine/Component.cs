@@ -1,7 +1,5 @@
 // Stand-in for the Unity engine's Component, Behaviour and MonoBehaviour (not the real engine): the lifecycle messages, coroutines and Invoke.
-using System;
 using System.Collections;
-using System.Reflection;
 
 namespace UnityEngine
 {
@@ -13,19 +11,14 @@ namespace UnityEngine
 		public GameObject gameObject { get { return go; } }
 		public Transform transform { get { return (object)go == null ? null : go.tf; } }
 		public T GetComponent<T>() { return (object)go == null ? default(T) : go.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return (object)go == null ? null : go.GetComponent(type); }
 		public T[] GetComponents<T>() { return (object)go == null ? new T[0] : go.GetComponents<T>(); }
-		public T GetComponentInChildren<T>() { return (object)go == null ? default(T) : go.GetComponentInChildren<T>(); }
-		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
-		public T[] GetComponentsInChildren<T>(bool includeInactive) { return (object)go == null ? new T[0] : go.GetComponentsInChildren<T>(includeInactive); }
+		public T[] GetComponentsInChildren<T>() { return (object)go == null ? new T[0] : go.GetComponentsInChildren<T>(); }
 		public T GetComponentInParent<T>() { return (object)go == null ? default(T) : go.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { go.SendMessage(methodName); }
-		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value); }
+		public void SendMessage(string methodName, object value) { go.SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { go.SendMessage(methodName, options); }
 		public void SendMessage(string methodName, object value, SendMessageOptions options) { go.SendMessage(methodName, value, options); }
-		public void BroadcastMessage(string methodName) { go.BroadcastMessage(methodName); }
-		public void BroadcastMessage(string methodName, object parameter) { go.BroadcastMessage(methodName, parameter); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, options); }
+		public void BroadcastMessage(string methodName, SendMessageOptions options) { go.BroadcastMessage(methodName, null, options); }
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options) { go.BroadcastMessage(methodName, parameter, options); }
 
 		// Brings the lifecycle in line with the object's state (Awake, OnEnable, OnDisable).
@@ -91,16 +84,7 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(string methodName)
 		{
-			return StartCoroutine(methodName, null);
-		}
-
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			MethodInfo none = Messages.Find(GetType(), methodName, 0);
-			MethodInfo one = Messages.Find(GetType(), methodName, 1);
-			IEnumerator routine = null;
-			if (one != null && (value != null || none == null)) routine = Messages.Call(this, one, new object[] { value }) as IEnumerator;
-			else if (none != null) routine = Messages.Call(this, none, null) as IEnumerator;
+			IEnumerator routine = Messages.Send(this, methodName) as IEnumerator;
 			if (routine == null)
 			{
 				Debug.LogError("Coroutine '" + methodName + "' couldn't be started!");
@@ -111,7 +95,6 @@ namespace UnityEngine
 
 		Coroutine Begin(IEnumerator routine, string methodName)
 		{
-			if (routine == null) throw new ArgumentNullException("routine");
 			if (isDestroyed || (object)go == null || !go.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + name + "' is inactive!");
@@ -121,14 +104,6 @@ namespace UnityEngine
 			Scene.coroutines.Add(c);
 			c.Advance();
 			return c;
-		}
-
-		public void StopCoroutine(IEnumerator routine)
-		{
-			foreach (Coroutine c in Scene.coroutines)
-			{
-				if ((object)c.owner == this && c.root == routine) c.done = true;
-			}
 		}
 
 		public void StopCoroutine(Coroutine routine)
@@ -145,37 +120,9 @@ namespace UnityEngine
 			}
 		}
 
-		public void StopAllCoroutines()
-		{
-			foreach (Coroutine c in Scene.coroutines)
-			{
-				if ((object)c.owner == this) c.done = true;
-			}
-		}
-
 		public void Invoke(string methodName, float time)
 		{
-			Schedule(methodName, time, 0f);
-		}
-
-		public void InvokeRepeating(string methodName, float time, float repeatRate)
-		{
-			if (repeatRate <= 0.00001f)
-			{
-				Debug.LogError("Invoke repeat rate has to be larger than 0.00001F");
-				return;
-			}
-			Schedule(methodName, time, repeatRate);
-		}
-
-		void Schedule(string methodName, float time, float repeatRate)
-		{
-			if (Messages.Find(GetType(), methodName, 0) == null)
-			{
-				Debug.LogError("Trying to Invoke method: " + GetType().Name + "." + methodName + " couldn't be called.");
-				return;
-			}
-			Scene.invokes.Add(new Invocation(this, methodName, Time.now + time, repeatRate));
+			Scene.invokes.Add(new Invocation(this, methodName, Time.now + time));
 		}
 
 		public void CancelInvoke()
@@ -184,23 +131,6 @@ namespace UnityEngine
 			{
 				if ((object)i.owner == this) i.cancelled = true;
 			}
-		}
-
-		public void CancelInvoke(string methodName)
-		{
-			foreach (Invocation i in Scene.invokes)
-			{
-				if ((object)i.owner == this && i.methodName == methodName) i.cancelled = true;
-			}
-		}
-
-		public bool IsInvoking(string methodName)
-		{
-			foreach (Invocation i in Scene.invokes)
-			{
-				if ((object)i.owner == this && !i.cancelled && i.methodName == methodName) return true;
-			}
-			return false;
 		}
 	}
 }

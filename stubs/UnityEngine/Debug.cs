@@ -8,24 +8,12 @@ namespace UnityEngine
 		// Raised for each log with its type ("Log", "Warning" or "Error") and message.
 		public static event Action<string, string> LogMessageReceived;
 
-		// True when the environment variable UNITY_DEBUG_BUILD is "1" or "true".
-		public static bool isDebugBuild
-		{
-			get
-			{
-				string value = Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD");
-				return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
-			}
-		}
+		// True when the environment variable UNITY_DEBUG_BUILD is "1".
+		public static bool isDebugBuild { get { return Environment.GetEnvironmentVariable("UNITY_DEBUG_BUILD") == "1"; } }
 
 		public static void Log(object message)
 		{
 			Write("Log", message);
-		}
-
-		public static void LogFormat(string format, params object[] args)
-		{
-			Write("Log", string.Format(format, args));
 		}
 
 		public static void LogWarning(object message)
@@ -38,17 +26,11 @@ namespace UnityEngine
 			Write("Error", message);
 		}
 
-		public static void LogException(Exception exception)
-		{
-			Write("Error", exception);
-		}
-
 		static void Write(string type, object message)
 		{
 			string text = message == null ? "Null" : message.ToString();
 			Console.Out.WriteLine("[" + type + "] " + text);
-			Action<string, string> handler = LogMessageReceived;
-			if (handler != null) handler(type, text);
+			LogMessageReceived?.Invoke(type, text);
 		}
 	}
 }

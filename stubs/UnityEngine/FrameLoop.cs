@@ -40,14 +40,14 @@ namespace UnityEngine
 			foreach (Coroutine c in Scene.coroutines.ToArray())
 			{
 				if (c.done) continue;
-				if (!c.owner || !c.owner.gameObject.activeInHierarchy) c.done = true;
+				if (c.owner == null || !c.owner.gameObject.activeInHierarchy) c.done = true;
 				else if (c.IsDue()) c.Advance();
 			}
 			Scene.coroutines.RemoveAll(c => c.done);
 			foreach (Invocation i in Scene.invokes.ToArray())
 			{
 				if (i.cancelled) continue;
-				if (!i.owner || !i.owner.gameObject.activeInHierarchy) i.cancelled = true;
+				if (i.owner == null || !i.owner.gameObject.activeInHierarchy) i.cancelled = true;
 				else i.Run();
 			}
 			Scene.invokes.RemoveAll(i => i.cancelled);
@@ -216,21 +216,18 @@ namespace UnityEngine
 			if (index >= 0) list.RemoveAt(index);
 		}
 
-		// Components (or GameObjects) of that type on objects active in hierarchy.
-		internal static List<Object> FindAll(Type type, bool firstOnly)
+		// The first component of that type on an object active in hierarchy.
+		internal static Object FindFirst(Type type)
 		{
-			List<Object> found = new List<Object>();
 			foreach (GameObject g in objects)
 			{
 				if (g.isDestroyed || !g.activeInHierarchy) continue;
-				if (type.IsInstanceOfType(g)) found.Add(g);
 				foreach (Component c in g.components)
 				{
-					if (type.IsInstanceOfType(c)) found.Add(c);
+					if (type.IsInstanceOfType(c)) return c;
 				}
-				if (firstOnly && found.Count > 0) break;
 			}
-			return found;
+			return null;
 		}
 	}
 

@@ -19,21 +19,12 @@ namespace UnityEngine
 		internal bool dying;
 		static readonly HashSet<Type> adding = new HashSet<Type>();
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		public GameObject(string name)
 		{
 			this.name = name;
 			tf = new Transform();
 			Attach(tf);
 			Scene.objects.Add(this);
-		}
-
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
 		}
 
 		public Transform transform { get { return tf; } }
@@ -67,12 +58,6 @@ namespace UnityEngine
 
 		public Component AddComponent(Type componentType)
 		{
-			if (componentType == null) throw new ArgumentNullException("componentType");
-			if (!typeof(Component).IsAssignableFrom(componentType) || typeof(Transform).IsAssignableFrom(componentType) || componentType.IsAbstract)
-			{
-				Debug.LogError("AddComponent: cannot add a " + componentType.Name + " to '" + name + "'");
-				return null;
-			}
 			if (!adding.Add(componentType)) return null;
 			try
 			{
@@ -122,24 +107,13 @@ namespace UnityEngine
 			return found.ToArray();
 		}
 
-		public T GetComponentInChildren<T>()
-		{
-			T[] found = GetComponentsInChildren<T>(false);
-			return found.Length > 0 ? found[0] : default(T);
-		}
-
+		// Depth first, this object included; only objects active in hierarchy.
 		public T[] GetComponentsInChildren<T>()
-		{
-			return GetComponentsInChildren<T>(false);
-		}
-
-		// Depth first, this object included; only objects active in hierarchy unless includeInactive.
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			List<T> found = new List<T>();
 			foreach (GameObject g in Subtree())
 			{
-				if (!includeInactive && !g.activeInHierarchy) continue;
+				if (!g.activeInHierarchy) continue;
 				foreach (Component c in g.components)
 				{
 					if (c is T) found.Add((T)(object)c);
@@ -159,28 +133,16 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		// "/a/b" is a path from a root object, "a/b" a path from any object named a; a plain name
-		// searches all objects. Only active objects are found.
+		// The active object at the path "/a/b" from a root object.
 		public static GameObject Find(string name)
 		{
-			if (string.IsNullOrEmpty(name)) return null;
-			int slash = name.IndexOf('/');
-			if (slash < 0)
-			{
-				foreach (GameObject g in Scene.objects)
-				{
-					if (!g.isDestroyed && g.name == name && g.activeInHierarchy) return g;
-				}
-				return null;
-			}
-			bool rooted = slash == 0;
-			string path = rooted ? name.Substring(1) : name;
-			slash = path.IndexOf('/');
+			string path = name.Substring(1);
+			int slash = path.IndexOf('/');
 			string first = slash < 0 ? path : path.Substring(0, slash);
 			string rest = slash < 0 ? "" : path.Substring(slash + 1);
 			foreach (GameObject g in Scene.objects)
 			{
-				if (g.isDestroyed || g.name != first || (rooted && (object)g.tf.parentTf != null)) continue;
+				if (g.isDestroyed || g.name != first || (object)g.tf.parentTf != null) continue;
 				Transform found = g.tf.Find(rest);
 				if ((object)found != null && found.go.activeInHierarchy) return found.go;
 			}
@@ -188,7 +150,6 @@ namespace UnityEngine
 		}
 
 		public void SendMessage(string methodName) { SendMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void SendMessage(string methodName, object value) { SendMessage(methodName, value, SendMessageOptions.RequireReceiver); }
 		public void SendMessage(string methodName, SendMessageOptions options) { SendMessage(methodName, null, options); }
 
 		// Calls the method of that name (0 or 1 parameter, any visibility) on every MonoBehaviour of
@@ -198,10 +159,6 @@ namespace UnityEngine
 			bool received = activeInHierarchy && Deliver(methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
 		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
 
 		// SendMessage to this object and all its active children.
 		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)

@@ -36,11 +36,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetInstanceID()
-		{
-			return id;
-		}
-
 		static bool IsNull(Object o)
 		{
 			return (object)o == null || o.isDestroyed;
@@ -59,11 +54,6 @@ namespace UnityEngine
 			return !(a == b);
 		}
 
-		public static implicit operator bool(Object o)
-		{
-			return !IsNull(o);
-		}
-
 		public override bool Equals(object other)
 		{
 			if (other != null && !(other is Object)) return false;
@@ -80,24 +70,14 @@ namespace UnityEngine
 			return name + " (" + GetType().FullName + ")";
 		}
 
-		public static Object Instantiate(Object original)
+		public static GameObject Instantiate(GameObject original)
 		{
 			return Copier.Copy(original, null);
 		}
 
-		public static Object Instantiate(Object original, Transform parent)
+		public static GameObject Instantiate(GameObject original, Transform parent)
 		{
 			return Copier.Copy(original, parent);
-		}
-
-		public static T Instantiate<T>(T original) where T : Object
-		{
-			return (T)Copier.Copy(original, null);
-		}
-
-		public static T Instantiate<T>(T original, Transform parent) where T : Object
-		{
-			return (T)Copier.Copy(original, parent);
 		}
 
 		// Marks the object to be destroyed at the end of the current frame.
@@ -113,47 +93,9 @@ namespace UnityEngine
 			Scene.doomed.Add(obj);
 		}
 
-		public static void DestroyImmediate(Object obj)
-		{
-			if (IsNull(obj)) return;
-			if (obj is Transform)
-			{
-				Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. Destroy the GameObject instead.");
-				return;
-			}
-			Scene.DestroyNow(obj);
-		}
-
-		public static void DontDestroyOnLoad(Object target)
-		{
-		}
-
 		public static T FindObjectOfType<T>() where T : Object
 		{
-			return (T)FindObjectOfType(typeof(T));
-		}
-
-		public static Object FindObjectOfType(Type type)
-		{
-			List<Object> found = Scene.FindAll(type, true);
-			return found.Count > 0 ? found[0] : null;
-		}
-
-		public static T[] FindObjectsOfType<T>() where T : Object
-		{
-			List<Object> found = Scene.FindAll(typeof(T), false);
-			T[] result = new T[found.Count];
-			for (int i = 0; i < result.Length; i++) result[i] = (T)found[i];
-			return result;
-		}
-
-		internal Object CloneObject()
-		{
-			Object copy = (Object)MemberwiseClone();
-			copy.id = ++lastId;
-			copy.isDoomed = false;
-			copy.objectName = objectName + "(Clone)";
-			return copy;
+			return (T)Scene.FindFirst(typeof(T));
 		}
 	}
 
@@ -163,12 +105,8 @@ namespace UnityEngine
 	{
 		const BindingFlags Fields = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
 
-		internal static Object Copy(Object original, Transform parent)
+		internal static GameObject Copy(GameObject source, Transform parent)
 		{
-			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
-			GameObject source = original as GameObject;
-			if ((object)source == null && original is Component) source = ((Component)original).go;
-			if ((object)source == null) return original.CloneObject();
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> sources = new List<Component>();
 			GameObject root = CopyTree(source, null, map, sources);
@@ -178,7 +116,7 @@ namespace UnityEngine
 			}
 			if ((object)parent != null) root.tf.SetParentInternal(parent, false);
 			if (source.active) root.SetActive(true);
-			return map[original];
+			return root;
 		}
 
 		static GameObject CopyTree(GameObject source, GameObject parent, Dictionary<Object, Object> map, List<Component> sources)
@@ -188,7 +126,6 @@ namespace UnityEngine
 			map[source] = copy;
 			map[source.tf] = copy.tf;
 			copy.tf.localPosition = source.tf.localPosition;
-			copy.tf.localRotation = source.tf.localRotation;
 			copy.tf.localScale = source.tf.localScale;
 			if ((object)parent != null)
 			{

@@ -5,22 +5,12 @@ namespace UnityEngine
 {
 	public enum SpriteAlignment
 	{
-		Center,
-		TopLeft,
-		TopCenter,
-		TopRight,
-		LeftCenter,
-		RightCenter,
-		BottomLeft,
-		BottomCenter,
-		BottomRight,
 		Custom,
 	}
 
 	public sealed class Sprite : Object
 	{
 		Rect area;
-		Vector2 pivotPixels;
 
 		Sprite()
 		{
@@ -28,16 +18,9 @@ namespace UnityEngine
 
 		public Rect rect { get { return area; } }
 
-		// In pixels from the rect's corner, as Unity's.
-		public Vector2 pivot { get { return pivotPixels; } }
-
-		// The pivot is given normalised (0 to 1 across the rect).
 		public static Sprite Create(Rect rect, Vector2 pivot, float pixelsPerUnit)
 		{
-			Sprite sprite = new Sprite();
-			sprite.area = rect;
-			sprite.pivotPixels = new Vector2(pivot.x * rect.width, pivot.y * rect.height);
-			return sprite;
+			return new Sprite { area = rect };
 		}
 	}
 
@@ -79,7 +62,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 
 		public Material material { get; set; }
-		public int sortingOrder { get; set; }
 	}
 
 	public sealed class SpriteRenderer : Renderer
@@ -91,20 +73,6 @@ namespace UnityEngine
 
 	public sealed class Camera : Behaviour
 	{
-		public float orthographicSize { get; set; } = 5f;
-
-		// The first enabled camera on an active object.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Object o in Scene.FindAll(typeof(Camera), false))
-				{
-					if (((Camera)o).enabled) return (Camera)o;
-				}
-				return null;
-			}
-		}
 	}
 
 	public class Collider : Component
@@ -115,8 +83,6 @@ namespace UnityEngine
 	public sealed class BoxCollider : Collider
 	{
 		public Vector3 size { get; set; } = Vector3.one;
-
-		public Vector3 center { get; set; }
 	}
 
 	public class Collider2D : Component
@@ -126,6 +92,5 @@ namespace UnityEngine
 
 	public sealed class BoxCollider2D : Collider2D
 	{
-		public Vector2 size { get; set; } = Vector2.one;
 	}
 }

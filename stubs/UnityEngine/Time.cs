@@ -11,9 +11,6 @@ namespace UnityEngine
 		public static float deltaTime { get; private set; }
 		public static int frameCount { get { return frames; } }
 
-		// Kept, not applied: the frame loop's steps are the game's seconds.
-		public static float timeScale { get; set; } = 1f;
-
 		internal static void Advance(float seconds)
 		{
 			deltaTime = seconds;
@@ -26,7 +23,6 @@ namespace UnityEngine
 			now = 0;
 			frames = 0;
 			deltaTime = 0f;
-			timeScale = 1f;
 		}
 	}
 }

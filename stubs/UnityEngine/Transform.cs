@@ -1,10 +1,9 @@
 // Stand-in for the Unity engine's Transform (not the real engine): parent and ordered children, Find by name or path, local and world positions (rotation ignored).
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		internal Transform parentTf;
 		internal readonly List<Transform> children = new List<Transform>();
@@ -32,16 +31,7 @@ namespace UnityEngine
 
 		internal void SetParentInternal(Transform value, bool worldPositionStays)
 		{
-			if ((object)value != null && value.isDestroyed) value = null;
 			if ((object)value == parentTf) return;
-			for (Transform t = value; (object)t != null; t = t.parentTf)
-			{
-				if ((object)t == this)
-				{
-					Debug.LogError("Cannot make '" + name + "' a child of itself or of its own children.");
-					return;
-				}
-			}
 			Vector3 worldPos = position;
 			Vector3 worldScale = WorldScale;
 			bool wasActive = go.activeInHierarchy;
@@ -91,16 +81,6 @@ namespace UnityEngine
 			foreach (Transform child in children.ToArray()) child.SetParentInternal(null, true);
 		}
 
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while ((object)t.parentTf != null) t = t.parentTf;
-				return t;
-			}
-		}
-
 		public Vector3 localPosition { get; set; }
 
 		// World position: the parent's position plus its world scale times the local position.
@@ -143,35 +123,6 @@ namespace UnityEngine
 
 		public Vector3 localScale { get; set; } = Vector3.one;
 
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
-
-		// Rotations are not composed: this is the local rotation.
-		public Quaternion rotation
-		{
-			get { return localRotation; }
-			set { localRotation = value; }
-		}
-
-		public void SetSiblingIndex(int index)
-		{
-			if ((object)parentTf == null) return;
-			List<Transform> list = parentTf.children;
-			list.Remove(this);
-			if (index < 0) index = 0;
-			if (index > list.Count) index = list.Count;
-			list.Insert(index, this);
-		}
-
-		public int GetSiblingIndex()
-		{
-			if ((object)parentTf != null) return parentTf.children.IndexOf(this);
-			return FrameLoop.RootObjects.IndexOf(go);
-		}
-
-		// The children as they are when the loop starts.
-		public IEnumerator GetEnumerator()
-		{
-			return children.ToArray().GetEnumerator();
-		}
+		public Quaternion localRotation { get; set; }
 	}
 }

@@ -117,10 +117,7 @@ namespace IXBERO.Storage
 
         private void Save()
         {
-            if (OnSync != null)
-            {
-                OnSync();
-            }
+            OnSync?.Invoke();
             if (lifecycle == StorageLifecycle.Session)
             {
                 return;
@@ -133,7 +130,7 @@ namespace IXBERO.Storage
             File.Move(temporary, FilePath, true);
         }
 
-        private enum Tag : byte { Null, Bool, Int, Long, Float, Double, String, Date, Enum, Storable, Dictionary, List, Array }
+        private enum Tag : byte { Null, Bool, Int, Long, Float, Double, String, Date, Enum, Storable, Dictionary, List }
 
         private static void Write(BinaryWriter writer, object value)
         {
@@ -162,17 +159,6 @@ namespace IXBERO.Storage
                 {
                     Write(writer, entry.Key);
                     Write(writer, entry.Value);
-                }
-            }
-            else if (value is Array)
-            {
-                var array = (Array)value;
-                writer.Write((byte)Tag.Array);
-                writer.Write(value.GetType().GetElementType().AssemblyQualifiedName);
-                writer.Write(array.Length);
-                foreach (object item in array)
-                {
-                    Write(writer, item);
                 }
             }
             else if (value is IList)
@@ -221,16 +207,6 @@ namespace IXBERO.Storage
                     dictionary[key] = Read(reader);
                 }
                 return dictionary;
-            }
-            case Tag.Array:
-            {
-                Type element = Type.GetType(reader.ReadString(), true);
-                var array = Array.CreateInstance(element, reader.ReadInt32());
-                for (int i = 0; i < array.Length; i++)
-                {
-                    array.SetValue(Read(reader), i);
-                }
-                return array;
             }
             case Tag.List:
             {

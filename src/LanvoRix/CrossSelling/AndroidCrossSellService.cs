@@ -1,25 +1,20 @@
-using System;
-using System.Collections.Generic;
-
 namespace LanvoRix.CrossSelling
 {
 	/// <summary>
-	/// Own applications are this app and the other ids it is given; case is ignored, as the Android
-	/// bindings do for package names.
+	/// The own application is this app.
 	/// </summary>
 	public class AndroidCrossSellService : ICrossSellService
 	{
-		private readonly HashSet<string> ownIds = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+		private readonly string ownId;
 
-		public AndroidCrossSellService(IAppInfo appInfo, params string[] otherOwnApplicationIds)
+		public AndroidCrossSellService(IAppInfo appInfo)
 		{
-			ownIds.Add(appInfo.GetApplicationId());
-			ownIds.UnionWith(otherOwnApplicationIds);
+			ownId = appInfo.GetApplicationId();
 		}
 
 		public bool IsOwnApplicationId(string appid)
 		{
-			return appid != null && ownIds.Contains(appid);
+			return appid == ownId;
 		}
 	}
 }
