@@ -15,7 +15,7 @@ public class ServicesTests : GameTest
 	private List<object> StoredNotificationIds { get { return (List<object>)Storage.Get(StorageLifecycle.Forever).Root["AndroidLocalNotificationIds"]; } }
 
 	[Fact]
-	public void NativeBindingsAnswerOnTheDevice()
+	public void NativeBindingsAnswerOnTheDeviceAndInTheEditor()
 	{
 		LanvoRix.INativeBindings device = Singleton<MultiplatformManager>.Instance.NativeBindings;
 		device.ShowSpinner();
@@ -34,6 +34,11 @@ public class ServicesTests : GameTest
 		Assert.Contains("Log: [Etcetera] showWebView http://faq.example/", Logs);
 		Assert.Equal("4.99", device.FormatCurrency(4.99m, "EUR")); // the device has no symbol for it
 		Assert.Equal(new[] { "en-US" }, device.GetPreferredLanguages());
+
+		var editor = new NativeEditorBindings();
+		Assert.Equal("€ 4.99", editor.FormatCurrency(4.99m, "€"));
+		editor.ShowPopup("Title", "Body", "OK");
+		Assert.Contains(Logs, l => l.StartsWith("Warning: Now showing popup: Title"));
 	}
 
 	private RWRatingRequestManager NewRatingManager(Messenger messenger)
