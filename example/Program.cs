@@ -1,5 +1,5 @@
 // The host: the engine's part only. It creates the start object, runs the frame loop, prints the
-// Debug output and reads typed commands from stdin that stand in for touches (DESIGN §8).
+// Debug output and reads typed commands from stdin that stand in for touches.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ public static class Program
 
 	public static int Main(string[] args)
 	{
-		new GameObject("RomanWars").AddComponent<RomanWars>();
+		new GameObject("Game").AddComponent<RomanWars>();
 		FrameLoop.Step(0f);
 		string line;
 		while ((line = Console.ReadLine()) != null)

@@ -10,7 +10,7 @@ using UnityEngine;
 /// </summary>
 public class GameInterface : IGameInterface, IAppInfo
 {
-	public const string ApplicationId = "com.telvano.romanwars";
+	public const string ApplicationId = "YOUR_APPLICATION_ID";
 
 	private readonly List<object> providers = new List<object>();
 	private readonly List<Action<bool>> pauseHandlers = new List<Action<bool>>();
@@ -19,7 +19,7 @@ public class GameInterface : IGameInterface, IAppInfo
 	private bool sfxBeforeMute;
 
 	public string GetApplicationId() { return ApplicationId; }
-	public string GetApplicationUrlScheme() { return "romanwars"; }
+	public string GetApplicationUrlScheme() { return "YOUR_URL_SCHEME"; }
 	public string GetApplicationVersion() { return "1.0.3"; }
 	public int GetApplicationBuildNumber() { return 97; }
 

@@ -4,9 +4,6 @@ using Engine;
 using UnityEngine;
 using Xunit;
 
-/// <summary>
-/// Compiled once Road.cs and RWWalker.cs join the build (after the click menu is merged).
-/// </summary>
 public class CityWalkerTests : GameTest
 {
 	[Fact]

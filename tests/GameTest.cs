@@ -35,7 +35,7 @@ public abstract class GameTest : IDisposable
 	/// </summary>
 	protected RomanWars StartGame()
 	{
-		RomanWars game = new GameObject("RomanWars").AddComponent<RomanWars>();
+		RomanWars game = new GameObject("Game").AddComponent<RomanWars>();
 		FrameLoop.Step(0f);
 		return game;
 	}

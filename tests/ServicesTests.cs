@@ -30,7 +30,7 @@ public class ServicesTests : GameTest
 		Assert.Empty(StoredNotificationIds);
 		Assert.Contains("Log: [Etcetera] cancelNotification #" + id, Logs);
 		Assert.DoesNotContain("Log: [Etcetera] cancelNotification #" + (id + 1), Logs);
-		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.RemoveSpinner()", Logs);
+		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.RemoveSpinner()"));
 		Assert.Contains("Log: [Etcetera] showWebView http://faq.example/", Logs);
 		Assert.Equal("4.99", device.FormatCurrency(4.99m, "EUR")); // the device has no symbol for it
 		Assert.Equal(new[] { "en-US" }, device.GetPreferredLanguages());
@@ -65,7 +65,7 @@ public class ServicesTests : GameTest
 		Assert.Empty(screens);
 		FrameLoop.Step(0.5f);
 		Assert.Equal(new[] { "RatingRequest" }, screens);
-		Assert.Contains("Log: [Application] OpenURL market://details?id=com.telvano.romanwars", Logs);
+		Assert.Contains("Log: [Application] OpenURL market://details?id=" + GameInterface.ApplicationId, Logs);
 		Restart();
 		rating = NewRatingManager(messenger);
 		for (int i = 0; i < 6; i++) rating.NotifyInterestingEvent();

@@ -155,7 +155,7 @@ public class SocialTests : GameTest
 		Assert.False(IngameCrossSellingPopup.Instance == null || CrossSellInstance.Get().HasLoadedIconsAndSettingsAtleastOnce);
 		FrameLoop.Run(0.3f);
 		Click(menu, "ButtonMoreGames");
-		Assert.Equal("Viking Raids\nPharaoh Builder", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
+		Assert.Equal("Other game A\nOther game B", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
 		Click(menu, "ButtonFAQ");
 		Assert.Contains("Log: [Etcetera] showWebView http://www.faq.example/frequently-asked-questions/", Logs);
 	}
@@ -175,8 +175,8 @@ public class SocialTests : GameTest
 		AnnaWithFriendAndInvites();
 		OpenInbox();
 		var inbox = (InboxView)Open<SSPInboxPopupController>().bar;
-		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.AddSpinner()", Logs);
-		Assert.Contains("Log: [Device] com.telvano.SpinnerOverlayer.RemoveSpinner()", Logs);
+		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.AddSpinner()"));
+		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.RemoveSpinner()"));
 		Click(inbox, "invitesTab");
 		Assert.Equal("3", Text(inbox, "invitesBadgeLabel"));
 		Assert.NotNull(Child(inbox, "requestsGrid/Bob").GetComponent<FriendRequest>());
@@ -238,7 +238,7 @@ public class SocialTests : GameTest
 		Install("Bob").Invite("Anna");
 		PostScore("bob", "Bob", 20);
 		PostScore("anna", "Anna", 10);
-		SocialPlatform.FindAccount("Bob").Games["viking-raids"] = new Dictionary<string, object> { { "level", 12 } };
+		SocialPlatform.FindAccount("Bob").Games["other-game-a"] = new Dictionary<string, object> { { "level", 12 } };
 		Install("Anna", false).Invite("Bob");
 		ClickSocialButton();
 		Click(Open<QuanoTroMenuController>(), "ButtonFriends");
@@ -248,8 +248,8 @@ public class SocialTests : GameTest
 		Transform bob = board.grid.transform.Find("Bob");
 		Assert.Equal(1, bob.childCount);
 		FrameLoop.Run(0.3f);
-		Assert.Equal("Viking Raids: 12", Text(bob, "Viking Raids"));
-		Assert.Equal("Pharaoh Builder: -", Text(bob, "Pharaoh Builder"));
+		Assert.Equal("Other game A: 12", Text(bob, "Other game A"));
+		Assert.Equal("Other game B: -", Text(bob, "Other game B"));
 		Assert.Equal(3, bob.childCount);
 		Assert.Equal(1, board.grid.transform.Find("Anna").childCount);
 	}

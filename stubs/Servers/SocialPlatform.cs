@@ -127,9 +127,9 @@ public static class SocialPlatform
 		boards = new Dictionary<string, List<Score>>();
 		Games = new List<CrossSellItem>
 		{
-			new CrossSellItem("YOUR_QUANOTRO_GAME_ID", "Roman Wars", GameInterface.ApplicationId),
-			new CrossSellItem("viking-raids", "Viking Raids", "com.telvano.vikingraids"),
-			new CrossSellItem("pharaoh-builder", "Pharaoh Builder", "com.telvano.pharaohbuilder")
+			new CrossSellItem("YOUR_QUANOTRO_GAME_ID", "This game", GameInterface.ApplicationId),
+			new CrossSellItem("other-game-a", "Other game A", "other.game.a"),
+			new CrossSellItem("other-game-b", "Other game B", "other.game.b")
 		};
 	}
 

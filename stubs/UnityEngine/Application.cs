@@ -6,14 +6,14 @@ namespace UnityEngine
 {
 	public static class Application
 	{
-		// $UNITY_PERSISTENT_DATA_PATH when set, else RomanWarsStandIn under the user's local data
+		// $UNITY_PERSISTENT_DATA_PATH when set, else GameStandIn under the user's local data
 		// folder; created if missing, read afresh on each call.
 		public static string persistentDataPath
 		{
 			get
 			{
 				string path = Environment.GetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH");
-				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "RomanWarsStandIn");
+				if (string.IsNullOrEmpty(path)) path = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "GameStandIn");
 				Directory.CreateDirectory(path);
 				return path;
 			}

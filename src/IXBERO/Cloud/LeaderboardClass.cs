@@ -4,8 +4,7 @@ namespace IXBERO.Cloud
 {
 	/// <summary>
 	/// A view of a leaderboard: consecutive records, best first, the first holding rank FirstRank.
-	/// Its file is not named Leaderboard.cs because the first commit's Leaderboard.cs holds the
-	/// leaderboard interfaces.
+	/// The leaderboard interfaces are in Leaderboard.cs.
 	/// </summary>
 	public class Leaderboard
 	{

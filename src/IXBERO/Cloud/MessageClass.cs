@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace IXBERO.Cloud
 {
 	/// <summary>
-	/// A message to send to a player (by account uuid). Its file is not named Message.cs because the
-	/// first commit's Message.cs holds the message interfaces.
+	/// A message to send to a player (by account uuid). The message interfaces are in Message.cs.
 	/// </summary>
 	public class Message
 	{
