@@ -49,8 +49,8 @@ public class Builder : MonoBehaviour
 			return null;
 		}
 		GridTile tile = CreateTile(prefab, TileKeyPrefix + prefab.name + "/" + Guid.NewGuid().ToString("N").Substring(0, 8));
-		grid.Place(tile, at);
 		tile.status = GridTile.Status.Preview;
+		grid.Place(tile, at);
 		return Placing = tile;
 	}
 

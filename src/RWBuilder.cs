@@ -7,8 +7,8 @@ using UnityEngine;
 
 /// <summary>
 /// Builds in code, under an inactive "Prefabs" object, a prefab for each building of the data file
-/// and a road tile, with placeholder sprites; lists the buildings by shop and gives the empire its
-/// level icons.
+/// and a road tile, with placeholder sprites; lists the buildings by shop, gives the empire its
+/// level icons and, at start, sends a few walkers about the city.
 /// </summary>
 public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 {
@@ -34,6 +34,7 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 
 		GameObject site = Placeholder("construction", 2);
 		site.AddComponent<BoxCollider2D>();
+		site.AddComponent<ConstructionDude>().sprites = Enumerable.Range(0, 4).Select(frame => Sprite.Create(new Rect(0, 0, 64, 64), new Vector2(0.5f, 0f), 32)).ToArray();
 		GameObject upgradeIcon = Placeholder("upgrade icon", 1);
 		GameObject demolishIcon = Placeholder("demolish icon", 1);
 		GameObject lockIcon = Placeholder("lock icon", 1);
@@ -62,6 +63,10 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 			{
 				go.AddComponent<UnemiBoost>();
 			}
+			if (props.MaximumLevel > 0)
+			{
+				go.AddComponent<UnemiUpgrade>();
+			}
 			if (new RWActivateProperties(name).Building != null)
 			{
 				go.AddComponent<RWActivateBuilding>().iconLockPrefab = lockIcon;
@@ -86,6 +91,19 @@ public class RWBuilder : SingletonMonobehaviour<RWBuilder>
 		storagePrefabs = InShop("storage");
 		int levels = 1 + prefabs.Values.Where(p => p != road).Max(p => p.GetComponent<RWBuilding>().Props.MaximumLevel);
 		GetComponent<IsometricEmpire>().upgradeLevelIcons = Enumerable.Range(0, levels).Select(level => Placeholder("level " + level, 1)).ToArray();
+	}
+
+	/// <summary>
+	/// Four walkers, every other one keeping beside the buildings, each finding its own spawn.
+	/// </summary>
+	private void Start()
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			GameObject walker = Placeholder("walker " + i, 1);
+			walker.transform.SetParent(transform, false);
+			walker.AddComponent<RWWalker>().stickToBuildings = i % 2 == 0;
+		}
 	}
 
 	/// <summary>

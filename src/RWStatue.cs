@@ -25,6 +25,20 @@ public class RWStatue : RWBuildingType
 		get { return props ?? (props = new RWStatueProperties(statueType.ToString())); }
 	}
 
+	/// <summary>
+	/// A statue demolished while boosted ends its boost.
+	/// </summary>
+	private void Start()
+	{
+		building.DemolishCompletedEvent += () =>
+		{
+			if (BoostType != RWEnums.StatueBoostType.None)
+			{
+				EndBoost();
+			}
+		};
+	}
+
 	public void StartBoost(RWEnums.StatueBoostType boostType, int option)
 	{
 		if (BoostType != RWEnums.StatueBoostType.None)

@@ -56,7 +56,7 @@ public class CityTests : GameTest
 		Assert.Equal((GridTile.Status.Preview, BuildingState.Preview), (tile.status, b.state));
 		Assert.True(empire.builder.ConfirmPlacing());
 		Assert.Equal((GridTile.Status.Normal, BuildingState.Constructing), (tile.status, b.state));
-		Assert.NotNull(b.transform.Find("construction(Clone)"));
+		Assert.NotNull(b.transform.Find("construction(Clone)").GetComponent<ConstructionDude>());
 		Assert.False(tile.Renderer.enabled);
 		Assert.Equal(new long[] { 250, 300, 100, 400, 10 }, Currencies.Names.Select(State.Balance.GetValue));
 		FrameLoop.Run(4f);
@@ -228,6 +228,9 @@ public class CityTests : GameTest
 		Again();
 		FrameLoop.Run(61f);
 		Assert.Equal((100L, StatueBoostType.None), (RWStatueState.Instance.DefenseBonus("swordsman"), Find("mars").GetComponent<RWStatue>().BoostType));
+		Find("mars").GetComponent<RWStatue>().StartBoost(StatueBoostType.UnitDefense, 0);
+		Find("mars").ImmediatelyDemolish();
+		Assert.Equal(100L, RWStatueState.Instance.DefenseBonus("axeman"));
 	}
 
 	[Fact]
@@ -316,6 +319,6 @@ public class CityTests : GameTest
 		road.gameObject.SendMessage("OnClick");
 		Assert.Same(road.GetComponent<RoadOverlayController>(), UnusEtSemiClickManager.Instance.OpenOn);
 		Again();
-		Assert.NotNull(GameObject.Find("/Empire/road"));
+		Assert.Equal(empire.grid.zFar, GameObject.Find("/Empire/road").transform.localPosition.z);
 	}
 }

@@ -30,4 +30,17 @@ public class CityWalkerTests : GameTest
 		grid.elementTypes[20 * grid.sizeU + 5] = GridElementType.Impassable;
 		Assert.True(walker.FindSpawnLocation(grid).IsInvalid);
 	}
+
+	[Fact]
+	public void TheCityStartsWithWalkersSomeBesideItsBuildingsThatStepOverFreeCells()
+	{
+		Engine.Grid grid = StartGame().empire.grid;
+		FrameLoop.Step(0f);
+		RWWalker[] walkers = grid.GetComponentsInChildren<RWWalker>();
+		GridIndex[] spawns = walkers.Select(w => w.Index).ToArray();
+		Assert.Equal(new[] { true, false, true, false }, walkers.Select(w => w.stickToBuildings));
+		FrameLoop.Run(3f);
+		Assert.All(walkers, w => Assert.Null(grid[w.Index]));
+		Assert.NotEqual(spawns, walkers.Select(w => w.Index));
+	}
 }

@@ -288,6 +288,22 @@ public class ShopTests : GameTest, IDisposable
 	}
 
 	[Fact]
+	public void TheUpgradeOptionOfTheMenuPaysTheUpgradeWhichUnlocksTheStatue()
+	{
+		Start();
+		RWBuilding hall = RWSpecialBuildingsManager.Instance.CityHall.building, mars = Build("mars");
+		Assert.Null(Prefab("fountain").GetComponent<UnemiUpgrade>());
+		Click(hall);
+		GameObject button = GameObject.Find("/UnusEtSemiClickManager/Unemi/menuContainer/buttonContainer/button0");
+		Assert.Equal("button upgrade", button.GetComponent<UISprite>().spriteName);
+		button.SendMessage("OnClick");
+		Click(((GenericPopupView)Popups.FindOpenPopup<GenericPopupController>().bar).okButton);
+		Assert.Equal((true, false, 400L), (hall.IsUpgrading, hall.GetComponent<UnemiUpgrade>().OptionPossible(), State.Balance.GetValue("Coins")));
+		FrameLoop.Run(20.2f);
+		Assert.Equal((1, true), (hall.CurrentLevel, mars.activateBuilding.IsActivated));
+	}
+
+	[Fact]
 	public void UnemiBoostIsPossibleOnAnIdleBuildingAndOpensItsPopupWhichRegistersTheStorage()
 	{
 		Start();

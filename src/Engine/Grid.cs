@@ -107,8 +107,8 @@ namespace Engine
 		}
 
 		/// <summary>
-		/// Puts the tile on its cells at index and its object at their place; a tile that stood
-		/// elsewhere is told OnGridTileMoved(oldIndex).
+		/// Puts the tile on its cells at index and its object at their place, and tells it
+		/// OnGridTileMoved(oldIndex), Invalid for a tile that stood nowhere.
 		/// </summary>
 		public void Place(GridTile tile, GridIndex index)
 		{
@@ -119,10 +119,7 @@ namespace Engine
 			tiles.Add(tile);
 			Mark(tile, tile);
 			tile.transform.localPosition = new Vector3((index.u - index.v) * elementSize.x / 2f, (index.u + index.v) * elementSize.y / 2f, (index.u + index.v) * zFar / (sizeU + sizeV + 2));
-			if (!oldIndex.IsInvalid)
-			{
-				tile.SendMessage("OnGridTileMoved", oldIndex, SendMessageOptions.DontRequireReceiver);
-			}
+			tile.SendMessage("OnGridTileMoved", oldIndex, SendMessageOptions.DontRequireReceiver);
 		}
 
 		/// <summary>
