@@ -2,12 +2,20 @@ using IXBERO.Core;
 using UnityEngine;
 
 /// <summary>
-/// Whether music and sound effects play; each change and each sound effect played is logged.
+/// Whether music and sound effects play, from the user's saved settings at the start; each change and
+/// each sound effect played is logged.
 /// </summary>
 public class AudioManager : SingletonMonobehaviour<AudioManager>
 {
-	public bool MusicEnabled { get; private set; } = true;
-	public bool SFXEnabled { get; private set; } = true;
+	public bool MusicEnabled { get; private set; }
+	public bool SFXEnabled { get; private set; }
+
+	protected override void Awake()
+	{
+		base.Awake();
+		MusicEnabled = RWUserSettings.Instance.MusicEnabled;
+		SFXEnabled = RWUserSettings.Instance.SoundEffectsEnabled;
+	}
 
 	public void EnableMusic(bool enabled, bool fade)
 	{

@@ -6,15 +6,16 @@ using LanvoRix;
 using UnityEngine;
 
 /// <summary>
-/// The game's web service client. It pulls the server settings, and on first contact the user id
-/// and key the server issues, on start and on request, and keeps them in Forever storage, so a
-/// restart has them even when the server cannot be reached.
+/// The game's web service client. It pulls the server settings, the user's cheater mark, and on first
+/// contact the user id and key the server issues, on start and on request, and keeps them in Forever
+/// storage, so a restart has them even when the server cannot be reached.
 /// </summary>
 public class RWWebService : AbstractState<RWWebService>, IWebService
 {
 	private const string SettingsKey = "settings";
 	private const string UserIdKey = "userId";
 	private const string UserKeyKey = "userKey";
+	private const string IsCheaterKey = "isCheater";
 
 	public event Action PullRequestCompleted;
 
@@ -26,9 +27,9 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 	public long UserId { get { return GetValue(UserIdKey, 0L); } }
 	public string UserKey { get { return GetValue<string>(UserKeyKey, null); } }
 	/// <summary>
-	/// The server marks no user a cheater.
+	/// Whether the server marked this user a cheater in its last reply.
 	/// </summary>
-	public bool IsCheater { get { return false; } }
+	public bool IsCheater { get { return GetValue(IsCheaterKey, false); } }
 
 	/// <summary>
 	/// A copy of the settings the server gave last.
@@ -78,6 +79,7 @@ public class RWWebService : AbstractState<RWWebService>, IWebService
 		}
 		SetValue(UserIdKey, reply.UserId);
 		SetValue(UserKeyKey, reply.UserKey);
+		SetValue(IsCheaterKey, reply.IsCheater);
 		SetValue(SettingsKey, reply.Settings);
 		Debug.Log(string.Format("[WebService] pulled {0} setting(s) for user {1}", reply.Settings.Count, reply.UserId));
 		PullRequestCompleted?.Invoke();

@@ -30,6 +30,9 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		RWWebService webService = RWWebService.Instance;
 		RWQuanotroServices quanotro = RWQuanotroServices.Instance;
 		new GameObject("Island").AddComponent<CIGAchievementManager>();
+		new GameObject("Sample").AddComponent<SampleController>();
+		CrossSellLoader crossSell = CrossSellInstance.Get();
+		IngameCrossSellingPopup crossSellPopup = IngameCrossSellingPopup.Instance;
 		RWBuildingsManager buildings = RWBuildingsManager.Instance;
 		RWSpecialBuildingsManager specialBuildings = RWSpecialBuildingsManager.Instance;
 		RWStatueState statues = RWStatueState.Instance;
@@ -44,7 +47,9 @@ public class RomanWars : SingletonMonobehaviour<RomanWars>
 		city.AddComponent<RWBuilder>();
 
 		GameObject ads = new GameObject("AdManager");
-		ads.AddComponent<AdManager>().serializing = ads.AddComponent<Serializing>();
+		AdManager adManager = ads.AddComponent<AdManager>();
+		adManager.serializing = ads.AddComponent<Serializing>();
+		adManager.adColonyWeight = adManager.vungleWeight = 1;
 
 		RWBattleServerManager battleServer = RWBattleServerManager.Instance;
 		InterfaceManager interfaces = InterfaceManager.Instance;

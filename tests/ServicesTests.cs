@@ -1,4 +1,7 @@
+using System;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using Engine;
 using IXBERO.Storage;
 using LanvoRix;
@@ -32,8 +35,12 @@ public class ServicesTests : GameTest
 		Assert.DoesNotContain("Log: [Etcetera] cancelNotification #" + (id + 1), Logs);
 		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.RemoveSpinner()"));
 		Assert.Contains("Log: [Etcetera] showWebView http://faq.example/", Logs);
-		Assert.Equal("4.99", device.FormatCurrency(4.99m, "EUR")); // the device has no symbol for it
-		Assert.Equal(new[] { "en-US" }, device.GetPreferredLanguages());
+		Assert.Equal("€4.99", device.FormatCurrency(4.99m, "EUR"));
+		Assert.True(device.CanOpenWebpage("http://faq.example/"));
+		CultureInfo machine = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		Assert.Equal(new[] { "de-DE" }, device.GetPreferredLanguages());
+		CultureInfo.CurrentCulture = machine;
 
 		var editor = new NativeEditorBindings();
 		Assert.Equal("€ 4.99", editor.FormatCurrency(4.99m, "€"));
@@ -100,6 +107,11 @@ public class ServicesTests : GameTest
 		Singleton<GameInterface>.Instance.ForcePullRequest();
 		Assert.Null(webService.GetApiProperty("GiftAmount"));
 		Assert.Equal(id, webService.UserId);
+		Assert.False(webService.IsCheater);
+		GameWebServer.Instance.MarkCheater(id);
+		Singleton<GameInterface>.Instance.ForcePullRequest();
+		StartGame();
+		Assert.True(Opponent.Self().IsCheater);
 	}
 
 	[Fact]
@@ -117,7 +129,7 @@ public class ServicesTests : GameTest
 	public void AdsStartASecondAfterAwakeAndTheOfferwallGivesTheUserSettingsBack()
 	{
 		GameWebServer.Instance.SetSetting("TapjoyCurrencyIdentifier", "tj-gold");
-		RWWebService webService = RWWebService.Instance;
+		StartGame();
 		AdManager ads = AdManager.Instance;
 		string gold = TapjoyProvider.Instance.RewardCurrency;
 		FrameLoop.Step(0.5f);
@@ -138,5 +150,24 @@ public class ServicesTests : GameTest
 		GameWebServer.Instance.SetSetting("TapjoyCurrencyIdentifier", null);
 		FrameLoop.Run(5f); // the AdManager pulls five seconds after the offerwall closed
 		Assert.False(ads.IsOfferwallEnabled);
+
+		Environment.SetEnvironmentVariable("AD_VIDEO_FILL", "1");
+		GameWebServer.Instance.SetSetting("Vungle", "true");
+		RWWebService.Instance.ForcePullRequest();
+		Assert.True(DefaultVideoManager.Instance.VideoAvailable);
+		for (int i = 0; i < 3; i++)
+		{
+			DefaultVideoManager.Instance.ShowVideo();
+			FrameLoop.Step(0.1f);
+		}
+		Restart();
+		StartGame();
+		FrameLoop.Run(1.1f);
+		DefaultVideoManager.Instance.ShowVideo(); // the saved counts make it Vungle's turn
+		FrameLoop.Step(0.1f);
+		Environment.SetEnvironmentVariable("AD_VIDEO_FILL", null);
+		Assert.Equal(new[] { "AdColony", "Vungle", "AdColony", "Vungle" }, Logs.Where(l => l.EndsWith(": playing")).Select(l => l.Split(']')[0].Substring(6)));
+		Assert.Contains("Log: [Tracking] VideoWatched Vungle", Logs);
+		Assert.Contains("Log: [Achievements] WatchVideoAds: 1", Logs);
 	}
 }

@@ -149,10 +149,6 @@ public class SocialTests : GameTest
 		Assert.NotNull(Open<RedeemGiftController>());
 		Click(menu, "ButtonNewsletter");
 		Assert.NotNull(Open<SSPInboxPopupController>());
-		Click(menu, "ButtonMoreGames");
-		Assert.Equal("quanotro.coming", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
-		Assert.Equal("quanotro.ss", Notice());
-		Assert.False(IngameCrossSellingPopup.Instance == null || CrossSellInstance.Get().HasLoadedIconsAndSettingsAtleastOnce);
 		FrameLoop.Run(0.3f);
 		Click(menu, "ButtonMoreGames");
 		Assert.Equal("Other game A\nOther game B", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);

@@ -19,7 +19,7 @@ public class StartTests : GameTest
 		Assert.Same(RWInterstitialManager.Instance, ServiceLocator.Find<DefaultInterstitialManager>());
 		Assert.IsType<RWRatingRequestManager>(ServiceLocator.Find<IRatingRequestManager>());
 		Assert.NotNull(ServiceLocator.Find<ICrossSellService>());
-		foreach (string path in new[] { "/RWUserSettings", "/Scheduler", "/PopupManager", "/AudioManager", "/RWWebService", "/Island", "/AdManager" })
+		foreach (string path in new[] { "/RWUserSettings", "/Scheduler", "/PopupManager", "/AudioManager", "/RWWebService", "/Island", "/AdManager", "/Sample" })
 		{
 			Assert.NotNull(GameObject.Find(path));
 		}
@@ -54,6 +54,7 @@ public class StartTests : GameTest
 		Assert.False(RWUserSettings.Instance.MusicEnabled);
 		Assert.False(RWUserSettings.Instance.SoundEffectsEnabled);
 		Assert.False(RWUserSettings.Instance.NotificationsEnabled);
+		Assert.False(AudioManager.Instance.MusicEnabled || AudioManager.Instance.SFXEnabled);
 		Assert.Same(RWEnums.Language.German, RWUserSettings.Instance.Language);
 		Assert.Equal("German", Localization.language);
 		Assert.Equal("1.234", Formatter.Instance.Display(1234L, "N0"));

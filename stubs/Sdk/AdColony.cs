@@ -1,12 +1,10 @@
-// Stand-in for the AdColony video-ad SDK (not the real SDK): no ads are ever filled; calls are logged.
+// Stand-in for the AdColony video-ad SDK (not the real SDK): a video is filled only with env AD_VIDEO_FILL=1 (VideoAdFill); calls are logged.
 using System;
 using UnityEngine;
 
 public static class AdColony
 {
-#pragma warning disable 0067 // no video ever starts without fill
 	public static event Action OnVideoStarted;
-#pragma warning restore 0067
 	public static event Action<bool> OnVideoFinished;
 
 	public static void Configure(string appVersion, string appId, params string[] zoneIds)
@@ -16,15 +14,23 @@ public static class AdColony
 
 	public static bool IsVideoAvailable()
 	{
-		return false;
+		return VideoAdFill.Filled;
 	}
 
 	/// <summary>
-	/// With no fill nothing starts and the video ends at once as not shown.
+	/// With fill the video starts at once and finishes as shown on the next frame; without, nothing
+	/// starts and the video ends at once as not shown.
 	/// </summary>
 	public static void ShowVideoAd()
 	{
-		Debug.Log("[AdColony] ShowVideoAd: no fill");
-		OnVideoFinished?.Invoke(false);
+		if (!VideoAdFill.Filled)
+		{
+			Debug.Log("[AdColony] ShowVideoAd: no fill");
+			OnVideoFinished?.Invoke(false);
+			return;
+		}
+		Debug.Log("[AdColony] ShowVideoAd: playing");
+		OnVideoStarted?.Invoke();
+		VideoAdFill.Play("AdColony", seconds => OnVideoFinished?.Invoke(true));
 	}
 }

@@ -1,13 +1,11 @@
-// Stand-in for the Vungle video-ad SDK (not the real SDK): no ads are ever filled; calls are logged.
+// Stand-in for the Vungle video-ad SDK (not the real SDK): an advert is filled only with env AD_VIDEO_FILL=1 (VideoAdFill); calls are logged.
 using System;
 using UnityEngine;
 
 public static class Vungle
 {
-#pragma warning disable 0067 // no advert ever starts or is viewed without fill
 	public static event Action onAdStartedEvent;
 	public static event Action<double, double> onAdViewedEvent;
-#pragma warning restore 0067
 	public static event Action onAdEndedEvent;
 
 	public static void init(string androidAppId, string iosAppId)
@@ -17,15 +15,27 @@ public static class Vungle
 
 	public static bool isAdvertAvailable()
 	{
-		return false;
+		return VideoAdFill.Filled;
 	}
 
 	/// <summary>
-	/// With no fill the advert ends at once without being viewed.
+	/// With fill the advert starts at once and on the next frame is viewed to its end and ends;
+	/// without, it ends at once without being viewed.
 	/// </summary>
 	public static void displayAdvert(bool showCloseButton)
 	{
-		Debug.Log("[Vungle] displayAdvert: no fill");
-		onAdEndedEvent?.Invoke();
+		if (!VideoAdFill.Filled)
+		{
+			Debug.Log("[Vungle] displayAdvert: no fill");
+			onAdEndedEvent?.Invoke();
+			return;
+		}
+		Debug.Log("[Vungle] displayAdvert: playing");
+		onAdStartedEvent?.Invoke();
+		VideoAdFill.Play("Vungle", seconds =>
+		{
+			onAdViewedEvent?.Invoke(seconds, seconds);
+			onAdEndedEvent?.Invoke();
+		});
 	}
 }
