@@ -170,6 +170,22 @@ public class SocialTests : GameTest
 	}
 
 	[Fact]
+	public void TheServersKeepTheInstallPlayerFriendsAndMessagesAcrossARestart()
+	{
+		AnnaWithFriendAndInvites();
+		string install = Q.InstallUuid;
+		Restart();
+		StartGame();
+		FrameLoop.Run(5f);
+		Assert.Equal(install, Q.InstallUuid);
+		Assert.True(Q.IsPlayerLoggedIn);
+		Assert.Equal(new[] { "Dan" }, Q.Friends.Select(f => f.FriendName));
+		Assert.Equal(new[] { "Bob", "Cleo" }, Q.Invites.Select(f => f.FriendName));
+		Assert.Single(Q.NewsInbox);
+		Assert.DoesNotContain(Logs, l => l.Contains("404"));
+	}
+
+	[Fact]
 	public void InboxListsInvitesAndNewFriendsAnswersAndClearsThemAndReadsNews()
 	{
 		AnnaWithFriendAndInvites();

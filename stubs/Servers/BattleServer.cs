@@ -1,4 +1,4 @@
-// Stand-in for the battle server (not the real server): in memory, it logs installs of the social platform in, keeps one empire an install plus computer-run empires, matches opponents, passes attacks on as defence logs, signs scores and names the minimum build.
+// Stand-in for the battle server (not the real server): in memory and in the servers' file (ServerFile), it logs installs of the social platform in, keeps one empire an install plus computer-run empires, matches opponents, passes attacks on as defence logs, signs scores and names the minimum build.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,7 +9,7 @@ using IXBERO.Storage;
 
 public class BattleServer
 {
-	private class Empire
+	private class Empire : IStorable
 	{
 		public string Id;
 		public string Install;
@@ -20,6 +20,24 @@ public class BattleServer
 		public readonly Dictionary<string, Opponent> Removed = new Dictionary<string, Opponent>();
 		public readonly List<DefenseLog> Incoming = new List<DefenseLog>();
 		public readonly HashSet<string> Orders = new HashSet<string>();
+
+		public IDictionary<string, object> ToStorage()
+		{
+			return new Dictionary<string, object> { { "id", Id }, { "install", Install }, { "snapshot", Snapshot }, { "removed", Removed }, { "incoming", Incoming }, { "orders", Orders.ToList() } };
+		}
+
+		public void FromStorage(IDictionary<string, object> dict)
+		{
+			Id = (string)dict["id"];
+			Install = (string)dict["install"];
+			Snapshot = (Opponent)dict["snapshot"];
+			foreach (KeyValuePair<string, Opponent> removed in (Dictionary<string, Opponent>)dict["removed"])
+			{
+				Removed[removed.Key] = removed.Value;
+			}
+			Incoming.AddRange((List<DefenseLog>)dict["incoming"]);
+			Orders.UnionWith((List<string>)dict["orders"]);
+		}
 	}
 
 	public const int OpponentsPerSync = 6;
@@ -27,10 +45,19 @@ public class BattleServer
 	private static readonly string[] Names = { "Carthage", "Gaul", "Dacia", "Parthia", "Britannia", "Germania" };
 
 	/// <summary>
-	/// The server the game talks to; env BATTLE_SERVER_EMPIRES=n starts it with n computer-run
-	/// empires (levels 1 to n).
+	/// The server the game talks to, as the servers' file holds it; when the file holds none, env
+	/// BATTLE_SERVER_EMPIRES=n starts it with n computer-run empires (levels 1 to n).
 	/// </summary>
-	public static BattleServer Instance { get; private set; } = Seeded(Environment.GetEnvironmentVariable("BATTLE_SERVER_EMPIRES"));
+	public static BattleServer Instance { get; private set; } = Load();
+
+	static BattleServer()
+	{
+		UnityEngine.Application.quitting += () =>
+		{
+			Instance.Save();
+			Instance = Load();
+		};
+	}
 
 	/// <summary>
 	/// Replaces the server with an empty one, as a fresh deployment.
@@ -38,19 +65,37 @@ public class BattleServer
 	public static void Reset()
 	{
 		Instance = new BattleServer();
+		Instance.Save();
 	}
 
 	public int MinimumBuild = 90;
 	public int CurrentBuild = 97;
-	private readonly Dictionary<string, Empire> empires = new Dictionary<string, Empire>();
+	private Dictionary<string, Empire> empires = new Dictionary<string, Empire>();
 	private readonly Dictionary<string, KeyValuePair<string, DateTime>> tokens = new Dictionary<string, KeyValuePair<string, DateTime>>();
-	private readonly string secret = Guid.NewGuid().ToString("N");
+	private string secret = Guid.NewGuid().ToString("N");
 
-	private static BattleServer Seeded(string count)
+	private void Save()
 	{
+		ServerFile.Save("battle", new Dictionary<string, object> { { "empires", empires }, { "secret", secret },
+			{ "tokens", tokens.ToDictionary(t => t.Key, t => new List<object> { t.Value.Key, t.Value.Value }) } });
+	}
+
+	private static BattleServer Load()
+	{
+		Dictionary<string, object> state = ServerFile.Load("battle");
 		var server = new BattleServer();
+		if (state != null)
+		{
+			server.empires = (Dictionary<string, Empire>)state["empires"];
+			server.secret = (string)state["secret"];
+			foreach (KeyValuePair<string, List<object>> token in (Dictionary<string, List<object>>)state["tokens"])
+			{
+				server.tokens[token.Key] = new KeyValuePair<string, DateTime>((string)token.Value[0], (DateTime)token.Value[1]);
+			}
+			return server;
+		}
 		int n;
-		int.TryParse(count, out n);
+		int.TryParse(Environment.GetEnvironmentVariable("BATTLE_SERVER_EMPIRES"), out n);
 		for (int i = 1; i <= n; i++)
 		{
 			server.AddEmpire(Names[(i - 1) % Names.Length], i, new RWArmy(RWEnums.UnitType.Archer, 2 * i, RWEnums.UnitType.Swordsman, i));

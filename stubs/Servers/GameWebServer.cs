@@ -1,4 +1,4 @@
-// Stand-in for the game's web service (not the real server): in memory, it keeps the server settings and issues each new install a user id and key on first contact.
+// Stand-in for the game's web service (not the real server): in memory and in the servers' file (ServerFile), it keeps the server settings and issues each new install a user id and key on first contact.
 using System;
 using System.Collections.Generic;
 
@@ -17,9 +17,18 @@ public class GameWebServer
 	private const string KeyCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 
 	/// <summary>
-	/// The server the game talks to.
+	/// The server the game talks to, as the servers' file holds it.
 	/// </summary>
-	public static GameWebServer Instance { get; private set; } = new GameWebServer();
+	public static GameWebServer Instance { get; private set; } = Load();
+
+	static GameWebServer()
+	{
+		UnityEngine.Application.quitting += () =>
+		{
+			Instance.Save();
+			Instance = Load();
+		};
+	}
 
 	/// <summary>
 	/// Replaces the server with an empty one, as a fresh deployment.
@@ -27,10 +36,28 @@ public class GameWebServer
 	public static void Reset()
 	{
 		Instance = new GameWebServer();
+		Instance.Save();
 	}
 
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
-	private readonly Dictionary<string, long> users = new Dictionary<string, long>();
+	private static GameWebServer Load()
+	{
+		var server = new GameWebServer();
+		Dictionary<string, object> state = ServerFile.Load("web");
+		if (state != null)
+		{
+			server.settings = (Dictionary<string, string>)state["settings"];
+			server.users = (Dictionary<string, long>)state["users"];
+		}
+		return server;
+	}
+
+	private void Save()
+	{
+		ServerFile.Save("web", new Dictionary<string, object> { { "settings", settings }, { "users", users } });
+	}
+
+	private Dictionary<string, string> settings = new Dictionary<string, string>();
+	private Dictionary<string, long> users = new Dictionary<string, long>();
 	private readonly Random random = new Random();
 
 	/// <summary>

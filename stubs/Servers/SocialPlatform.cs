@@ -1,4 +1,4 @@
-// Stand-in for the social platform's servers (not the real service): one in-memory platform shared by every install in the process, with installs and their tokens, player names, friends, messages, leaderboards and the cross-sell catalogue; its clients answer at once.
+// Stand-in for the social platform's servers (not the real service): one platform shared by every install in the process, in memory and in the servers' file (ServerFile), with installs and their tokens, player names, friends, messages, leaderboards and the cross-sell catalogue; its clients answer at once.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -111,13 +111,25 @@ public static class SocialPlatform
 
 	static SocialPlatform()
 	{
-		Reset();
+		Clear();
+		Load();
+		UnityEngine.Application.quitting += () =>
+		{
+			Save();
+			Load();
+		};
 	}
 
 	/// <summary>
 	/// Empties the platform, as a fresh deployment, and brings it online.
 	/// </summary>
 	public static void Reset()
+	{
+		Clear();
+		Save();
+	}
+
+	private static void Clear()
 	{
 		Online = true;
 		installs = new Dictionary<string, string>();
@@ -131,6 +143,63 @@ public static class SocialPlatform
 			new CrossSellItem("other-game-a", "Other game A", "other.game.a"),
 			new CrossSellItem("other-game-b", "Other game B", "other.game.b")
 		};
+	}
+
+	/// <summary>
+	/// Writes the platform into the servers' file: accounts, grants, messages and scores as rows of
+	/// values, players by uuid.
+	/// </summary>
+	private static void Save()
+	{
+		ServerFile.Save("social", new Dictionary<string, object>
+		{
+			{ "installs", installs },
+			{ "accounts", accounts.Select(a => new List<object> { a.Uuid, a.Name, a.Password, Uuids(a.Invites), Uuids(a.Friends), Uuids(a.Blocked), a.Games }).ToList() },
+			{ "grants", grants.ToDictionary(g => g.Key, g => new List<object> { g.Value.Install, g.Value.Player == null ? null : g.Value.Player.Uuid, g.Value.Expires }) },
+			{ "posts", posts.Select(p => new List<object> { p.MessageUuid, p.FromInstallUuid, p.FromAccountUuid, p.Version, p.Data, p.MessageType, p.CreatedAt, p.To.Uuid, p.Read }).ToList() },
+			{ "boards", boards.ToDictionary(b => b.Key, b => b.Value.Select(s => new List<object> { s.Country, s.Entry.Sagid, s.Entry.Username, s.Entry.PrimaryScore,
+				s.Entry.SecondaryScore, s.Entry.TertiaryScore, s.Entry.QuaternaryScore, s.Entry.Votes }).ToList()) }
+		});
+	}
+
+	/// <summary>
+	/// Takes the platform back from the servers' file, when it holds one.
+	/// </summary>
+	private static void Load()
+	{
+		Dictionary<string, object> state = ServerFile.Load("social");
+		if (state == null)
+		{
+			return;
+		}
+		installs = (Dictionary<string, string>)state["installs"];
+		var rows = (List<List<object>>)state["accounts"];
+		accounts = rows.Select(r => new Account { Uuid = (string)r[0], Name = (string)r[1], Password = (string)r[2] }).ToList();
+		for (int i = 0; i < rows.Count; i++)
+		{
+			accounts[i].Invites.AddRange(((List<string>)rows[i][3]).Select(ByUuid));
+			accounts[i].Friends.AddRange(((List<string>)rows[i][4]).Select(ByUuid));
+			accounts[i].Blocked.AddRange(((List<string>)rows[i][5]).Select(ByUuid));
+			foreach (KeyValuePair<string, IDictionary<string, object>> game in (Dictionary<string, IDictionary<string, object>>)rows[i][6])
+			{
+				accounts[i].Games[game.Key] = game.Value;
+			}
+		}
+		grants = ((Dictionary<string, List<object>>)state["grants"]).ToDictionary(g => g.Key, g => new Grant { Install = (string)g.Value[0], Player = ByUuid((string)g.Value[1]), Expires = (DateTime)g.Value[2] });
+		posts = ((List<List<object>>)state["posts"]).Select(p => new Post { MessageUuid = (string)p[0], FromInstallUuid = (string)p[1], FromAccountUuid = (string)p[2], Version = (int)p[3],
+			Data = (IDictionary<string, object>)p[4], MessageType = (string)p[5], CreatedAt = (DateTime)p[6], To = ByUuid((string)p[7]), Read = (bool)p[8] }).ToList();
+		boards = ((Dictionary<string, List<List<object>>>)state["boards"]).ToDictionary(b => b.Key, b => b.Value.Select(s => new Score { Country = (string)s[0],
+			Entry = new LeaderboardEntry((string)s[1], (string)s[2], (int)s[3], (int)s[4], (int)s[5], (int)s[6], (int)s[7]) }).ToList());
+	}
+
+	private static List<string> Uuids(List<Account> players)
+	{
+		return players.Select(a => a.Uuid).ToList();
+	}
+
+	private static Account ByUuid(string uuid)
+	{
+		return accounts.Find(a => a.Uuid == uuid);
 	}
 
 	/// <summary>

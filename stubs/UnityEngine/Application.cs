@@ -19,6 +19,14 @@ namespace UnityEngine
 			}
 		}
 
+		// Raised when the game quits, after OnApplicationQuit.
+		public static event Action quitting;
+
+		internal static void RaiseQuitting()
+		{
+			if (quitting != null) quitting();
+		}
+
 		public static void OpenURL(string url)
 		{
 			Debug.Log("[Application] OpenURL " + url);

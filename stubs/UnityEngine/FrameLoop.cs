@@ -75,7 +75,8 @@ namespace UnityEngine
 			}
 		}
 
-		// OnApplicationPause(true), then OnApplicationQuit, to every active and enabled MonoBehaviour.
+		// OnApplicationPause(true), then OnApplicationQuit, to every active and enabled MonoBehaviour;
+		// then Application.quitting.
 		public static void Quit()
 		{
 			foreach (MonoBehaviour b in Scene.behaviours.ToArray())
@@ -86,6 +87,7 @@ namespace UnityEngine
 			{
 				if (b.isActiveAndEnabled) Messages.Send(b, "OnApplicationQuit");
 			}
+			Application.RaiseQuitting();
 		}
 
 		// Destroys every scene object at once (OnDisable, OnDestroy), drops all coroutines and

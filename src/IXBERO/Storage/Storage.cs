@@ -132,7 +132,7 @@ namespace IXBERO.Storage
 
         private enum Tag : byte { Null, Bool, Int, Long, Float, Double, String, Date, Enum, Storable, Dictionary, List }
 
-        private static void Write(BinaryWriter writer, object value)
+        internal static void Write(BinaryWriter writer, object value)
         {
             if (value == null) { writer.Write((byte)Tag.Null); }
             else if (value is bool) { writer.Write((byte)Tag.Bool); writer.Write((bool)value); }
@@ -178,7 +178,7 @@ namespace IXBERO.Storage
             }
         }
 
-        private static object Read(BinaryReader reader)
+        internal static object Read(BinaryReader reader)
         {
             switch ((Tag)reader.ReadByte())
             {
