@@ -1,6 +1,7 @@
-// Stand-in for the game's web service (not the real server): in memory, it keeps the server settings, issues each new install a user id and key on first contact and tells each user whether it is marked a cheater.
+// Stand-in for the game's web service (not the real server): in memory and in the servers' file (ServerFile), it keeps the server settings, issues each new install a user id and key on first contact and tells each user whether it is marked a cheater.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 public class GameWebServer
 {
@@ -18,10 +19,20 @@ public class GameWebServer
 	private const string KeyCharacters = "ABCDEFGHJKLMNPQRSTUVWXYZ23456789";
 
 	/// <summary>
-	/// The server the game talks to; env GAME_WEB_SERVER_SETTINGS="key=value;..." gives its initial
-	/// settings and GAME_WEB_SERVER_CHEATERS="1,2" the user ids it marks as cheaters.
+	/// The server the game talks to, as the servers' file holds it; when the file holds none, env
+	/// GAME_WEB_SERVER_SETTINGS="key=value;..." gives its initial settings and
+	/// GAME_WEB_SERVER_CHEATERS="1,2" the user ids it marks as cheaters.
 	/// </summary>
-	public static GameWebServer Instance { get; private set; } = Seeded(Environment.GetEnvironmentVariable("GAME_WEB_SERVER_SETTINGS"), Environment.GetEnvironmentVariable("GAME_WEB_SERVER_CHEATERS"));
+	public static GameWebServer Instance { get; private set; } = Load();
+
+	static GameWebServer()
+	{
+		UnityEngine.Application.quitting += () =>
+		{
+			Instance.Save();
+			Instance = Load();
+		};
+	}
 
 	/// <summary>
 	/// Replaces the server with an empty one, as a fresh deployment.
@@ -29,27 +40,41 @@ public class GameWebServer
 	public static void Reset()
 	{
 		Instance = new GameWebServer();
+		Instance.Save();
 	}
 
-	private readonly Dictionary<string, string> settings = new Dictionary<string, string>();
-	private readonly Dictionary<string, long> users = new Dictionary<string, long>();
-	private readonly HashSet<long> cheaters = new HashSet<long>();
-	private readonly Random random = new Random();
-
-	private static GameWebServer Seeded(string settings, string cheaters)
+	private static GameWebServer Load()
 	{
 		var server = new GameWebServer();
-		foreach (string setting in (settings ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
+		Dictionary<string, object> state = ServerFile.Load("web");
+		if (state != null)
+		{
+			server.settings = (Dictionary<string, string>)state["settings"];
+			server.users = (Dictionary<string, long>)state["users"];
+			server.cheaters.UnionWith((List<long>)state["cheaters"]);
+			return server;
+		}
+		foreach (string setting in (Environment.GetEnvironmentVariable("GAME_WEB_SERVER_SETTINGS") ?? "").Split(';', StringSplitOptions.RemoveEmptyEntries))
 		{
 			string[] pair = setting.Split('=', 2);
 			server.SetSetting(pair[0].Trim(), pair.Length > 1 ? pair[1].Trim() : "");
 		}
-		foreach (string id in (cheaters ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
+		foreach (string id in (Environment.GetEnvironmentVariable("GAME_WEB_SERVER_CHEATERS") ?? "").Split(',', StringSplitOptions.RemoveEmptyEntries))
 		{
 			server.MarkCheater(long.Parse(id));
 		}
 		return server;
 	}
+
+	private void Save()
+	{
+		ServerFile.Save("web", new Dictionary<string, object> { { "settings", settings }, { "users", users }, { "cheaters", cheaters.ToList() } });
+	}
+
+	private Dictionary<string, string> settings = new Dictionary<string, string>();
+	private Dictionary<string, long> users = new Dictionary<string, long>();
+	private readonly HashSet<long> cheaters = new HashSet<long>();
+	private readonly Random random = new Random();
 
 	/// <summary>
 	/// While false the server cannot be reached and pulls get no reply.
