@@ -1,9 +1,9 @@
 using System;
-using System.Linq;
 using IXBERO.Core;
+using UnityEngine;
 
 /// <summary>
-/// Lists the unit types the military building trains, one a line.
+/// Shows a button for each unit type the military building trains; a click opens the unit's popup.
 /// </summary>
 public class BarracksController : PopupController
 {
@@ -17,7 +17,22 @@ public class BarracksController : PopupController
 	protected override void OnPopupOpening(Popup p)
 	{
 		RWMilitaryState military = SingletonMonobehaviour<RWMilitaryState>.Instance;
-		((BarracksView)bar).unitsLabel.text = string.Join("\n", Enum.GetValues(typeof(RWEnums.UnitType)).Cast<RWEnums.UnitType>()
-			.Select(military.GetUnit).Where(u => u.Props.RequisiteBuilding == building).Select(u => u.LocalName));
+		foreach (RWEnums.UnitType type in Enum.GetValues(typeof(RWEnums.UnitType)))
+		{
+			RWMilitaryUnit unit = military.GetUnit(type);
+			Transform button = transform.Find(type.ToString());
+			button.Find("label").GetComponent<UILabel>().text = unit.LocalName;
+			button.gameObject.SetActive(unit.Props.RequisiteBuilding == building);
+		}
+	}
+
+	/// <summary>
+	/// Opens the popup of the clicked button's unit at its info pane.
+	/// </summary>
+	public void OpenUnit()
+	{
+		Popup popup = SingletonMonobehaviour<PopupManager>.Instance.CreatePopup<UnitView>();
+		popup.GetControllerAs<UnitController>().Init(Enum.Parse<RWEnums.UnitType>(UIButton.current.name));
+		popup.Show();
 	}
 }

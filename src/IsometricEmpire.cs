@@ -35,6 +35,10 @@ public class IsometricEmpire : MonoBehaviour
 			GameObject prefab = RWBuilder.Instance.GetPrefab((string)values["prefab"]);
 			grid.Place(builder.CreateTile(prefab, saved.Key), new GridIndex((int)values["u"], (int)values["v"]));
 		}
+		foreach (Serializing tile in GetComponentsInChildren<Serializing>())
+		{
+			tile.Reload();
+		}
 		GameState state = GameState.Instance;
 		if (!state.GetValue(FoundedKey, false))
 		{

@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// The opponent on a world map slot, saved with the slot. While the slot is unclaimed and holds no
-/// opponent, it takes a new one from the battle manager's cached opponents.
+/// opponent (or only an expired one), it takes a new one from the battle manager's cached opponents.
 /// </summary>
 [RequireComponent(typeof(WorldMapItem))]
 public class OpponentContainer : MonoBehaviour
@@ -45,7 +45,19 @@ public class OpponentContainer : MonoBehaviour
 		SetOpponent(next == null ? null : next.UID);
 	}
 
+	/// <summary>
+	/// A slot whose opponent expired lets it go here, before any slot draws in LateUpdate, so an
+	/// opponent drawn back from the cache never stands on two slots.
+	/// </summary>
 	private void Update()
+	{
+		if (OpponentUID != null && !HasOpponent)
+		{
+			SetOpponent(null);
+		}
+	}
+
+	private void LateUpdate()
 	{
 		RWBattleManager battles = RWBattleManager.Instance;
 		if (GetComponent<WorldMapItem>().itemType == WorldMapItem.ItemType.Opponent && !HasOpponent && battles.CachedOpponentsLeft)

@@ -5,7 +5,7 @@ using IXBERO.Core;
 
 /// <summary>
 /// The player's empire: balance, army, research levels, defences, shield, credentials, level and
-/// housing. A new game starts with the data file's "newGame" balance and every unit at level 1.
+/// housing. A new game starts with the data file's "newGame" balance and army, and every unit at level 1.
 /// </summary>
 public class RWGameState : GameState
 {
@@ -22,6 +22,10 @@ public class RWGameState : GameState
 	{
 		var balance = SingletonMonobehaviour<PropertiesManager>.Instance.GetProperty("newGame.balance", new Dictionary<string, long>());
 		SetValue(BalanceKey, new Currencies(balance));
+		foreach (KeyValuePair<string, long> unit in SingletonMonobehaviour<PropertiesManager>.Instance.GetProperty("newGame.army", new Dictionary<string, long>()))
+		{
+			Army += new RWArmy(Enum.Parse<RWEnums.UnitType>(unit.Key, true), unit.Value);
+		}
 		RWArmy levels = RWArmy.Zero;
 		foreach (RWEnums.UnitType type in Enum.GetValues(typeof(RWEnums.UnitType)))
 		{

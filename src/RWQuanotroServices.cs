@@ -29,7 +29,7 @@ public class RWQuanotroServices : SingletonMonobehaviour<RWQuanotroServices>
 	/// Passed to every controller that talks to the server, so all of them must use the same value.
 	/// </summary>
 	private const string quanotroGameId = "YOUR_QUANOTRO_GAME_ID";
-	private const string leaderboardName = "boards1423";
+	public const string leaderboardName = "boards1423";
 	private const int leaderboardTopSize = 50;
 	/// <summary>
 	/// The leaderboard is refreshed once an hour (3600 s). The same value is also handed to the

@@ -20,13 +20,12 @@ public class ScoutController : PopupController
 	}
 
 	/// <summary>
-	/// Goes on to choosing the units that attack.
+	/// Goes on to choosing the units that attack, opened over the scout.
 	/// </summary>
 	public void Attack()
 	{
 		Popup popup = PopupManager.Instance.CreatePopup<SelectUnitsView>();
 		popup.GetControllerAs<SelectUnitsController>().Init(_opponent);
-		Close();
 		popup.Show();
 	}
 }

@@ -73,13 +73,14 @@ public class SelectUnitsController : PopupController
 	}
 
 	/// <summary>
-	/// Sends the chosen units at the opponent.
+	/// Sends the chosen units at the opponent and closes the scout under this popup too.
 	/// </summary>
 	public void LaunchAttack()
 	{
 		if (!chosenUnits.IsEmpty())
 		{
 			RWBattleManager.Instance.SendArmy(Opponent, chosenUnits);
+			PopupManager.Instance.FindOpenPopup<ScoutController>()?.Close();
 			Close();
 		}
 	}

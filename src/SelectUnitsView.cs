@@ -26,6 +26,7 @@ public class SelectUnitsView : PopupView
 		UnitSlider template = view.sliderTemplate = AddChild<UnitSlider>(root, "sliderTemplate");
 		template.view = view;
 		AddFieldChildren(template.gameObject, template);
+		template.slider.value = 0f;
 		template.slider.onChange.Add(new EventDelegate(template, "SliderChanged"));
 		template.gameObject.SetActive(false);
 		AddFieldChildren(root, view);

@@ -50,6 +50,7 @@ public class Serializing : MonoBehaviour
 	/// </summary>
 	public void Reload()
 	{
+		serialized = true;
 		object values;
 		if (Saved.TryGetValue(Key, out values))
 		{
@@ -59,7 +60,7 @@ public class Serializing : MonoBehaviour
 	}
 
 	/// <summary>
-	/// An object that already saved in this run has nothing to restore: the saved state is its own.
+	/// An object that already saved or was restored in this run has nothing to restore: the saved state is its own.
 	/// </summary>
 	private void Start()
 	{

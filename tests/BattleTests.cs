@@ -177,14 +177,14 @@ public class BattleTests : GameTest
 		try
 		{
 			Assert.True(claim.OptionPossible());
-			LeaderboardOverride.AddLeaderboardOverride(gaul, "Gaul", 3, 20, 1, 0);
 			claim.OnClick(null);
 		}
 		finally
 		{
 			Environment.SetEnvironmentVariable("UNITY_DEBUG_BUILD", null);
 		}
-		Assert.Equal(2, LeaderboardOverride.GetLeaderboardOverrides(false).Single().PrimaryScore);
+		PopupManager.Instance.CreatePopup<LeaderboardView>().Show();
+		Assert.Equal("1. Gaul 0", GameObject.Find("/PopupManager/LeaderboardView(Clone)/grid/Gaul").GetComponent<UILabel>().text);
 		RWQuanotroServices.Instance.CreateQuanoTroPlayer("Marcus", "secret1");
 		Assert.Equal(new[] { RWQuanotroServices.Instance.InstallUuid, gaul }, LeaderboardOverride.GetLeaderboardOverrides(true).Select(e => e.Sagid));
 		Assert.Equal(1, Map.EmpireSize);
@@ -232,9 +232,9 @@ public class BattleTests : GameTest
 		Assert.Equal("unit.reason.unlock_level", ((GenericPopupView)Open<GenericPopupController>().bar).title.text);
 		Assert.True(Coins == 500 - 100 - 2 * 15 - 10 && State.ArmyTraining.UnitCount == 3);
 		FrameLoop.Run(24.05f);
-		Assert.Equal(new long[] { 2, 0 }, new[] { State.Army.GetValue(UnitType.Axeman), State.Army.GetValue(UnitType.Archer) });
+		Assert.Equal(new long[] { 7, 0 }, new[] { State.Army.GetValue(UnitType.Axeman), State.Army.GetValue(UnitType.Archer) });
 		FrameLoop.Run(10);
-		Assert.Equal(new long[] { 3, 0, 3 }, new[] { State.Army.UnitCount, State.ArmyTraining.UnitCount, Stats.AllUnitsEverTrainedCount });
+		Assert.Equal(new long[] { 8, 0, 3 }, new[] { State.Army.UnitCount, State.ArmyTraining.UnitCount, Stats.AllUnitsEverTrainedCount });
 	}
 
 	[Fact]
@@ -268,7 +268,7 @@ public class BattleTests : GameTest
 		long coins = Coins;
 		foreach (long divisor in new[] { 100, 200, 300 })
 		{
-			Battles.CreateFakeDefenseLog(Army(UnitType.Axeman, 2), Army(UnitType.Axeman, 14));
+			Battles.CreateFakeDefenseLog(Army(UnitType.Axeman, 2), Army(UnitType.Axeman, 16));
 			FrameLoop.Run(2);
 			coins -= coins * 20 / divisor;
 			Assert.Equal(coins, Coins);
@@ -312,6 +312,38 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
+	public void ASlotWhoseOpponentExpiredLetsItGoBeforeAnySlotDraws()
+	{
+		Server.AddEmpire("Gaul", 1, Army(UnitType.Archer, 2));
+		Server.AddEmpire("Dacia", 1, Army(UnitType.Archer, 2));
+		Play();
+		OpponentContainer[] slots = Map.worldGrid.Items.Select(i => i.GetComponent<OpponentContainer>()).Where(c => c != null).ToArray();
+		Opponent first = slots[0].CurrentOpponent, second = slots[1].CurrentOpponent;
+		GameWebServer.Instance.SetSetting("scouting.opponentStayTime", "0");
+		RWWebService.Instance.ForcePullRequest();
+		Battles.CleanUpExpiredOpponents();
+		GameWebServer.Instance.SetSetting("scouting.opponentStayTime", "600");
+		RWWebService.Instance.ForcePullRequest();
+		Battles.ReleaseOpponent(first);
+		FrameLoop.Step(0);
+		Assert.Equal(new[] { second.UID, null, null, null }, slots.Select(s => s.OpponentUID));
+	}
+
+	[Fact]
+	public void AStartWithAnArrivedOrderFightsItAndKeepsChecking()
+	{
+		Play();
+		Battles.SendArmy(Fake(), Army(UnitType.Axeman, 1));
+		Battles.Orders[FakeOpponent.fake_UID].SpeedUpMarching = true;
+		Restart();
+		StartGame();
+		Assert.Single(Battles.PlayerBattleLogs);
+		Battles.CreateFakeDefenseLog(Army(UnitType.Archer, 1), Army(UnitType.Archer, 4));
+		FrameLoop.Run(2);
+		Assert.Equal(1, Stats.GetValue("DefenseLogsProcessed", 0L));
+	}
+
+	[Fact]
 	public void ArmiesMarchForTheSumOfTheirUnitsSpeedsAndResumeAfterARestart()
 	{
 		Play();
@@ -348,7 +380,7 @@ public class BattleTests : GameTest
 		SyncLogs();
 		Assert.Empty(unsynched);
 		Assert.Equal(new[] { 98, 97 }, outOfDate);
-		var entry = social.GetGlobalTop().Records.Single();
+		var entry = social.GetGlobalTop().Records.Single(e => e.Username == "Marcus");
 		Assert.Equal(new object[] { social.InstallUuid, "Marcus", 1, 10, 1 }, new object[] { entry.Sagid, entry.Username, entry.PrimaryScore, entry.SecondaryScore, entry.TertiaryScore });
 		Assert.Equal(1, Stats.GetValue("DefenseLogsReceived", 0L));
 	}

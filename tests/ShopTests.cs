@@ -249,7 +249,12 @@ public class ShopTests : GameTest, IDisposable
 		Click(view.fixitButton);
 		Assert.Equal("shop.Army.info", PageView.shopTitle.text);
 		Page.Close();
-		Build("barracks");
+		RWCreateBuildingPopup.CreatePopup(Build("barracks").buildingType, false);
+		Transform barracks = Popups.FindOpenPopup<BarracksController>().transform;
+		Click(barracks.Find("Swordsman"));
+		unit = Popups.FindOpenPopup<UnitController>();
+		Assert.Equal(("swordsman", true, false), (unit.unitview.unitNameLabel.text, unit.unitview.infoPane.activeSelf, barracks.Find("Cavalry").gameObject.activeSelf));
+		Popups.CloseAllPopups();
 		RWBuilding factory = Build("armor_factory");
 		Assert.True(factory.StartUpgrade());
 		factory.FinishUpgrade();

@@ -83,13 +83,12 @@ public class TutorialTests : GameTest
 	}
 
 	/// <summary>
-	/// A new game at the battle step, with five axemen at home.
+	/// A new game at the battle step, with the new game's five axemen at home.
 	/// </summary>
 	void StartAtTheBattle()
 	{
 		StartGame();
 		FrameLoop.Run(7);
-		State.Army = new RWArmy(RWEnums.UnitType.Axeman, 5);
 		Build("barracks");
 		FrameLoop.Step(0);
 	}
@@ -106,7 +105,7 @@ public class TutorialTests : GameTest
 		practice.GetComponent<UnemiScoutOpponent>().OnClick(null);
 		Assert.Equal(("tutorial.pityful_defense", "attackEnemyButton"), (Said, Arrow));
 		PopupManager.Instance.FindOpenPopup<ScoutController>().Attack();
-		Assert.Equal(("tutorial.select_axemen", "selectAxemenButton"), (Said, Arrow));
+		Assert.Equal(("tutorial.select_axemen", "selectAxemenButton", true), (Said, Arrow, PopupManager.Instance.FindOpenPopup<ScoutController>() != null));
 		SelectUnitsController select = PopupManager.Instance.FindOpenPopup<SelectUnitsController>();
 		UnitSlider axemen = select.GetComponentsInChildren<UnitSlider>().Single(s => s.unitType == RWEnums.UnitType.Axeman);
 		axemen.NewValue(2);
@@ -114,7 +113,7 @@ public class TutorialTests : GameTest
 		axemen.NewValue(1);
 		FrameLoop.Run(8);
 		Assert.Equal(("tutorial.select_axemen", "selectAxemenButton"), (Said, Arrow));
-		axemen.NewValue(2);
+		axemen.slider.value = 1f;
 		FrameLoop.Run(7);
 		Assert.Equal(("tutorial.explain_defense_strength", "defenseStrength"), (Said, Arrow));
 		Click("/UIRoot/HUD/overlay");
@@ -125,6 +124,7 @@ public class TutorialTests : GameTest
 		select.LaunchAttack();
 		FrameLoop.Step(0);
 		Assert.IsType<ArmyUpspeedTutorialState>(Manager.CurrentState);
+		Assert.False(PopupManager.Instance.ShowingPopups);
 	}
 
 	[Fact]

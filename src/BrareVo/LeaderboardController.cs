@@ -9,8 +9,9 @@ using UnityEngine;
 namespace BrareVo
 {
 	/// <summary>
-	/// The leaderboard popup: the global or country top, or the player and their friends ranked
-	/// among themselves (those not on the board last), each friend's row showing their other games.
+	/// The leaderboard popup: the global or country top (with the stored overrides' scores), or the
+	/// player and their friends ranked among themselves (those not on the board last), each friend's
+	/// row showing their other games.
 	/// In namespace BrareVo so that QuanoTroMenuController binds to it, not to the cloud one.
 	/// </summary>
 	public class LeaderboardController : PopupController
@@ -52,7 +53,8 @@ namespace BrareVo
 			view.grid.transform.DetachChildren();
 
 			Leaderboard board = tab == LeaderboardTab.CountryRankings ? quanotro.GetCountryTop() : quanotro.GetGlobalTop();
-			List<LeaderboardEntry> entries = board.Records.ToList();
+			List<LeaderboardEntry> overrides = LeaderboardOverride.GetLeaderboardOverrides(false);
+			List<LeaderboardEntry> entries = board.Records.Select(e => overrides.FirstOrDefault(o => o.Sagid == e.Sagid) ?? e).OrderByDescending(e => e.PrimaryScore).ToList();
 			int firstRank = board.FirstRank;
 			List<string> unranked = new List<string>();
 			if (tab == LeaderboardTab.FriendRankings)

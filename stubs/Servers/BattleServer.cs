@@ -1,4 +1,4 @@
-// Stand-in for the battle server (not the real server): in memory, it logs installs of the social platform in, keeps one empire an install plus computer-run empires, matches opponents, passes attacks on as defence logs, signs scores and names the minimum build.
+// Stand-in for the battle server (not the real server): in memory, it logs installs of the social platform in, keeps one empire an install plus computer-run empires (players of the social platform on its leaderboard), matches opponents, passes attacks on as defence logs, signs scores and names the minimum build.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,8 +59,9 @@ public class BattleServer
 	}
 
 	/// <summary>
-	/// Adds a computer-run empire with the army at home; it strikes back at whoever attacks it.
-	/// Returns its id.
+	/// Adds a computer-run empire with the army at home; it strikes back at whoever attacks it. It
+	/// is a player of the social platform under its id, scoring its capital and level on the game's
+	/// board. Returns its id.
 	/// </summary>
 	public string AddEmpire(string name, int level, RWArmy army, bool cheater = false)
 	{
@@ -69,6 +70,7 @@ public class BattleServer
 		army.ForAll((type, n) => defense += new RWArmy(type, Unit(type).DefenseValue(1) * n));
 		empires[id] = new Empire { Id = id, Snapshot = new Opponent(id, name, level, new Currencies("Coins", 200 * level) + new Currencies("Wood", 100 * level),
 			level, army, defense, defense, RWDefense.Zero, RWDefense.Zero, RWStatuesDefense.Zero, DateTime.UtcNow, cheater) };
+		SocialPlatform.AddPlayer(id, name, RWQuanotroServices.leaderboardName, new IXBERO.Cloud.LeaderboardEntry(id, name, 1, 0, level, 0, 0), cheater);
 		return id;
 	}
 

@@ -112,6 +112,9 @@ public static class SocialPlatform
 	static SocialPlatform()
 	{
 		Reset();
+		// The battle server runs beside the platform from its start, so its computer-run empires
+		// are players here before any install asks for a leaderboard.
+		System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(typeof(BattleServer).TypeHandle);
 	}
 
 	/// <summary>
@@ -200,6 +203,20 @@ public static class SocialPlatform
 		uuid = Guid.NewGuid().ToString();
 		installs[uuid] = secret = Guid.NewGuid().ToString("N");
 		return null;
+	}
+
+	/// <summary>
+	/// A player another service runs (a battle server's computer-run empire): an install and an
+	/// account under its id, and its entry on the board (of no country) unless it cheats.
+	/// </summary>
+	public static void AddPlayer(string id, string name, string board, LeaderboardEntry entry, bool cheater)
+	{
+		installs[id] = Guid.NewGuid().ToString("N");
+		accounts.Add(new Account { Uuid = id, Name = name });
+		if (!cheater)
+		{
+			Board(board).Add(new Score { Entry = entry });
+		}
 	}
 
 	/// <summary>
