@@ -8,7 +8,8 @@ using UnityEngine;
 /// <summary>
 /// The armies on the world map ("Army1", "Army2"... on its grid): one marches out for each order the
 /// battle manager sends and, when the battle log comes, turns home with the survivors. The armies'
-/// names and targets are kept in Game storage, so they are rebuilt (and restore themselves) on start.
+/// names and targets are kept in Game storage, so they are rebuilt and restored when the manager wakes,
+/// ready for a battle that the battle manager's Start fights.
 /// </summary>
 public class MarchingArmyManager : SingletonMonobehaviour<MarchingArmyManager>
 {
@@ -33,10 +34,6 @@ public class MarchingArmyManager : SingletonMonobehaviour<MarchingArmyManager>
 	{
 		base.Awake();
 		OutGoingArmies = new Dictionary<string, MarchingArmy>();
-	}
-
-	private void Start()
-	{
 		RWBattleManager battles = RWBattleManager.Instance;
 		battles.ArmySentMarchingEvent += OnArmySent;
 		battles.NewBattleLogEvent += OnBattleLog;
@@ -44,6 +41,7 @@ public class MarchingArmyManager : SingletonMonobehaviour<MarchingArmyManager>
 		{
 			string uid = (string)army.Value;
 			MarchingArmy restored = Create(army.Key);
+			restored.serializing.Reload();
 			if (battles.Orders.ContainsKey(uid))
 			{
 				OutGoingArmies[uid] = restored;

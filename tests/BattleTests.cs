@@ -330,14 +330,17 @@ public class BattleTests : GameTest
 	}
 
 	[Fact]
-	public void AStartWithAnArrivedOrderFightsItAndKeepsChecking()
+	public void AStartWithAnArrivedOrderFightsItSendsOnlyTheSurvivorsHomeAndKeepsChecking()
 	{
 		Play();
-		Battles.SendArmy(Fake(), Army(UnitType.Axeman, 1));
+		Battles.SendArmy(Fake(), Army(UnitType.Axeman, 4));
 		Battles.Orders[FakeOpponent.fake_UID].SpeedUpMarching = true;
 		Restart();
 		StartGame();
-		Assert.Single(Battles.PlayerBattleLogs);
+		long survivors = Battles.PlayerBattleLogs.Single().SurvivingArmy.GetValue(UnitType.Axeman);
+		Assert.True(survivors > 0 && survivors < 4 && State.Army.GetValue(UnitType.Axeman) == 1);
+		FrameLoop.Run(101);
+		Assert.Equal(1 + survivors, State.Army.GetValue(UnitType.Axeman));
 		Battles.CreateFakeDefenseLog(Army(UnitType.Archer, 1), Army(UnitType.Archer, 4));
 		FrameLoop.Run(2);
 		Assert.Equal(1, Stats.GetValue("DefenseLogsProcessed", 0L));
