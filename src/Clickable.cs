@@ -27,8 +27,15 @@ public class Clickable : MonoBehaviour
 		return clickable;
 	}
 
+	/// <summary>
+	/// True while a click is handed to the listeners.
+	/// </summary>
+	public static bool Clicking { get; private set; }
+
 	private void OnClick()
 	{
+		Clicking = true;
 		OnClickEvent?.Invoke(gameObject);
+		Clicking = false;
 	}
 }

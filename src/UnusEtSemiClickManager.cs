@@ -38,11 +38,11 @@ public class UnusEtSemiClickManager : SingletonMonobehaviour<UnusEtSemiClickMana
 	}
 
 	/// <summary>
-	/// Opens the menu on overlay, or closes it when it is open there already.
+	/// Opens the menu on overlay; a click on the overlay it is open on closes it.
 	/// </summary>
 	public void OnClick(OverlayController overlay)
 	{
-		bool openHere = OpenOn != null && OpenOn == overlay;
+		bool openHere = OpenOn != null && OpenOn == overlay && Clickable.Clicking;
 		Close();
 		if (openHere)
 		{

@@ -60,6 +60,7 @@ public class ClickMenuTests : GameTest
 	{
 		int opened = 0;
 		menu.UnemiOpenedEvent += () => opened++;
+		Clickable.Instance(work).OnClickEvent += clicked => menu.OnClick(work);
 		menu.OnClick(work);
 		Assert.True(menu.UnemiUIElement.gameObject.activeSelf);
 		Assert.Equal(new[] { "button 0", "button 2" }, Shown());
@@ -67,6 +68,8 @@ public class ClickMenuTests : GameTest
 		Assert.Equal("Farm", menu.UnemiUIElement.title.text);
 		Assert.Equal(1, opened);
 		menu.OnClick(work);
+		Assert.Same(work, menu.OpenOn);
+		Click("/Farm");
 		Assert.False(menu.UnemiUIElement.gameObject.activeSelf);
 		Assert.Null(menu.OpenOn);
 	}

@@ -101,6 +101,9 @@ public class TutorialTests : GameTest
 		Click("/UIRoot/HUD/worldMapButton");
 		WorldMapItem practice = FakeOpponent.DummyWorldMapItem;
 		Assert.Same(practice.GetComponent<OverlayController>(), UnusEtSemiClickManager.Instance.OpenOn);
+		Click("/UIRoot/HUD/socialButton");
+		PopupManager.Instance.FindOpenPopup<QuanoTroLoginController>().Close();
+		Assert.Same(practice.GetComponent<OverlayController>(), UnusEtSemiClickManager.Instance.OpenOn);
 		Assert.Equal(("tutorial.city_attack", true), (Said, UI.worldMapArrowGameObject.activeSelf));
 		practice.GetComponent<UnemiScoutOpponent>().OnClick(null);
 		Assert.Equal(("tutorial.pityful_defense", "attackEnemyButton"), (Said, Arrow));
