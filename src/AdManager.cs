@@ -88,10 +88,9 @@ public class AdManager : SingletonMonobehaviour<AdManager>
 			for(int i = 0; i < (int)VideoProvider.Count; ++i) {
 				var key = providerApiProperty[i];
 				var serverValue = RWWebService.Instance.GetApiProperty(key);
-				// Here a provider counts only when the server says exactly "true". PlayVideo is
-				// looser and allows anything but "false", so an unset property can play yet not
-				// report as available.
-				if (!string.IsNullOrEmpty(key) && serverValue != "true") {
+				// A provider the server names counts only when it says exactly "true"; an unset
+				// property counts, as PlayVideo plays it too.
+				if (!string.IsNullOrEmpty(serverValue) && serverValue != "true") {
 					continue;
 				}
 

@@ -14,7 +14,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 	}
 
 	RWGameState gs { get { return SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>(); } }
-	long trained { get { return gs.Army.UnitCount; } }
+	long trained { get { return SingletonMonobehaviour<GameStats>.InstanceAs<RWGameStats>().AllUnitsEverTrainedCount; } }
 	long training { get { return gs.ArmyTraining.UnitCount; } }
 	public override void CheckDone ()
 	{
@@ -74,7 +74,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 		           SingletonMonobehaviour<RWBattlePopupManager>.Instance.WantsToShowBattle) 
 		{
 			// train some units
-			if (trained + training < 8) 
+			if (trained + training <= 8) 
 			{
 				RetrainInstructions();
 			} 

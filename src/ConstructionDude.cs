@@ -25,7 +25,7 @@ public class ConstructionDude : AnimatedSprite {
 	/// step.
 	/// </summary>
 	protected void GiveRandomOffset() {
-		float spriteDuration = framesPerSecond * sprites.Length;
+		float spriteDuration = sprites.Length / framesPerSecond;
 		_spriteTime = Time.time - UnityEngine.Random.Range(0.0f, spriteDuration);
 	}
 }

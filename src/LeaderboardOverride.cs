@@ -48,11 +48,11 @@ public static class LeaderboardOverride {
     }
 
     /// <summary>
-    /// A missing key reads as now, so the first check treats the overrides as expired and starts a
-    /// fresh window.
+    /// A missing key reads as the earliest time, so the first check treats the overrides as expired
+    /// and starts a fresh window.
     /// </summary>
     private static DateTime OverrideExpireTime {
-        get { return StorageRoot.ContainsKey(ExpireTimeStorageKey) ? new DateTime((long) StorageRoot[ExpireTimeStorageKey], DateTimeKind.Utc) : DateTime.UtcNow; }
+        get { return StorageRoot.ContainsKey(ExpireTimeStorageKey) ? new DateTime((long) StorageRoot[ExpireTimeStorageKey], DateTimeKind.Utc) : DateTime.MinValue; }
         // The value is stored as raw ticks and read back as UTC, so always assign a UTC time.
         set { StorageRoot[ExpireTimeStorageKey] = value.Ticks; }
     }

@@ -334,7 +334,7 @@ public class MarchingArmy : MonoBehaviour
         }
 
         // Apply bonus discount for Speeding up more than one army
-        total /= 2;
+        if (list.Count > 1) total /= 2;
         return total;
     }
 
@@ -435,6 +435,8 @@ public class MarchingArmy : MonoBehaviour
         // The return walk restarts when the battle is seen, so the time before that does not
         // count.
         _marchingStartTime = Timing.time;
+        ResetMarchingRoutine();
+        serializing.Serialize();
 
         visibleOnMap = true;
         overlay.UpdateOverlay();    

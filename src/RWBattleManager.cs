@@ -223,7 +223,11 @@ public class RWBattleManager : AbstractState<RWBattleManager>
             _server.SyncEmpireDoneEvent -= OnEmpireSync;
             _server.SyncBattleLogsDoneEvent -= OnBattleSync;
             _server.EmpireNotFoundEvent -= OnEmpireNotFound;
+            _server.InvalidAccessTokenEvent -= OnInvalidAccessToken;
             _server.VersionsEvent -= OnVersionCheckSync;
+
+            _server.oAuthController.InstallLoginEvent -= OnLogin;
+            _server.oAuthController.InstallLoginFailedEvent -= OnLogFailed;
         }
         // Unity: Unmanaged memory will *NOT* be released if a coroutine is running when you switch scenes. When loading level X next time, memory will be double the amount.
         // This is fixed by forcing all coroutines to be cancelled.
@@ -582,10 +586,9 @@ public class RWBattleManager : AbstractState<RWBattleManager>
         int minutes = 60;
         _server.GetVersions(); //Don't sync with id, the ClientVersionManager Should do this initially syncing is really dirty for that purpose
         //First empire and battle syncs with the server.
-        if(!IsLogedIn)
+        if(IsLogedIn)
         {
-            // This first battle log sync is sent only when not logged in, while the ones in the
-            // loop require a login.
+            // Like the ones in the loop, this first battle log sync requires a login.
             _server.SyncBattleLogs(_quanotro.InstallUuid, battleAccessToken, unsynchedOrders);
         }
         yield return new WaitForSeconds(3.0f);
@@ -623,9 +626,9 @@ public class RWBattleManager : AbstractState<RWBattleManager>
             if(IsLogedIn)
             {
                 // The opponent sync runs when the countdown reaches zero, when fewer than 2 cached
-                // opponents are left, or when incoming attacks were received. The countdown only
-                // decreases in loops where the player is not logged in.
-                if(minutes <= 0 || HiddenOpponents.Count < 2 || _syncOpponentsSoon) //Sync if there is 'nothing in cache to use' too
+                // opponents are left, or when incoming attacks were received. The countdown
+                // decreases once every loop.
+                if(--minutes <= 0 || HiddenOpponents.Count < 2 || _syncOpponentsSoon) //Sync if there is 'nothing in cache to use' too
                 {
                     _syncOpponentsSoon = false;
                     minutes = 60;

@@ -170,7 +170,7 @@ public class RWWalker : MovingUnit {
 	protected override bool HasAccessableNeighbour(GridIndex index, Direction dir)
 	{
 		if(index.IsInvalid) return false;
-		if(index.u > _grid.Size.u || index.v > _grid.Size.v) return false;
+		if(index.u >= _grid.Size.u || index.v >= _grid.Size.v) return false;
 		if(!CanWalkAt(_grid, index)) return false;
 		
 		// When sticking, a cell counts only if at least one of its eight neighbours is not

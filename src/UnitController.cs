@@ -80,10 +80,10 @@ public class UnitController : PopupController
 			unitview.attackValuePlus.text = (addAttackValue > 0) ? LocalizationFormat.GetDeep("plus", addAttackValue) : string.Empty;
 
 			int addDefenseValue = (int)(_unit.Props.DefenseValue(_unit.Level+1) - defenseValue);
-			unitview.defenseValuePlus.text = (addAttackValue > 0) ? LocalizationFormat.GetDeep("plus", addDefenseValue) : string.Empty;
+			unitview.defenseValuePlus.text = (addDefenseValue > 0) ? LocalizationFormat.GetDeep("plus", addDefenseValue) : string.Empty;
 
 			int addMarchingTime = (int)(_unit.Props.SpeedValue(_unit.Level+1) - marchingTimeMinutes);
-			unitview.marchingTimeValuePlus.text = (addAttackValue > 0) ? LocalizationFormat.GetDeep("plus", addMarchingTime) : string.Empty;
+			unitview.marchingTimeValuePlus.text = (addMarchingTime > 0) ? LocalizationFormat.GetDeep("plus", addMarchingTime) : string.Empty;
 
 			unitview.attackValuePlus.gameObject.SetActive(true);
 			unitview.defenseValuePlus.gameObject.SetActive(true);

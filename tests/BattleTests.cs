@@ -105,6 +105,7 @@ public class BattleTests : GameTest
 		MarchingArmy army = Armies.OutGoingArmies[FakeOpponent.fake_UID];
 		Assert.Equal(2, army.SpeedupCosts);
 		Assert.Equal((2 + 1) / 2, MarchingArmy.TotalUpspeedCosts(Armies.OutGoingArmies.Values.ToList()));
+		Assert.Equal(2, MarchingArmy.TotalUpspeedCosts(new List<MarchingArmy> { army }));
 
 		army.RequestSpeedup();
 		Ok();
@@ -187,6 +188,8 @@ public class BattleTests : GameTest
 		Assert.Equal("1. Gaul 0", GameObject.Find("/PopupManager/LeaderboardView(Clone)/grid/Gaul").GetComponent<UILabel>().text);
 		RWQuanotroServices.Instance.CreateQuanoTroPlayer("Marcus", "secret1");
 		Assert.Equal(new[] { RWQuanotroServices.Instance.InstallUuid, gaul }, LeaderboardOverride.GetLeaderboardOverrides(true).Select(e => e.Sagid));
+		long expires = (long)IXBERO.Storage.Storage.Get(IXBERO.Storage.StorageLifecycle.Game).Root[LeaderboardOverride.ExpireTimeStorageKey];
+		Assert.InRange(new DateTime(expires) - DateTime.UtcNow, TimeSpan.FromMinutes(59), TimeSpan.FromMinutes(180));
 		Assert.Equal(1, Map.EmpireSize);
 		Restart();
 		StartGame();
@@ -340,6 +343,8 @@ public class BattleTests : GameTest
 		long survivors = Battles.PlayerBattleLogs.Single().SurvivingArmy.GetValue(UnitType.Axeman);
 		Assert.True(survivors > 0 && survivors < 4 && State.Army.GetValue(UnitType.Axeman) == 1);
 		FrameLoop.Run(101);
+		Assert.Equal(1, State.Army.GetValue(UnitType.Axeman));
+		FrameLoop.Run(5);
 		Assert.Equal(1 + survivors, State.Army.GetValue(UnitType.Axeman));
 		Battles.CreateFakeDefenseLog(Army(UnitType.Archer, 1), Army(UnitType.Archer, 4));
 		FrameLoop.Run(2);

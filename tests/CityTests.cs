@@ -69,6 +69,10 @@ public class CityTests : GameTest
 		Assert.True(b.Tile.Renderer.enabled);
 		Assert.Null(b.transform.Find("construction(Clone)"));
 		Assert.Equal((1, 1, 0), (Get("barracks.built"), Get("barracks.level.0"), Get("barracks.maxlevel")));
+		b = empire.builder.StartPlacing("market").GetComponent<RWBuilding>();
+		b.BuildImmediately();
+		FrameLoop.Run(20f);
+		Assert.Equal((BuildingState.Normal, 1), (b.state, Get("market.built")));
 	}
 
 	[Fact]
@@ -109,6 +113,7 @@ public class CityTests : GameTest
 		Start();
 		RWBuilding b = Built("barracks", 6, 6);
 		Assert.True(b.StartUpgrade());
+		Assert.False(b.StartUpgrade());
 		Assert.NotNull(b.transform.Find(Building.UpgradeIconKey));
 		FrameLoop.Run(5f);
 		Again();
@@ -139,6 +144,10 @@ public class CityTests : GameTest
 		b.FinishConstruction();
 		b.StartDemolishing();
 		Assert.Equal((BuildingState.Demolishing, 1), (b.state, Get("barracks.built")));
+		Again();
+		b = empire.grid[6, 6].GetComponent<RWBuilding>();
+		other = empire.grid[10, 10].GetComponent<RWBuilding>();
+		Assert.Equal((BuildingState.Demolishing, 1, 1), (b.state, Get("barracks.built"), Get("barracks.level.0")));
 		Assert.NotNull(b.transform.Find(Building.DemolishIconKey));
 		string key = b.serializing.key, otherKey = other.serializing.key;
 		FrameLoop.Run(5.2f);

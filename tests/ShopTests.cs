@@ -243,7 +243,7 @@ public class ShopTests : GameTest, IDisposable
 		unit.Init(UnitType.Axeman, true);
 		popup.Show();
 		UnitView view = unit.unitview;
-		Assert.Equal(("7", "+2", "3", "+1"), (view.upgrade_attackValue.text, view.attackValuePlus.text, view.defenseValue.text, view.defenseValuePlus.text));
+		Assert.Equal(("7", "+2", "3", "+1", ""), (view.upgrade_attackValue.text, view.attackValuePlus.text, view.defenseValue.text, view.defenseValuePlus.text, view.marchingTimeValuePlus.text));
 		Assert.Equal(("Build barracks", "Build barracks", false), (view.cantRecruitLabel.text, view.blockerLabel.text, view.costsRoot.activeSelf));
 		Assert.True(view.fixitButton.gameObject.activeSelf);
 		Click(view.fixitButton);

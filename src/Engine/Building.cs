@@ -490,6 +490,7 @@ namespace Engine {
 		public void BuildImmediately()
 		{
 			_isBuiltImmediately = true;
+			state = BuildingState.Normal;
 			_tile.status = GridTile.Status.Normal;
 
 			FireConstructionStarted();
@@ -587,6 +588,10 @@ namespace Engine {
 		public virtual bool StartUpgrade() {
 			if (!CanUpgrade) {
 				Debug.LogWarning(ReasonWhyCantUpgrade());
+				return false;
+			}
+			if (isUpgrading) {
+				Debug.LogWarning(string.Format("{0}: Cannot upgrade while upgrading", name));
 				return false;
 			}
 			AudioManager.Instance.PlayUpgrade(this);
@@ -884,12 +889,14 @@ namespace Engine {
 
 		/// <summary>
 		/// The state and the start event are saved before the wait, so a reload during demolition
-		/// resumes it through OnDeserialized.
+		/// resumes it through OnDeserialized without starting it again.
 		/// </summary>
 		IEnumerator DemolishBehaviour() {
-			state = BuildingState.Demolishing;
-			FireDemolishStarted();
-			serializing.Serialize();
+			if (state != BuildingState.Demolishing) {
+				state = BuildingState.Demolishing;
+				FireDemolishStarted();
+				serializing.Serialize();
+			}
 
 			GridTileIcon bubble = GridTileIcon.Instance(this);
 			bubble.SetIcon(DemolishIconKey, DemolishIconPrefab, DemolishIconPriority, GridTileIcon.IconPositioning.Top);
@@ -1034,7 +1041,6 @@ namespace Engine {
 
 			FireLevelChangedEvent(currentLevel);
 
-			_demolishBehaviour = null;
 			_upgradeBehaviour = null;
 		}
 
