@@ -9,7 +9,7 @@ public class ArmorFactoryController : PopupController
 {
 	[NonSerialized] private RWArmorFactory factory;
 
-	private ArmorFactoryView view { get { return (ArmorFactoryView)bar; } }
+	private ArmorFactoryView view { get { return (ArmorFactoryView)popupView; } }
 
 	/// <summary>
 	/// Takes the factory shown and shows it.

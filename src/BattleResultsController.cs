@@ -7,7 +7,7 @@ public class BattleResultsController : PopupController
 {
 	public void Init(BattleLog log)
 	{
-		BattleResultsView view = (BattleResultsView)bar;
+		BattleResultsView view = (BattleResultsView)popupView;
 		view.titleLabel.text = Localization.Get(log.ViewingPlayerWon ? "battle.won" : "battle.lost");
 		view.opponentLabel.text = log.IsAttackAction ? log.Defender.Name : log.Attacker.Name;
 		view.lootLabel.text = SpriteLabelManager.Instance.FormatCurrencies(log.Loot);

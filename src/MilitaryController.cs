@@ -10,7 +10,7 @@ public class MilitaryController : PopupController
 {
 	protected override void OnPopupOpening(Popup p)
 	{
-		MilitaryView view = (MilitaryView)bar;
+		MilitaryView view = (MilitaryView)popupView;
 		foreach (RWEnums.UnitType type in Enum.GetValues(typeof(RWEnums.UnitType)))
 		{
 			GameObject row = Instantiate(view.unitTemplate.gameObject, view.unitGrid.transform);
@@ -25,7 +25,7 @@ public class MilitaryController : PopupController
 	private void Update()
 	{
 		RWGameState state = SingletonMonobehaviour<Engine.GameState>.InstanceAs<RWGameState>();
-		MilitaryView view = (MilitaryView)bar;
+		MilitaryView view = (MilitaryView)popupView;
 		view.armyLabel.text = state.Army.ToString();
 		view.trainingLabel.text = state.ArmyTraining.ToString();
 	}

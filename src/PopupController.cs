@@ -8,7 +8,7 @@ public class PopupController : MonoBehaviour
 	/// <summary>
 	/// This popup's view.
 	/// </summary>
-	public PopupView bar;
+	public PopupView popupView;
 
 	protected virtual void OnPopupOpening(Popup p)
 	{

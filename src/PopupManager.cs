@@ -11,7 +11,7 @@ using UnityEngine;
 /// subclass, as GenericPopupView does); then `public static void BuildPrefab(GameObject root)` is
 /// called, found on TView itself or, for views that cannot carry it, on a class named TView's full
 /// name plus "Prefab" (e.g. BrareVo.InboxViewPrefab). BuildPrefab adds the controller, the children
-/// the view and controller reference and the links bar/baw (PopupView's helpers do the common parts),
+/// the view and controller reference and the links popupView/popupController (PopupView's helpers do the common parts),
 /// wiring buttons with `new EventDelegate(controller, "Method")` so the wiring follows Instantiate.
 /// CreatePopup copies the prefab below the manager; ShowPopup opens the copy; closing destroys it.
 /// </summary>

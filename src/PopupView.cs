@@ -11,17 +11,17 @@ public class PopupView : MonoBehaviour
 	/// <summary>
 	/// This popup's controller.
 	/// </summary>
-	public PopupController baw;
+	public PopupController popupController;
 
 	/// <summary>
-	/// Adds a T to the root and links it with the root's view (bar and baw).
+	/// Adds a T to the root and links it with the root's view (popupView and popupController).
 	/// </summary>
 	public static T AddController<T>(GameObject root) where T : PopupController
 	{
 		T controller = root.AddComponent<T>();
 		PopupView view = root.GetComponent<PopupView>();
-		controller.bar = view;
-		view.baw = controller;
+		controller.popupView = view;
+		view.popupController = controller;
 		return controller;
 	}
 

@@ -9,7 +9,7 @@ public class QuanoTroLogoutController : PopupController
 {
     protected override void OnPopupOpening(Popup p)
     {
-		((QuanoTroLogoutView)bar).SetPlayerName(SingletonMonobehaviour<RWQuanotroServices>.Instance.PlayerName);
+		((QuanoTroLogoutView)popupView).SetPlayerName(SingletonMonobehaviour<RWQuanotroServices>.Instance.PlayerName);
     }
 
     public void Logout()

@@ -20,7 +20,7 @@ public class QuanoTroMenuController : PopupController
     
     protected PopupManager popupManager { get { return SingletonMonobehaviour<PopupManager>.Instance; } }
 
-    protected QuanoTroMenuView view { get { return bar as QuanoTroMenuView; } }
+    protected QuanoTroMenuView view { get { return popupView as QuanoTroMenuView; } }
     #endregion
 
     #region Events

@@ -31,7 +31,7 @@ public class QuanoTroRegisterController : PopupController
 
     QuanoTroRegisterView RegisterView
     {
-        get { return (QuanoTroRegisterView)bar; }
+        get { return (QuanoTroRegisterView)popupView; }
     }
     #endregion
     #region Events

@@ -24,6 +24,6 @@ public class ReceiveGiftPopupController : PopupController
 		{
 			SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>().GiveCurrencies(reward);
 		}
-		((ReceiveGiftPopupView)bar).AddRow(from + ": " + reward);
+		((ReceiveGiftPopupView)popupView).AddRow(from + ": " + reward);
 	}
 }

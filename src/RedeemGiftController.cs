@@ -12,7 +12,7 @@ public class RedeemGiftController : PopupController
 {
 	private RWQuanotroServices quanotro;
 
-	private RedeemGiftView view { get { return (RedeemGiftView)bar; } }
+	private RedeemGiftView view { get { return (RedeemGiftView)popupView; } }
 
 	protected override void OnPopupOpening(Popup p)
 	{

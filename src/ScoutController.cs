@@ -11,7 +11,7 @@ public class ScoutController : PopupController
 	public void Init(Opponent opponent)
 	{
 		_opponent = opponent;
-		ScoutView view = (ScoutView)bar;
+		ScoutView view = (ScoutView)popupView;
 		view.nameLabel.text = opponent.Name;
 		view.levelLabel.text = Formatter.Instance.Display(opponent.Level, "N0");
 		view.defenseLabel.text = Formatter.Instance.Display(opponent.DefenseInclStatues, "N0");

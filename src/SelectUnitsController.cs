@@ -19,7 +19,7 @@ public class SelectUnitsController : PopupController
 
 	private SelectUnitsView View
 	{
-		get { return (SelectUnitsView)bar; }
+		get { return (SelectUnitsView)popupView; }
 	}
 
 	/// <summary>

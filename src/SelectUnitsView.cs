@@ -14,7 +14,7 @@ public class SelectUnitsView : PopupView
 
 	public void selectionChanged()
 	{
-		((SelectUnitsController)baw).OnSelectionChanged();
+		((SelectUnitsController)popupController).OnSelectionChanged();
 	}
 
 	public static void BuildPrefab(GameObject root)

@@ -27,7 +27,7 @@ public class ShopItemsController : PopupController
     private string _title;
 
 
-    ShopItemsView shopItemsView { get { return (ShopItemsView)bar; } }
+    ShopItemsView shopItemsView { get { return (ShopItemsView)popupView; } }
 
     int NumberOfItems { get { return _sourceItems == null ? 0 : _sourceItems.Length; } }
     int NumberOfRows { get { return numRows; } }

@@ -10,7 +10,7 @@ public class StatueController : PopupController
 {
     public ResourceBuildingPair[] resourceBuildingSprites;
 
-	private StatueView _view { get { return (StatueView)bar; } }
+	private StatueView _view { get { return (StatueView)popupView; } }
 
     public RWStatue statue { get; set; }
 

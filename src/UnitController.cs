@@ -10,7 +10,7 @@ public class UnitController : PopupController
 {
 	private RWMilitaryUnit _unit;
 
-	public UnitView unitview { get { return (UnitView)bar; } }
+	public UnitView unitview { get { return (UnitView)popupView; } }
 
 	/// <summary>
 	/// upgradeInfo picks which pane the view shows. Subscribes to research events, so every Init

@@ -152,7 +152,7 @@ public class BattleTests : GameTest
 		Assert.Equal(5f * 9 / 14, linker.them.duration, 3);
 		FrameLoop.Run(5);
 		Assert.True(log.SeenBarBattle && !RWBattlePopupManager.Instance.WantsToShowBattle);
-		BattleResultsView view = (BattleResultsView)Open<BattleResultsController>().bar;
+		BattleResultsView view = (BattleResultsView)Open<BattleResultsController>().popupView;
 		Assert.Equal(new[] { "battle.won", "Barbarians" }, new[] { view.titleLabel.text, view.opponentLabel.text });
 		Assert.Equal(9f / 14, linker.them.bar.value, 3);
 	}
@@ -206,18 +206,18 @@ public class BattleTests : GameTest
 		Popup scout = PopupManager.Instance.CreatePopup<ScoutView>();
 		scout.GetControllerAs<ScoutController>().Init(Fake());
 		scout.Show();
-		Assert.Equal("9", ((ScoutView)scout.GetControllerAs<ScoutController>().bar).defenseLabel.text);
+		Assert.Equal("9", ((ScoutView)scout.GetControllerAs<ScoutController>().popupView).defenseLabel.text);
 		scout.GetControllerAs<ScoutController>().Attack();
 		SelectUnitsController select = Open<SelectUnitsController>();
 		List<RWArmy> changes = new List<RWArmy>();
 		select.SelectionChangedEvent += (c, old) => changes.Add(c.chosenUnits);
-		UnitSlider[] sliders = ((SelectUnitsView)select.bar).unitGrid.GetComponentsInChildren<UnitSlider>().OrderBy(s => s.transform.localPosition.x).ToArray();
+		UnitSlider[] sliders = ((SelectUnitsView)select.popupView).unitGrid.GetComponentsInChildren<UnitSlider>().OrderBy(s => s.transform.localPosition.x).ToArray();
 		Assert.Equal(new[] { UnitType.Archer, UnitType.Axeman }, sliders.Select(s => s.unitType));
 		sliders[0].NewValue(7);
 		sliders[1].slider.value = 0.46f;
 		Assert.Equal(new[] { 3L, 5L }, sliders.Select(s => s.value));
 		Assert.Equal(new long[] { 3, 0, 3, 5 }, changes.SelectMany(a => new[] { a.GetValue(UnitType.Archer), a.GetValue(UnitType.Axeman) }).ToArray());
-		Assert.Equal((3 * 4 + 5 * 7).ToString(), ((SelectUnitsView)select.bar).attackStrengthLabel.text);
+		Assert.Equal((3 * 4 + 5 * 7).ToString(), ((SelectUnitsView)select.popupView).attackStrengthLabel.text);
 		select.LaunchAttack();
 		Assert.True(Battles.Orders.ContainsKey(FakeOpponent.fake_UID) && State.Army.GetValue(UnitType.Axeman) == 5);
 	}
@@ -230,9 +230,9 @@ public class BattleTests : GameTest
 		RomanWars.Instance.empire.builder.ConfirmPlacing();
 		FrameLoop.Run(10);
 		PopupManager.Instance.CreatePopup<MilitaryView>().Show();
-		Transform rows = ((MilitaryView)Open<MilitaryController>().bar).unitGrid.transform;
+		Transform rows = ((MilitaryView)Open<MilitaryController>().popupView).unitGrid.transform;
 		foreach (string unit in new[] { "Axeman", "Archer", "Axeman", "Cavalry" }) rows.Find(unit + "/recruitButton").SendMessage("OnClick");
-		Assert.Equal("unit.reason.unlock_level", ((GenericPopupView)Open<GenericPopupController>().bar).title.text);
+		Assert.Equal("unit.reason.unlock_level", ((GenericPopupView)Open<GenericPopupController>().popupView).title.text);
 		Assert.True(Coins == 500 - 100 - 2 * 15 - 10 && State.ArmyTraining.UnitCount == 3);
 		FrameLoop.Run(24.05f);
 		Assert.Equal(new long[] { 7, 0 }, new[] { State.Army.GetValue(UnitType.Axeman), State.Army.GetValue(UnitType.Archer) });

@@ -21,7 +21,7 @@ public class EconomyTests : GameTest
 	static RWMilitaryUnit Unit(UnitType type) { return RWMilitaryState.Instance.GetUnit(type); }
 	static void Set(object target, string field, object value) { target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).SetValue(target, value); }
 	static void Click(Component c) { c.gameObject.SendMessage("OnClick"); }
-	static GenericPopupView Top() { return (GenericPopupView)PopupManager.Instance.FindOpenPopup<GenericPopupController>().bar; }
+	static GenericPopupView Top() { return (GenericPopupView)PopupManager.Instance.FindOpenPopup<GenericPopupController>().popupView; }
 	static long[] Amounts(Currencies c) { return Currencies.Names.Select(c.GetValue).ToArray(); }
 
 	[Fact]

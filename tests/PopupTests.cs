@@ -42,7 +42,7 @@ public class PopupTests : GameTest
 
 	static string Title(Popup p) { return p is GenericPopup ? p.GetViewAs<GenericPopupView>().title.text : ""; }
 	static void Click(UIButton button) { button.gameObject.SendMessage("OnClick"); }
-	static GenericPopupView Top() { return (GenericPopupView)PopupManager.Instance.FindOpenPopup<GenericPopupController>().bar; }
+	static GenericPopupView Top() { return (GenericPopupView)PopupManager.Instance.FindOpenPopup<GenericPopupController>().popupView; }
 
 	[Fact]
 	public void SampleShowsDetailsOnceAndBuyingAsksThenClosesBoth()
@@ -87,8 +87,8 @@ public class PopupTests : GameTest
 		Assert.Same(prefab, PopupManager.Instance.GetPopupPrefab<TestView>());
 		Assert.Equal(1, TestView.Builds);
 		TestView view = copy.GetViewAs<TestView>();
-		Assert.Same(view, copy.GetControllerAs<TestController>().bar);
-		Assert.Same(copy.GetControllerAs<TestController>(), view.baw);
+		Assert.Same(view, copy.GetControllerAs<TestController>().popupView);
+		Assert.Same(copy.GetControllerAs<TestController>(), view.popupController);
 		Assert.Same(copy.transform, view.label.transform.parent);
 		copy.Show();
 		Click(view.closeButton);

@@ -35,7 +35,7 @@ public class ShopTests : GameTest, IDisposable
 	static ShopItemsController Page { get { return Popups.FindOpenPopup<ShopItemsController>(); } }
 	static ShopItem[] Items() { return Page.GetComponentsInChildren<ShopItem>(); }
 	static string[] Names() { return Items().Select(i => i.azr is GameObject ? ((GameObject)i.azr).name : ((StoreProduct)i.azr).id).ToArray(); }
-	static ShopItemsView PageView { get { return (ShopItemsView)Page.bar; } }
+	static ShopItemsView PageView { get { return (ShopItemsView)Page.popupView; } }
 	static GameObject Prefab(string name) { return RWBuilder.Instance.GetPrefab(name); }
 	static GameObject Template { get { return Popups.GetPopupPrefab<ShopView>().GetComponent<ShopController>().BuildingItemPrefab; } }
 
@@ -107,7 +107,7 @@ public class ShopTests : GameTest, IDisposable
 		ShopItemsView view = PageView;
 		Assert.Equal("Buildings", view.shopTitle.text);
 		Assert.False(view.RecyclerView.transform.Find("column1/item[1]").gameObject.activeSelf);
-		((ShopItemsController)view.baw).Init(Template, new object[] { Prefab("fountain") }, 6, "Again");
+		((ShopItemsController)view.popupController).Init(Template, new object[] { Prefab("fountain") }, 6, "Again");
 		Assert.False(view.RecyclerView.transform.Find("column1").gameObject.activeSelf);
 		Assert.Equal(new[] { "fountain" }, Names());
 		Assert.Single(UIEventListener.Get(view.RecyclerView.transform.Find("column0/item[0]").gameObject).onClick.GetInvocationList());
@@ -209,14 +209,14 @@ public class ShopTests : GameTest, IDisposable
 		UnemiBoost boost = mars.GetComponent<UnemiBoost>();
 		Assert.Equal("button info", boost.image);
 		boost.OnClick(null);
-		StatueView view = (StatueView)Popups.FindOpenPopup<StatueController>().bar;
+		StatueView view = (StatueView)Popups.FindOpenPopup<StatueController>().popupView;
 		Assert.DoesNotContain(view.boostButtons, b => b.GetComponent<UIButton>().isEnabled);
 		Popups.CloseAllPopups();
 		mars.building.activateBuilding.SetActivated(true);
 		State.SpendCurrencies(RWCurrencies.Gold(8), null);
 		boost.OnClick(null);
 		StatueController statue = Popups.FindOpenPopup<StatueController>();
-		view = (StatueView)statue.bar;
+		view = (StatueView)statue.popupView;
 		Assert.Equal(("<icon iron>+10", "<icon defence-1>+10", "swordsman, axeman"), (view.resourceBonus.text, view.defenseBonus.text, view.unitsLabel.text));
 		Assert.Equal(statue.resourceBuildingSprites[2].buildingSprite, view.resourceIcon.sprite2D);
 		Assert.Equal(new[] { "1m\n<icon gold>1", "5m\n<icon gold>3", "15m\n<icon gold>5" }, view.boostButtons.Take(3).Select(b => b.label.text));
@@ -226,10 +226,10 @@ public class ShopTests : GameTest, IDisposable
 		Assert.Equal((StatueBoostType.UnitDefense, 1L), (mars.BoostType, Gold));
 		Assert.Null(Popups.FindOpenPopup<StatueController>());
 		boost.OnClick(null);
-		view = (StatueView)Popups.FindOpenPopup<StatueController>().bar;
+		view = (StatueView)Popups.FindOpenPopup<StatueController>().popupView;
 		Assert.Equal(new[] { true, true, true, false, false, false }, view.boostButtons.Select(b => b.GetComponent<UIButton>().isEnabled));
 		Click(view.upgradeButton);
-		Click(((GenericPopupView)Popups.FindOpenPopup<GenericPopupController>().bar).okButton);
+		Click(((GenericPopupView)Popups.FindOpenPopup<GenericPopupController>().popupView).okButton);
 		Assert.True(mars.building.IsUpgrading);
 	}
 
@@ -302,7 +302,7 @@ public class ShopTests : GameTest, IDisposable
 		GameObject button = GameObject.Find("/UnusEtSemiClickManager/Unemi/menuContainer/buttonContainer/button0");
 		Assert.Equal("button upgrade", button.GetComponent<UISprite>().spriteName);
 		button.SendMessage("OnClick");
-		Click(((GenericPopupView)Popups.FindOpenPopup<GenericPopupController>().bar).okButton);
+		Click(((GenericPopupView)Popups.FindOpenPopup<GenericPopupController>().popupView).okButton);
 		Assert.Equal((true, false, 400L), (hall.IsUpgrading, hall.GetComponent<UnemiUpgrade>().OptionPossible(), State.Balance.GetValue("Coins")));
 		FrameLoop.Run(20.2f);
 		Assert.Equal((1, true), (hall.CurrentLevel, mars.activateBuilding.IsActivated));

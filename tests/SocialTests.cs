@@ -30,7 +30,7 @@ public class SocialTests : GameTest
 	{
 		GenericPopupController notice = Open<GenericPopupController>();
 		notice.OK();
-		return ((GenericPopupView)notice.bar).title.text;
+		return ((GenericPopupView)notice.popupView).title.text;
 	}
 
 	/// <summary>
@@ -85,7 +85,7 @@ public class SocialTests : GameTest
 		Install("Anna").LogoutQuanoTroPlayer();
 		ClickSocialButton();
 		Click(Open<QuanoTroLoginController>(), "registerButton");
-		var view = (QuanoTroRegisterView)Open<QuanoTroRegisterController>().bar;
+		var view = (QuanoTroRegisterView)Open<QuanoTroRegisterController>().popupView;
 		Type(view, "usernameInput", "{B}o\u0001b\u00a9^+");
 		Type(view, "passwordInput", "secret1");
 		Assert.False(view.createButton.isEnabled || view.tick.gameObject.activeSelf);
@@ -110,7 +110,7 @@ public class SocialTests : GameTest
 	{
 		Install("Anna").LogoutQuanoTroPlayer();
 		ClickSocialButton();
-		var login = (QuanoTroLoginView)Open<QuanoTroLoginController>().bar;
+		var login = (QuanoTroLoginView)Open<QuanoTroLoginController>().popupView;
 		Assert.Equal("Anna", login.usernameInput.value);
 		Type(login, "passwordInput", "wrong11");
 		Click(login, "loginButton");
@@ -122,7 +122,7 @@ public class SocialTests : GameTest
 		Assert.Null(Open<QuanoTroLoginController>());
 		ClickSocialButton();
 		Click(Open<QuanoTroMenuController>(), "ButtonYou");
-		var logout = (QuanoTroLogoutView)Open<QuanoTroLogoutController>().bar;
+		var logout = (QuanoTroLogoutView)Open<QuanoTroLogoutController>().popupView;
 		Assert.Equal("Anna", logout.playerName.text);
 		Click(logout, "logoutButton");
 		Assert.False(Q.IsPlayerLoggedIn);
@@ -135,7 +135,7 @@ public class SocialTests : GameTest
 	{
 		Install("Anna");
 		ClickSocialButton();
-		var menu = (QuanoTroMenuView)Open<QuanoTroMenuController>().bar;
+		var menu = (QuanoTroMenuView)Open<QuanoTroMenuController>().popupView;
 		Assert.True(menu.badge.activeSelf);
 		Q.MarkAsRead(Q.NewsInbox[0]);
 		Assert.False(menu.badge.activeSelf);
@@ -151,7 +151,7 @@ public class SocialTests : GameTest
 		Assert.NotNull(Open<SSPInboxPopupController>());
 		FrameLoop.Run(0.3f);
 		Click(menu, "ButtonMoreGames");
-		Assert.Equal("Other game A\nOther game B", ((GenericPopupView)Open<GenericPopupController>().bar).body.text);
+		Assert.Equal("Other game A\nOther game B", ((GenericPopupView)Open<GenericPopupController>().popupView).body.text);
 		Click(menu, "ButtonFAQ");
 		Assert.Contains("Log: [Etcetera] showWebView http://www.faq.example/frequently-asked-questions/", Logs);
 	}
@@ -186,7 +186,7 @@ public class SocialTests : GameTest
 	{
 		AnnaWithFriendAndInvites();
 		OpenInbox();
-		var inbox = (InboxView)Open<SSPInboxPopupController>().bar;
+		var inbox = (InboxView)Open<SSPInboxPopupController>().popupView;
 		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.AddSpinner()"));
 		Assert.Contains(Logs, line => line.EndsWith(".SpinnerOverlayer.RemoveSpinner()"));
 		Click(inbox, "invitesTab");
@@ -206,7 +206,7 @@ public class SocialTests : GameTest
 		Assert.Equal("Welcome, Anna", Notice());
 		Assert.Equal(0, Q.UnreadNewsMessagesCount);
 		Assert.False(Child(inbox, "newsBadgeParent").activeSelf);
-		inbox.baw.Close();
+		inbox.popupController.Close();
 		SocialPlatform.Online = false;
 		OpenInbox();
 		Assert.Equal("quanotro.general_error", Notice());
@@ -229,12 +229,12 @@ public class SocialTests : GameTest
 		Install("Anna", false);
 		long gold = Gold;
 		OpenInbox();
-		var rewards = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().bar;
+		var rewards = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().popupView;
 		Assert.Equal("Cleo: 1 Gold", Text(rewards, "grid/row0"));
-		rewards.baw.Close();
-		var gifts = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().bar;
+		rewards.popupController.Close();
+		var gifts = (ReceiveGiftPopupView)Open<ReceiveGiftPopupController>().popupView;
 		Assert.Equal("Bob: 3 Gold", Text(gifts, "grid/row0"));
-		gifts.baw.Close();
+		gifts.popupController.Close();
 		Assert.Equal(gold + 4, Gold);
 		Assert.Empty(Q.Gifts);
 		Open<SSPInboxPopupController>().Close();
@@ -254,7 +254,7 @@ public class SocialTests : GameTest
 		Install("Anna", false).Invite("Bob");
 		ClickSocialButton();
 		Click(Open<QuanoTroMenuController>(), "ButtonFriends");
-		var board = (LeaderboardView)Open<LeaderboardController>().bar;
+		var board = (LeaderboardView)Open<LeaderboardController>().popupView;
 		Assert.Equal("1. Bob 20", Text(board, "grid/Bob"));
 		Assert.Equal("2. Anna 10", Text(board, "grid/Anna"));
 		Transform bob = board.grid.transform.Find("Bob");

@@ -17,7 +17,7 @@ namespace BERW
     {
         private QuanoTroGiftSelectView giftSelectView
         {
-            get { return bar as QuanoTroGiftSelectView; }
+            get { return popupView as QuanoTroGiftSelectView; }
         }
 
         protected override void OnPopupOpening(Popup p)

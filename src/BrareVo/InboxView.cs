@@ -54,7 +54,7 @@ namespace BrareVo
 
         public SSPInboxPopupController controller
         {
-            get { return baw as SSPInboxPopupController; }
+            get { return popupController as SSPInboxPopupController; }
         }
 
         public void SwitchToTab(Tab tab)

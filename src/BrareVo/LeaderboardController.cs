@@ -21,7 +21,7 @@ namespace BrareVo
 		/// </summary>
 		public LeaderboardTab InitialTabOverride;
 
-		private LeaderboardView view { get { return (LeaderboardView)bar; } }
+		private LeaderboardView view { get { return (LeaderboardView)popupView; } }
 
 		protected override void OnPopupOpening(Popup p)
 		{

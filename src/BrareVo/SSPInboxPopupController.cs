@@ -62,7 +62,7 @@ namespace BrareVo
 
         protected InboxView view
         {
-            get { return bar as InboxView; }
+            get { return popupView as InboxView; }
         }
 
         protected override void OnPopupOpening(Popup p)
