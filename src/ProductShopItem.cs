@@ -25,7 +25,7 @@ public class ProductShopItem : ShopItem
 
 	public UILabel discountLabel;
 
-	private Engine.StoreProduct shopItem => azr as Engine.StoreProduct;
+	private Engine.StoreProduct shopItem => item as Engine.StoreProduct;
 
 	public override int buttonIndex
 	{

@@ -3,7 +3,7 @@ using Engine;
 using UnityEngine;
 
 /// <summary>
-/// One slot of a shop page showing its item (azr): a building prefab, whose click starts placing it,
+/// One slot of a shop page showing its item: a building prefab, whose click starts placing it,
 /// or a store product (a shield's click buys it; ProductShopItem shows the other products).
 /// </summary>
 public class ShopItem : MonoBehaviour
@@ -16,7 +16,7 @@ public class ShopItem : MonoBehaviour
 	/// <summary>
 	/// The item shown.
 	/// </summary>
-	[NonSerialized] public object azr;
+	[NonSerialized] public object item;
 	[NonSerialized] public PopupController callingPopupController;
 
 	public virtual int buttonIndex { get; set; }
@@ -33,17 +33,17 @@ public class ShopItem : MonoBehaviour
 
 	public bool IsOfferwallItem()
 	{
-		return azr is StoreProduct && ((StoreProduct)azr).id == OfferwallId;
+		return item is StoreProduct && ((StoreProduct)item).id == OfferwallId;
 	}
 
 	public bool IsWatchVideoItem()
 	{
-		return azr is StoreProduct && ((StoreProduct)azr).id == WatchVideoId;
+		return item is StoreProduct && ((StoreProduct)item).id == WatchVideoId;
 	}
 
 	public void Init(object source, PopupController controller)
 	{
-		azr = source;
+		item = source;
 		callingPopupController = controller;
 		buttonIndex = source is StoreProduct ? ((StoreProduct)source).index : 0;
 		Init();
@@ -51,17 +51,17 @@ public class ShopItem : MonoBehaviour
 
 	protected virtual void Init()
 	{
-		StoreProduct product = azr as StoreProduct;
-		title.text = product == null ? Localization.Get(((GameObject)azr).name) : Localization.Get(product.id) + "\n" + product.FormattedPrice;
+		StoreProduct product = item as StoreProduct;
+		title.text = product == null ? Localization.Get(((GameObject)item).name) : Localization.Get(product.id) + "\n" + product.FormattedPrice;
 	}
 
 	public virtual void ButtonClick()
 	{
 		callingPopupController.Close();
-		ShieldProduct shield = azr as ShieldProduct;
+		ShieldProduct shield = item as ShieldProduct;
 		if (shield == null)
 		{
-			RomanWars.Instance.empire.builder.StartPlacing((GameObject)azr);
+			RomanWars.Instance.empire.builder.StartPlacing((GameObject)item);
 			return;
 		}
 		RomanWars.Instance.empire.store.PurchaseProduct(shield, (paid, error) =>

@@ -34,7 +34,7 @@ public class ShopTests : GameTest, IDisposable
 	static void Click(Component c) { c.gameObject.SendMessage("OnClick"); }
 	static ShopItemsController Page { get { return Popups.FindOpenPopup<ShopItemsController>(); } }
 	static ShopItem[] Items() { return Page.GetComponentsInChildren<ShopItem>(); }
-	static string[] Names() { return Items().Select(i => i.azr is GameObject ? ((GameObject)i.azr).name : ((StoreProduct)i.azr).id).ToArray(); }
+	static string[] Names() { return Items().Select(i => i.item is GameObject ? ((GameObject)i.item).name : ((StoreProduct)i.item).id).ToArray(); }
 	static ShopItemsView PageView { get { return (ShopItemsView)Page.popupView; } }
 	static GameObject Prefab(string name) { return RWBuilder.Instance.GetPrefab(name); }
 	static GameObject Template { get { return Popups.GetPopupPrefab<ShopView>().GetComponent<ShopController>().BuildingItemPrefab; } }

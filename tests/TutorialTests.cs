@@ -69,7 +69,7 @@ public class TutorialTests : GameTest
 		Assert.Same(shop, PopupManager.Instance.FindOpenPopup<ShopController>());
 		shop.transform.Find("Army").SendMessage("OnClick");
 		Assert.Equal("barracksButton", Arrow);
-		ShopItem barracks = PopupManager.Instance.FindOpenPopup<ShopItemsController>().GetComponentsInChildren<ShopItem>().First(i => ((GameObject)i.azr).name == "barracks");
+		ShopItem barracks = PopupManager.Instance.FindOpenPopup<ShopItemsController>().GetComponentsInChildren<ShopItem>().First(i => ((GameObject)i.item).name == "barracks");
 		barracks.SendMessage("OnClick");
 		FrameLoop.Step(0);
 		Assert.Equal(("tutorial.barracks_info", "confirmBuildingButton"), (Said, Arrow));
