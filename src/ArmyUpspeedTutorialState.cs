@@ -7,7 +7,7 @@ using IXBERO.Core;
 /// </summary>
 public class ArmyUpspeedTutorialState : TutorialState
 {
-	private BattleLog _firstLogArrived;
+	private BattleLog _lastLogArrived;
 
 	public ArmyUpspeedTutorialState(RWTutorialManager tutorialMgr) : base(tutorialMgr)
 	{
@@ -106,7 +106,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 	/// </summary>
 	void OnArmyArrived(BattleLog _log) 
 	{
-		_firstLogArrived = _log;
+		_lastLogArrived = _log;
 		_tutorialManager.UIController.HideWorldMapArrow();
 		_tutorialManager.UIController.HideCharacter();
 	}
@@ -135,7 +135,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 		}
 
 		// No log yet counts as a win, so the default message is the train-defense one.
-		if (_firstLogArrived == null || _firstLogArrived.ViewingPlayerWon) {
+		if (_lastLogArrived == null || _lastLogArrived.ViewingPlayerWon) {
 			_tutorialManager.UIController.DisplayCharacter(RWTutorialUICharacter.General, pos, Localization.Get("tutorial.train_defense"));
 		} else {
 			_tutorialManager.UIController.DisplayCharacter(RWTutorialUICharacter.General, pos, Localization.Get("tutorial.army_failed"));

@@ -26,13 +26,13 @@ public class BattleTutorialState : TutorialState
         {
             completed = true;
         }
-        SelectUnitsController scoutController = PopupManager.Instance.FindOpenPopup<SelectUnitsController>();
-        if (scoutController != null)
+        SelectUnitsController selectUnitsController = PopupManager.Instance.FindOpenPopup<SelectUnitsController>();
+        if (selectUnitsController != null)
         {
             // A unit selection popup may already be open on entry; running the selection check
             // once with an empty previous army shows the right advice without waiting for a
             // change.
-            OnSelectionChanged(scoutController, MapVector<RWArmy, RWEnums.UnitType>.Zero);
+            OnSelectionChanged(selectUnitsController, MapVector<RWArmy, RWEnums.UnitType>.Zero);
         }
 
         PopupManager.Instance.AllPopupsClosedEvent += ShowInstructions;
@@ -113,13 +113,13 @@ public class BattleTutorialState : TutorialState
 
     public void RegisterSelectUnitsController(Popup p)
     {
-        SelectUnitsController scoutController = p.GetControllerAs<SelectUnitsController>();
+        SelectUnitsController selectUnitsController = p.GetControllerAs<SelectUnitsController>();
         // Selection advice is only for the practice opponent; attacks on other cities get no
         // tutorial hints.
-        if (scoutController.Opponent.UID == FakeOpponent.fake_UID)
+        if (selectUnitsController.Opponent.UID == FakeOpponent.fake_UID)
         {
-            scoutController.SelectionChangedEvent += OnSelectionChanged;
-            SelectUnitsAdvice(scoutController);
+            selectUnitsController.SelectionChangedEvent += OnSelectionChanged;
+            SelectUnitsAdvice(selectUnitsController);
         }
     }
 
@@ -180,10 +180,10 @@ public class BattleTutorialState : TutorialState
     {
         if (p.HasControllerOfType(typeof(SelectUnitsController)))
         {
-            SelectUnitsController scoutController = p.GetControllerAs<SelectUnitsController>();
+            SelectUnitsController selectUnitsController = p.GetControllerAs<SelectUnitsController>();
             // Balances the handler added in RegisterSelectUnitsController for any unit selection
             // popup, which is harmless if none was added.
-            scoutController.SelectionChangedEvent -= OnSelectionChanged;
+            selectUnitsController.SelectionChangedEvent -= OnSelectionChanged;
         }
     }
 
@@ -211,11 +211,11 @@ public class BattleTutorialState : TutorialState
     {
         RWMilitaryState gs = RWMilitaryState.InstanceAs<RWMilitaryState>();
         RWMilitaryUnit unit = gs.GetUnit(RWEnums.UnitType.Axeman);
-        Int64 aUnitAttackPoints = unit.Props.AttackValue(unit.Level);
-        Int64 aUnital = controller.chosenUnits.GetValue(RWEnums.UnitType.Axeman);
+        Int64 axemanAttackPoints = unit.Props.AttackValue(unit.Level);
+        Int64 chosenAxemen = controller.chosenUnits.GetValue(RWEnums.UnitType.Axeman);
         // Advances only once the chosen axemen beat the opponent's defence including statues; for
         // example 5 axemen at 10 attack give 50, which must exceed the defence.
-        if (aUnitAttackPoints * aUnital > controller.Opponent.DefenseInclStatues)
+        if (axemanAttackPoints * chosenAxemen > controller.Opponent.DefenseInclStatues)
         {
             _tutorialManager.UIController.ShowArrowAtElement(RWTutorialUIElement.AttackStrengthLabel);
             _tutorialManager.UIController.DisplayCharacter(RWTutorialUICharacter.General, RWTutorialUIPosition.Right, Localization.Get("tutorial.explain_attack_strength"));

@@ -57,8 +57,8 @@ public class ProductShopItem : ShopItem
 		else if (IsWatchVideoItem())
 		{
 			// Reward shown on the button falls back to 2 gold when the property is unset.
-			long property = SingletonMonobehaviour<PropertiesManager>.Instance.GetProperty("ads.videoWatchedReward", 2L);
-			title.text = SingletonMonobehaviour<SpriteLabelManager>.Instance.FormatCurrencies(RWCurrencies.Gold(property));
+			long reward = SingletonMonobehaviour<PropertiesManager>.Instance.GetProperty("ads.videoWatchedReward", 2L);
+			title.text = SingletonMonobehaviour<SpriteLabelManager>.Instance.FormatCurrencies(RWCurrencies.Gold(reward));
 			costsLabel.text = Localization.Get("watch_video");
 			costsLabel.gameObject.SetActive(value: true);
 			iconSprite.spriteName = "incentivized_video";

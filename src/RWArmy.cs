@@ -67,7 +67,7 @@ public class RWArmy : MapVector<RWArmy, RWEnums.UnitType> {
     /// Orders entries by each unit's sortingId, lowest first.
     /// </summary>
     public void Sort() {
-        RWMilitaryState stats = SingletonMonobehaviour<RWMilitaryState>.Instance;
-        Sort((a, b) => stats.GetUnit(a).sortingId - stats.GetUnit(b).sortingId);
+        RWMilitaryState military = SingletonMonobehaviour<RWMilitaryState>.Instance;
+        Sort((a, b) => military.GetUnit(a).sortingId - military.GetUnit(b).sortingId);
     }
 }

@@ -930,14 +930,14 @@ public class RWBattleManager : AbstractState<RWBattleManager>
         }
 
         DateTime timeDone = DateTime.UtcNow; //now
-        Opponent s = order.Opponent; // opponent
-        Opponent p = Opponent.Self(); // Player
+        Opponent opponent = order.Opponent;
+        Opponent player = Opponent.Self();
         Currencies stolen = Currencies.Zero;
         RWArmy losses;
 
-        bool victory = ResolveBattle(order.AttackArmy, order.AttackPoints, s.DefenseInclStatues, out losses);
+        bool victory = ResolveBattle(order.AttackArmy, order.AttackPoints, opponent.DefenseInclStatues, out losses);
 
-        BattleLog battleLog = new BattleLog(p, s, order.AttackArmy, order.AttackPoints, timeDone, order.OrderCreatedAt, s.DefenseInclStatues, order.AttackPoints.TotalAttackPoints, losses);
+        BattleLog battleLog = new BattleLog(player, opponent, order.AttackArmy, order.AttackPoints, timeDone, order.OrderCreatedAt, opponent.DefenseInclStatues, order.AttackPoints.TotalAttackPoints, losses);
 
         if(victory)
         {
@@ -1056,10 +1056,10 @@ public class RWBattleManager : AbstractState<RWBattleManager>
         while(battleProgress <= totalDefensePoints && armyBeingLost.Count > 0)
         {
             int index = Random.Range(0, armyBeingLost.Count);
-            long num = armyBeingLost[index].Value;
+            long count = armyBeingLost[index].Value;
             RWEnums.UnitType key = armyBeingLost[index].Currency;
 
-            if(num > 0)
+            if(count > 0)
             {
                 // This is the per-unit attack value, found from the type's total attack points
                 // divided by its unit count. For example, 30 attack points over 3 archers adds 10
@@ -1072,14 +1072,14 @@ public class RWBattleManager : AbstractState<RWBattleManager>
             // dropped, and the loop ends once none are left.
             if(battleProgress <= totalDefensePoints)
             {
-                long n = num - 1;
-                if(n <= 0)
+                long left = count - 1;
+                if(left <= 0)
                 {
                     armyBeingLost.RemoveAt(index);
                 }
                 else
                 {
-                    armyBeingLost[index] = new MapVectorEntry<RWEnums.UnitType>(key, n);
+                    armyBeingLost[index] = new MapVectorEntry<RWEnums.UnitType>(key, left);
                 }
             }
         }

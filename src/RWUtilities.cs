@@ -41,8 +41,8 @@ public static class RWUtilities
 			float scale = (width+depth)/(2f * Mathf.Max(width, depth));
 			
 			// scale the entire thing down by that
-			Rect widerRect = new Rect(sp.rect);
-			widerRect.width *= scale;
+			Rect scaledRect = new Rect(sp.rect);
+			scaledRect.width *= scale;
 			
 			// Then move it to the right if it's wider than deep, otherwise
 			// move it to the left
@@ -50,7 +50,7 @@ public static class RWUtilities
 			if(width<depth) {
 				offset *= -1;
 			}
-			PutImageInWidget(sp, widerRect, offset, parentWidget, destinationSprite);
+			PutImageInWidget(sp, scaledRect, offset, parentWidget, destinationSprite);
 		}
 		else {
 			PutImageInWidget(sp, parentWidget, destinationSprite);

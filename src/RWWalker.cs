@@ -147,19 +147,19 @@ public class RWWalker : MovingUnit {
 		// nothing is walkable, Invalid is returned.
 		if(spawnat.IsInvalid){
 			GridSize gridsize = grid.Size;
-			List<GridIndex> L = new List<GridIndex>();
+			List<GridIndex> walkableCells = new List<GridIndex>();
 			for(int v=0; v < gridsize.v; v++)
 			{
 				for(int u=0;u < gridsize.u; u++)
 				{
 					GridIndex idx = new GridIndex(u,v);
 					if(CanWalkAt(grid, idx))
-						L.Add(idx);
+						walkableCells.Add(idx);
 				}
 			}
-			if(L.Count > 0)
+			if(walkableCells.Count > 0)
 			{
-				spawnat = L[Random.Range(0, L.Count)];
+				spawnat = walkableCells[Random.Range(0, walkableCells.Count)];
 				stickToBuildings = false;
 			}
 		}
@@ -180,7 +180,7 @@ public class RWWalker : MovingUnit {
 				for(int du=-1;du<=1;du++){
 					if(dv==0 && du==0) continue;
 					
-					GridIndex idx = new GridIndex(index.u+dv, index.v+du);
+					GridIndex idx = new GridIndex(index.u+du, index.v+dv);
 					if(idx.IsInvalid) continue;
 					if(!CanWalkAt(_grid, idx)) return true;
 				}

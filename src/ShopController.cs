@@ -315,14 +315,14 @@ public class ShopController : PopupController
 				}
 				else if(level == 9 || !BuildingMaxed(building.name))
 				{
-					var nexlevel = building.name;
+					var previousLevelName = building.name;
 					// This builds the previous level's name by swapping every occurrence of the
 					// level digit, e.g. "silo3" becomes "silo2". A name with that digit elsewhere
 					// would change in those places too.
-					nexlevel = nexlevel.Replace(level.ToString()[0], (level-1).ToString()[0]);
+					previousLevelName = previousLevelName.Replace(level.ToString()[0], (level-1).ToString()[0]);
 					// A higher level only appears once the level below it has reached its build
 					// limit.
-					if(BuildingMaxed(nexlevel))
+					if(BuildingMaxed(previousLevelName))
 						buildings.Add(building);
 				}
 			}

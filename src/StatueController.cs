@@ -62,13 +62,13 @@ public class StatueController : PopupController
 			RWCurrencies.Gold(props.BoostCosts(actualLevel, 2))
 		};
 
-        Sprite leftIcon = null;
+        Sprite rightIcon = null;
         // With no matching pair the icon stays null; with several matches the last one wins.
         foreach (ResourceBuildingPair pair in resourceBuildingSprites)
             if (props.BoostResource.Equals(pair.currency))
-                leftIcon = pair.buildingSprite;
+                rightIcon = pair.buildingSprite;
 
-		_view.SetRightPanel(leftIcon, rightBoost);
+		_view.SetRightPanel(rightIcon, rightBoost);
         _view.SetLeftPanel(props.BoostUnits, leftBoost);
 		_view.SetButtons(boostTimes, boostPrices);
         // Boosts are offered only when the building is not in progress and either has no

@@ -22,9 +22,9 @@ public class SuperBarracksController : PopupController
 	protected override void OnPopupClosing(Popup p)
     {
         // Starts from zero, so unit types without an adder in the list are removed from the army.
-        RWArmy tmp = Engine.MapVector<RWArmy, RWEnums.UnitType>.Zero;
+        RWArmy army = Engine.MapVector<RWArmy, RWEnums.UnitType>.Zero;
         foreach (UnitAdder u in chosenUnits)
-            tmp += new RWArmy(u.unitType, u.value);
-        _gamestate.Army = tmp;
+            army += new RWArmy(u.unitType, u.value);
+        _gamestate.Army = army;
     }
 }

@@ -14,9 +14,9 @@ public class UnemiBoost : UnemiBuildingButton {
 		}
 	}
 	
-	public override void OnClick(GameObject junk) {
+	public override void OnClick(GameObject clickedObject) {
 		RWCreateBuildingPopup.CreatePopup(buildingtypeComponent, false);
-		base.OnClick(junk);
+		base.OnClick(clickedObject);
 	}
 
     public override bool OptionPossible() {

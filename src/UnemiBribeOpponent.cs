@@ -10,7 +10,7 @@ public class UnemiBribeOpponent : UnemiButton {
 			return "button cancel";
 		}
 	}
-	public override void OnClick(GameObject junk) {
+	public override void OnClick(GameObject clickedObject) {
 		// BuyOff runs only from the confirm callback.
 		GenericPopup
 			.OKCancelPopup(Localization.Get("replace_opponent.title"),

@@ -10,9 +10,9 @@ public class UnemiUpgrade : UnemiBuildingButton {
 		get { return "button upgrade"; }
 	}
 
-	public override void OnClick(GameObject junk) {
+	public override void OnClick(GameObject clickedObject) {
 		RWCreateBuildingPopup.CreatePopup(buildingtypeComponent, true);
-		base.OnClick(junk);
+		base.OnClick(clickedObject);
 	}
 
 	public override bool OptionPossible() {

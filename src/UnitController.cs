@@ -63,11 +63,11 @@ public class UnitController : PopupController
 			unitview.defenseValueBonus.gameObject.SetActive(false);
 		}
 
-		long marchingTimeMinutes = (_unit.Props.SpeedValue( _unit.Level) );
-		unitview.marchingTimeValue.text = unitview.upgrade_marchingTimeValue.text = Formatter.Instance.FormatTime(marchingTimeMinutes);
+		long marchingTimeSeconds = (_unit.Props.SpeedValue( _unit.Level) );
+		unitview.marchingTimeValue.text = unitview.upgrade_marchingTimeValue.text = Formatter.Instance.FormatTime(marchingTimeSeconds);
 
-		long trainingTimeMinutes = (_unit.Props.TrainingTime(_unit.Level));
-		unitview.trainingTimeValue.text = Formatter.Instance.FormatTime(trainingTimeMinutes);
+		long trainingTimeSeconds = (_unit.Props.TrainingTime(_unit.Level));
+		unitview.trainingTimeValue.text = Formatter.Instance.FormatTime(trainingTimeSeconds);
 
 		Currencies trainingCosts = _unit.Props.TrainingCost(_unit.Level);
 		unitview.trainingCostsValue.text = SingletonMonobehaviour<SpriteLabelManager>.Instance.FormatCurrencies(trainingCosts, SpriteLabelFormatOptions.None);
@@ -82,7 +82,7 @@ public class UnitController : PopupController
 			int addDefenseValue = (int)(_unit.Props.DefenseValue(_unit.Level+1) - defenseValue);
 			unitview.defenseValuePlus.text = (addDefenseValue > 0) ? LocalizationFormat.GetDeep("plus", addDefenseValue) : string.Empty;
 
-			int addMarchingTime = (int)(_unit.Props.SpeedValue(_unit.Level+1) - marchingTimeMinutes);
+			int addMarchingTime = (int)(_unit.Props.SpeedValue(_unit.Level+1) - marchingTimeSeconds);
 			unitview.marchingTimeValuePlus.text = (addMarchingTime > 0) ? LocalizationFormat.GetDeep("plus", addMarchingTime) : string.Empty;
 
 			unitview.attackValuePlus.gameObject.SetActive(true);

@@ -286,14 +286,14 @@ namespace BrareVo
 
             // Removals are collected first, so KnownFriends is not changed while it is being
             // iterated.
-            var unformedFriends = new List<string>();
+            var formerFriends = new List<string>();
             foreach (var friendName in _quanotro.KnownFriends)
             {
                 if (_quanotro.Friends.ToList().Find(friend => friend.FriendName == friendName) == null)
-                    unformedFriends.Add(friendName);
+                    formerFriends.Add(friendName);
             }
 
-            foreach (var friendName in unformedFriends)
+            foreach (var friendName in formerFriends)
             {
                 _quanotro.UnmarkFriendKnown(friendName);
             }
