@@ -60,7 +60,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 			_tutorialManager.UIController.DisplayCharacter(RWTutorialUICharacter.General, RWTutorialUIPosition.Right, Localization.Get("tutorial.army_underway"));
 
 			System.Collections.Generic.Dictionary<string, MarchingArmy> outgoingArmies = 
-				SingletonMonobehaviour<MarchingArmyManager>.InstanceAs<MarchingArmyManager>().OutGoingArmies;
+				SingletonMonobehaviour<MarchingArmyManager>.Instance.OutGoingArmies;
 			if (outgoingArmies.ContainsKey(FakeOpponent.fake_UID)) {
 				// The click opens the army's menu so the arrow can be parented to its
 				// menuContainer.

@@ -209,7 +209,7 @@ public class BattleTutorialState : TutorialState
 
     void OnSelectionChanged(SelectUnitsController controller, RWArmy oldSelection)
     {
-        RWMilitaryState gs = RWMilitaryState.InstanceAs<RWMilitaryState>();
+        RWMilitaryState gs = RWMilitaryState.Instance;
         RWMilitaryUnit unit = gs.GetUnit(RWEnums.UnitType.Axeman);
         Int64 axemanAttackPoints = unit.Props.AttackValue(unit.Level);
         Int64 chosenAxemen = controller.chosenUnits.GetValue(RWEnums.UnitType.Axeman);

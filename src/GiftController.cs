@@ -157,7 +157,7 @@ public class GiftController
 			yield return CoTask<IList<IGift>, GiftErrors?>.Return((GiftErrors)inbox.Error.Value);
 		}
 		Gifts.Clear();
-		Gifts.AddRange(inbox.Result.Select(m => (IGift)new Gift(m)));
+		Gifts.AddRange(inbox.Result.Select(m => new Gift(m)));
 		yield return CoTask<IList<IGift>, GiftErrors?>.Return(Gifts.ToList());
 	}
 

@@ -243,7 +243,7 @@ public class MarchingArmy : MonoBehaviour
 	{
 		get
 		{
-			return RWBattleManager.InstanceAs<RWBattleManager>();
+			return RWBattleManager.Instance;
 		}
 	}
 
@@ -401,7 +401,7 @@ public class MarchingArmy : MonoBehaviour
 
         if (IsReturning)
         {
-            SingletonMonobehaviour<RWGameState>.InstanceAs<RWGameState>().ReturnArmyMarching(_army);
+            SingletonMonobehaviour<RWGameState>.Instance.ReturnArmyMarching(_army);
             DestroySelf();
         }
     }

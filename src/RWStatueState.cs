@@ -149,7 +149,7 @@ public class RWStatueState : AbstractState<RWStatueState>
 	{
 		if(statue.BoostType == RWEnums.StatueBoostType.UnitDefense)
 		{
-			var dict = DefenseBonusDict as Dictionary<string,object>;
+			var dict = DefenseBonusDict;
 			foreach(string unit in statue.Props.BoostUnits){
 				if(!string.IsNullOrEmpty(unit)){
 					long def = DefenseBonus(unit);
@@ -164,7 +164,7 @@ public class RWStatueState : AbstractState<RWStatueState>
 		}
 		else if(statue.BoostType == RWEnums.StatueBoostType.ResourceProduction)
 		{
-			var dict = ProductionBonusDict as Dictionary<string,object>;
+			var dict = ProductionBonusDict;
 			string res = statue.Props.BoostResource;
 			if(!string.IsNullOrEmpty(res)){
 				long prod = ProductionBonus(res);
@@ -183,7 +183,7 @@ public class RWStatueState : AbstractState<RWStatueState>
 	{
 		if(statue.BoostType == RWEnums.StatueBoostType.UnitDefense)
 		{
-			var dict = DefenseBonusDict as Dictionary<string,object>;
+			var dict = DefenseBonusDict;
 			foreach(string unit in statue.Props.BoostUnits){
 				if(!string.IsNullOrEmpty(unit)){
 					long def = DefenseBonus(unit);
@@ -200,7 +200,7 @@ public class RWStatueState : AbstractState<RWStatueState>
 		}
 		else if(statue.BoostType == RWEnums.StatueBoostType.ResourceProduction)
 		{
-			var dict = ProductionBonusDict as Dictionary<string,object>;
+			var dict = ProductionBonusDict;
 			string res = statue.Props.BoostResource;
 			if(!string.IsNullOrEmpty(res)){
 				long prod = ProductionBonus(res);

@@ -173,7 +173,7 @@ public class RWTutorialUIController : MonoBehaviour
 			return;
 		}
 
-		GameObject obj = (GameObject) Instantiate(worldMapArrowGameObject);
+		GameObject obj = Instantiate(worldMapArrowGameObject);
 		UISprite sprite = obj.GetComponent<UISprite>();
 
 		// Reparenting changes the local scale, so the prefab's own scale is put back afterwards.

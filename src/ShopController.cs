@@ -397,7 +397,7 @@ public class ShopController : PopupController
 		{
 			return;
 		}
-		var af = SingletonMonobehaviour<RWBuildingsManager>.InstanceAs<RWBuildingsManager>().GetConstructedBuildingByName("armor_factory");
+		var af = SingletonMonobehaviour<RWBuildingsManager>.Instance.GetConstructedBuildingByName("armor_factory");
 		if (af != null)
 		{
 			var afView = SingletonMonobehaviour<PopupManager>.Instance.CreatePopup<ArmorFactoryView>();
@@ -425,7 +425,7 @@ public class ShopController : PopupController
 
 	bool BuildingMaxed(string buildingName)
 	{
-		int builtCount = SingletonMonobehaviour<RWBuildingsManager>.InstanceAs<RWBuildingsManager>().CountBuildings(buildingName);
+		int builtCount = SingletonMonobehaviour<RWBuildingsManager>.Instance.CountBuildings(buildingName);
 		var props = new RWBuildingProperties(buildingName);
 		int maxCount = props.MaxBuild;
 

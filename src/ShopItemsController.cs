@@ -17,7 +17,7 @@ public class ShopItemsController : PopupController
 		get
 		{
 			if (_RW == null)
-				_RW = RomanWars.InstanceAs<RomanWars>();
+				_RW = RomanWars.Instance;
 			return _RW;
 		}
 	}
@@ -109,7 +109,7 @@ public class ShopItemsController : PopupController
 			if (column.items[i] == null)
 			{
 				// Prepare the scene
-				GameObject go = (GameObject)GameObject.Instantiate(_itemTemplate);
+				GameObject go = GameObject.Instantiate(_itemTemplate);
 				go.transform.parent = column.transform;
 				go.name = "item[" + i + "]";
 				// Centres the slots vertically around the column origin: with count 2, slot 0 sits

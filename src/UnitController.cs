@@ -133,7 +133,7 @@ public class UnitController : PopupController
 	/// </summary>
 	public void OnFixit()
 	{
-		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.InstanceAs<RWBuildingsManager>().GetArmorFactory();
+		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.Instance.GetArmorFactory();
 
 		if (armorFactory == null) //If this isn't your city...
 		{
@@ -180,7 +180,7 @@ public class UnitController : PopupController
 
 	public void UpgradeUnit()
 	{
-		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.InstanceAs<RWBuildingsManager>().GetArmorFactory();
+		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.Instance.GetArmorFactory();
 
 		if (armorFactory == null)
 		{
@@ -267,7 +267,7 @@ public class UnitController : PopupController
 	/// </summary>
 	public void SpeedUpUnitUpgrade()
 	{
-		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.InstanceAs<RWBuildingsManager>().GetArmorFactory();
+		RWArmorFactory armorFactory = SingletonMonobehaviour<RWBuildingsManager>.Instance.GetArmorFactory();
 		armorFactory.RequestSpeedup();
 
 		UpdateUnitProperties(_unit);

@@ -923,7 +923,7 @@ namespace Engine {
 			}
 			// The placeholder gets the building's click handler, so taps during construction
 			// behave like taps on the finished building.
-			_constructionGameObject = Instantiate(ConstructionPrefab) as GameObject;
+			_constructionGameObject = Instantiate(ConstructionPrefab);
 			_constructionGameObjectRenderer = _constructionGameObject.GetComponent<Renderer>();
 			_constructionGameObjectCollider2D = _constructionGameObject.GetComponent<Collider2D>();
 
