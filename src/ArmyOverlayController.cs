@@ -21,8 +21,7 @@ public class ArmyOverlayController : OverlayController
         {
             // Fraction of the march done: 30 s left of 120 s gives 1 - 0.25 = 0.75. MarchingTime
             // of zero divides by zero.
-            var progress = 1 - (float)(marchingArmy.MarchingTimeLeft.TotalSeconds / marchingArmy.MarchingTime);
-			return progress;
+            return 1 - (float)(marchingArmy.MarchingTimeLeft.TotalSeconds / marchingArmy.MarchingTime);
         }
     }
 

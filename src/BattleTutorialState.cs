@@ -209,8 +209,7 @@ public class BattleTutorialState : TutorialState
 
     void OnSelectionChanged(SelectUnitsController controller, RWArmy oldSelection)
     {
-        RWMilitaryState gs = RWMilitaryState.Instance;
-        RWMilitaryUnit unit = gs.GetUnit(RWEnums.UnitType.Axeman);
+        RWMilitaryUnit unit = RWMilitaryState.Instance.GetUnit(RWEnums.UnitType.Axeman);
         Int64 axemanAttackPoints = unit.Props.AttackValue(unit.Level);
         Int64 chosenAxemen = controller.chosenUnits.GetValue(RWEnums.UnitType.Axeman);
         // Advances only once the chosen axemen beat the opponent's defence including statues; for

@@ -409,8 +409,7 @@ public class MarchingArmy : MonoBehaviour
     public void RequestSpeedup()
     {
         Currencies costs = RWCurrencies.MarchingSpeedupCosts(MarchingTimeLeft.TotalSeconds);
-        var gamestate = SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>();
-        gamestate.SpendCurrencies(costs, () =>
+        SingletonMonobehaviour<GameState>.InstanceAs<RWGameState>().SpendCurrencies(costs, () =>
         {
             var gameStats = GameStats.InstanceAs<RWGameStats>();
             gameStats.IncrementSpeedupsUsedCount();

@@ -58,8 +58,7 @@ public class Opponent : User {
 	
 	public bool ArmyIsUnderway {
 		get {
-			var battleManager = RWBattleManager.Instance;
-			var attackOrder = battleManager.Orders.Get(UID, null);
+			var attackOrder = RWBattleManager.Instance.Orders.Get(UID, null);
 			if (attackOrder == null) {
 				return false;
 			}
@@ -69,8 +68,7 @@ public class Opponent : User {
 
 	public bool HasUnseenBattleLog {
 		get {
-			var battleManager = RWBattleManager.Instance;
-			foreach (var log in battleManager.UnseenBattleLogs) {
+			foreach (var log in RWBattleManager.Instance.UnseenBattleLogs) {
 				if (log.IsAttackAction && log.Defender.UID == UID) {
 					return true;
 				}
@@ -261,8 +259,7 @@ public class Opponent : User {
 	public string ArmyToString() {
 		var result = new StringBuilder();
 		
-		var entries = Army.Entries;
-		foreach (var entry in entries) {
+		foreach (var entry in Army.Entries) {
 			// One line per entry, e.g. "5x " followed by the type name.
 			result.Append(entry.Value).Append("x ").Append(entry.Currency.ToString()).AppendLine();
 		}
@@ -272,8 +269,7 @@ public class Opponent : User {
 	public string DefenseToString() {
 		var result = new StringBuilder();
 		
-		var entries = Defenses.Entries;
-		foreach (var entry in entries) {
+		foreach (var entry in Defenses.Entries) {
 			result.Append(entry.Value).Append("x ").Append(entry.Currency.ToString()).AppendLine();
 		}
 		return result.ToString();
@@ -285,8 +281,7 @@ public class Opponent : User {
 		if (!PlacedOnMap || HasUnseenBattleLog) {
 			return false;
 		}
-		var battleManager = RWBattleManager.Instance;
-		var attackOrder = battleManager.Orders.Get(UID, null);
+		var attackOrder = RWBattleManager.Instance.Orders.Get(UID, null);
 		// Any attack order, arrived or not, keeps the opponent on the map; the stay time only
 		// counts when no order exists.
 		if (attackOrder == null) {

@@ -45,8 +45,7 @@ public class RWActivateBuilding : MonoBehaviour {
 		Dependency d = ActivationDependency;
 		if(d != null) {
 			d.AchievedChangedEvent += OnDependencyAchieved;
-			bool newState = d.IsAchieved;
-			_activated = newState;
+			_activated = d.IsAchieved;
 		}
 
 		SetActivatedGraphics(_activated);

@@ -19,8 +19,7 @@ public class RWArmy : MapVector<RWArmy, RWEnums.UnitType> {
 
     public override string ToString() {
         StringBuilder sb = new StringBuilder();
-        var ownArmy = Entries;
-        foreach(var i in ownArmy) {
+        foreach(var i in Entries) {
             sb.Append(i.Value).Append("x ").Append(i.Currency.ToString()).AppendLine();
         }
 

@@ -292,8 +292,7 @@ public class RWBattleManager : AbstractState<RWBattleManager>
         // The allowed excess is the floor of matchmaking.a times (empire size + 1). With the
         // default 0.3 and empire size 9, that gives floor(3.0) = 3. Without a world map, l = 1
         // gives floor(0.3) = 0.
-        int d = Mathf.FloorToInt(p*l);
-        return d;
+        return Mathf.FloorToInt(p*l);
     }
 
     public TimeSpan BackLogTimespan()

@@ -25,8 +25,7 @@ public class RWBattlePopupManager : IXBERO.Core.SingletonMonobehaviour<RWBattleP
         {
             // Peeks at the first unseen log without removing it, so repeated calls return the same
             // record until the battle manager drops it.
-            BattleLog log = _battleManager.UnseenBattleLogs[0];
-            return log;
+            return _battleManager.UnseenBattleLogs[0];
         }
         else
         {

@@ -21,8 +21,7 @@ public class RWDefense : MapVector<RWDefense, RWEnums.DefenseUnitType> {
     /// </summary>
     public override string ToString() {
         StringBuilder sb = new StringBuilder();
-        var ownArmy = Entries;
-        foreach(var i in ownArmy) {
+        foreach(var i in Entries) {
             sb.Append(i.Value).Append("x ").Append(i.Currency.ToString()).AppendLine();
         }
 

@@ -15,8 +15,7 @@ public class RWStatuesDefense : MapVector<RWStatuesDefense, RWEnums.StatueType> 
     /// </summary>
     public override string ToString() {
         StringBuilder sb = new StringBuilder();
-        var statues = Entries;
-        foreach(var i in statues) {
+        foreach(var i in Entries) {
             sb.Append(i.Value).Append("x ").Append(i.Currency.ToString()).AppendLine();
         }
 

@@ -354,8 +354,7 @@ public class ShopController : PopupController
 		// Opening a category clears its badge.
 		SetCategoryUnviewed(shopType, false);
 		
-		string formatString = "shop.{0}.info";
-		string hashKey = string.Format(formatString, shopType.ToString());
+		string hashKey = string.Format("shop.{0}.info", shopType.ToString());
 		if(shopType == RWEnums.ShopType.Storage)
 		{
 			// Storage uses a filtered list that shows only the next buildable level of each chain.

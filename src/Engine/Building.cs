@@ -227,7 +227,7 @@ namespace Engine {
 				{
 					// Current is the absolute finish time the wait yielded, so reloading resumes
 					// the countdown rather than restarting it.
-					values["constructed"] = (double)constructionEnumerator.Current;;
+					values["constructed"] = (double)constructionEnumerator.Current;
 				}
 				else if(Props.ConstructionTime > 0)
 				{
