@@ -16,15 +16,15 @@ public class BattleDisplayLinker : MonoBehaviour {
 	public void SetDisplays(BattleLog _log) {
 		displayingLog = _log;
 
-		Opponent attacker;
-		Opponent attacked;
+		Opponent ourSide;
+		Opponent theirSide;
 
 		float myMulti = 1f;
 		float theirMulti = 1f;
 
 		if (_log.IsAttackAction) {
-			attacker = _log.Attacker;
-			attacked = _log.Defender;
+			ourSide = _log.Attacker;
+			theirSide = _log.Defender;
 
 			if (_log.Victory) {
 				if (_log.DefensePoints == 0) {
@@ -42,14 +42,14 @@ public class BattleDisplayLinker : MonoBehaviour {
 				}
 			}
 
-			us.Init(attacker.Name, _log.AttackingArmy, _log.AttackingArmyPoints, null, null, true, tweenDuration * myMulti, myMulti);
-			them.Init(attacked.Name, _log.Defender.Army, _log.Defender.ArmyDefensePoints, _log.Defender.Defenses, _log.Defender.DefensePoints, false, tweenDuration*theirMulti, theirMulti);
+			us.Init(ourSide.Name, _log.AttackingArmy, _log.AttackingArmyPoints, null, null, true, tweenDuration * myMulti, myMulti);
+			them.Init(theirSide.Name, _log.Defender.Army, _log.Defender.ArmyDefensePoints, _log.Defender.Defenses, _log.Defender.DefensePoints, false, tweenDuration*theirMulti, theirMulti);
 
 		} else {
 			// When the log is not an attack, the defender is shown on our side and the attacker on
 			// theirs.
-			attacker = _log.Defender;
-			attacked = _log.Attacker;
+			ourSide = _log.Defender;
+			theirSide = _log.Attacker;
 
 			if (_log.Victory) {
 				if (_log.DefensePoints == 0) {
@@ -67,8 +67,8 @@ public class BattleDisplayLinker : MonoBehaviour {
 				}
 			}
 
-			us.Init(attacker.Name, _log.Defender.Army, _log.Defender.ArmyDefensePoints, _log.Defender.Defenses, _log.Defender.DefensePoints, false, tweenDuration * myMulti, myMulti);
-			them.Init(attacked.Name, _log.AttackingArmy, _log.AttackingArmyPoints, null, null, true, tweenDuration * theirMulti, theirMulti);
+			us.Init(ourSide.Name, _log.Defender.Army, _log.Defender.ArmyDefensePoints, _log.Defender.Defenses, _log.Defender.DefensePoints, false, tweenDuration * myMulti, myMulti);
+			them.Init(theirSide.Name, _log.AttackingArmy, _log.AttackingArmyPoints, null, null, true, tweenDuration * theirMulti, theirMulti);
 		}
 	}
 
