@@ -74,7 +74,7 @@ public class QuanoTroLoginController : PopupController
 		// _quanotro is dereferenced here without the null check used above, so this popup needs
 		// the service to exist.
 		if(!string.IsNullOrEmpty(_quanotro.PlayerName))
-			((QuanoTroLoginView)popupView).usernameInput.value = _quanotro.PlayerName;
+			LoginView.usernameInput.value = _quanotro.PlayerName;
 
         UpdateView();
     }
