@@ -20,7 +20,7 @@ public class ArmyUpspeedTutorialState : TutorialState
 	{
 		// Counts units ever trained plus units in the queue. For example, 6 trained and 3 training
 		// gives 9, which is more than 8 and completes the step.
-		completed = SingletonMonobehaviour<GameStats>.InstanceAs<RWGameStats>().AllUnitsEverTrainedCount + training > 8;
+		completed = trained + training > 8;
 	}
 
 	public override void EnterState ()
